@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Placeholder behaviour; OnEnable does nothing.
+/// </summary>
+public class CGoldPointBar : MonoBehaviour
+{
+    void OnEnable()
+    {
+    }
+}
