@@ -1466,7 +1466,7 @@ public class CBlockPiece
         PoolManager.Pools["Effect"].Spawn(CBoardManager.THIS.m_fxHitFrozen, pos, rot);
         CBoardManager.THIS.PlaySound_IceBlockHit();
 
-        CoDestroyBlock(1);
+        CBoardManager.THIS.StartCoroutine(CoDestroyBlock(1));
     }
 
     //===================================================================================

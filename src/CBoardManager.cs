@@ -7,6 +7,609 @@ using System.Collections.Generic;
 //====================================
 public partial class CBoardManager : MonoBehaviour
 {
+	public static CBoardManager THIS;
+
+	//===================================
+	// Board layout
+	//===================================
+	// Cell size; the board shows c_iScreenRows rows, rows counting up from 0 at the bottom.
+	const float c_fGridPosValue = 0.136718f;
+	const float c_fGridPosValueDiv = 1f / c_fGridPosValue;
+	const float c_fScrollDownTime = 0.25f;
+	const int c_iScreenRows = 8;
+
+	public GameObject m_camMain;
+	public GameObject m_LevelBoard;
+	public eScrollMode m_eScrollMode = eScrollMode.eTop;
+
+	public int m_iCols;
+	public int m_iRows;
+	public CGridPiece[,] m_GridPieces;
+	Vector3[,] m_GridPositions;
+	float[] m_tblMoveTime;
+	Vector3 m_posLevelBoard;
+	int m_iBlockUID;
+
+	public int ScreenRow_Top { get; set; }
+	public int ScreenRow_Bottom { get { return Mathf.Max(0, ScreenRow_Top - c_iScreenRows + 1); } }
+	int ConnectedBlocks_ScreenRow_Top { get { return ScreenRow_Top; } }
+	public int ScrollRow { get; set; }
+	public int LevelBoardPos { get; set; }
+	public int LeftDepth { get { return ScreenRow_Bottom; } }
+
+	//===================================
+	// Prefabs, effects and targets
+	//===================================
+	public GameObject m_GridSprite;
+	public GameObject[] m_DecoSprite = new GameObject[1];
+	public GameObject m_BlockBase;
+	public GameObject m_BlockFrozen;
+	public GameObject m_BlockPollution;
+	public GameObject m_BlockItem;
+	public GameObject m_BlockClockwork;
+	public GameObject m_pfBlockNo;
+	public GameObject m_BatEffect;
+	public GameObject m_ToolFan;
+	public GameObject m_fxToolTween;
+	public GameObject m_fxGetItem;
+	public GameObject[] m_fxTools = new GameObject[4];
+	public CEffectMessage[] m_GoodJobMessage = new CEffectMessage[10];
+	public GameObject m_MissionGuide;
+	public tk2dSprite m_spCantMove;
+
+	public Transform[] m_fxHit = new Transform[5];
+	public Transform[] m_fxHighlight = new Transform[1];
+	public Transform[] m_fxBlockShine = new Transform[4];
+	public Transform[] m_fxGetTreasure = new Transform[3];
+	public Transform[] m_fxMagicWind = new Transform[5];
+	public Transform m_fxHitFrozen;
+	public Transform m_fxHitIron;
+	public Transform m_fxHitFog;
+	public Transform m_fxHitObstacle;
+	public Transform m_fxMagicLight;
+	public Transform m_fxMagicFire;
+	public Transform m_fxMagicFireReady;
+	public Transform m_fxMagicWindReady;
+	public Transform m_fxOpenTreasureBox;
+	public Transform m_fxGetTreasureMap;
+	public Transform m_fxFreezeBlocks;
+	public Transform m_fxSpiderActivated;
+	public Transform m_fxToolBombExplosion;
+	public Transform m_fxToolBombReady;
+	public Transform m_fxToolBombTween;
+	public Transform m_fxToolDynamiteItemReady;
+	public Transform m_fxToolDynamiteTween;
+	public Transform m_fxBonusFireWork;
+	public Transform m_fxBonusCoinEnd;
+	public Transform m_ItemBacklight;
+	public Transform m_TreasureMapBacklight;
+
+	public Transform m_posMissionTarget;
+	public Transform m_posMovesTarget;
+	public Transform m_posItemTarget;
+
+	//===================================
+	// Sound
+	//===================================
+	public AudioSource m_asSoundEffect;
+	public AudioSource m_asBGM;
+	public AudioClip m_acBlockHit_1, m_acBlockFalling_1, m_acBomb, m_acDrill, m_acPickAxe;
+	public AudioClip m_acMagic_9BlockBroken, m_acMagic_Water, m_acMagic_Tonado, m_acMagic_Lightning;
+	public AudioClip m_acIceBlockHit, m_acIronBlockHit;
+	public AudioClip m_acTakeItem, m_acTakeMission, m_acTakeCoin, m_acTakeTreasure;
+	public AudioClip m_acStageStar_1, m_acStageStar_2, m_acStageStar_3;
+	public AudioClip m_acPannelOpen, m_acPannelClose, m_acButtonClick;
+	public AudioClip m_acShakeTreasureBox, m_acTreasureBoxOpen;
+	public AudioClip m_acEmptyEnergy, m_acRankUp, m_acMissionSuccess, m_acGoldFinger, m_acCantGoldFinger;
+	public AudioClip m_acLevelComplete, m_acLevelFailed, m_acWonderful, m_acFireWork, m_acWow;
+	public AudioClip m_acBat_Close, m_acBat_Open, m_acBat_Fly, m_acBat_Number2;
+	public AudioClip m_acQuake, m_acQuake_Notice;
+
+	float m_fTime_PlaySound_BlockHit;
+	float m_fTime_PlaySound_Magic;
+	float m_fTime_PlaySound_IceBlock;
+	float m_fTime_PlaySound_IronBlock;
+	float m_fTime_PlaySound_TakeCoin;
+	float m_fTime_PlaySound_PannelOpen;
+	float m_fTime_PlaySound_CantGoldFinger;
+	float m_fTime_PlaySound_BlockFalling;
+
+	public bool BGM
+	{
+		get { return !m_asBGM.mute; }
+		set { m_asBGM.mute = !value; }
+	}
+
+	public bool SoundEffect
+	{
+		get { return !m_asSoundEffect.mute; }
+		set { m_asSoundEffect.mute = !value; }
+	}
+
+	//===================================
+	// Turn state
+	//===================================
+	bool m_bIsOnGravityWork;
+	int m_iReqGravityWork;
+	public int m_iReqMovesWork;
+	public int m_iIsOnToolMode;
+	public int m_iOnGetItems;
+	int m_iOnCreateRandomItem;
+	bool m_bIsOnConnectedBlockDestroyed;
+	bool m_bIsOnQuake;
+	bool m_bMissionGuide;
+	CBlockPiece m_MissionTarget;
+	float m_timeLastTime;
+	float m_fLastPreviewTime;
+
+	public bool IsOnBat { get; set; }
+	public bool SetPreviewMode { get; set; }
+	public bool IsOnPreviewMode { get; set; }
+	public bool IsToolSelected { get; set; }
+
+	public int m_iBlockCount_Startup;
+	public int m_iBlockCount_Now;
+	public int m_iBlockCount_Dump;
+	int m_iLastDestroyedConnectedBlockCount;
+	int m_iGoodJobMessageIndex;
+	int m_iIndexConnectedBlocks;
+	int m_iIndexWorkBlocks;
+	int m_iReqSpiderWork;
+	int m_iDynamite_Block_Count;
+	int m_iSelectedBlockColor;
+
+	// Written by CheckNoMoreMatch.
+	int m_iColor1, m_iColor2, m_iColor3, m_iColor4, m_iColor5;
+	int m_iTool_Color1, m_iTool_Color2, m_iTool_Color3, m_iTool_Color4, m_iTool_Color5;
+	int m_iTouchableColor1, m_iTouchableColor2, m_iTouchableColor3, m_iTouchableColor4, m_iTouchableColor5;
+	int m_iMatchableColor1, m_iMatchableColor2, m_iMatchableColor3, m_iMatchableColor4, m_iMatchableColor5;
+	int m_iConnectableColor1, m_iConnectableColor2, m_iConnectableColor3, m_iConnectableColor4, m_iConnectableColor5;
+
+	public int LeftTreasureCount { get; set; }
+	public int LeftTreasureSetCount_21 { get; set; }
+	public int LeftTreasureSetCount_22 { get; set; }
+	public int LeftTreasureSetCount_23 { get; set; }
+	public int LeftTreasureSetCount_24 { get; set; }
+	public int LeftTreasureSetCount_41 { get; set; }
+	public int LeftTreasureSetCount_42 { get; set; }
+	public int LeftTreasureSetCount_43 { get; set; }
+	public int LeftTreasureSetCount_44 { get; set; }
+
+	//===================================
+	// Drag
+	//===================================
+	public tk2dSprite m_OnDraggingBlockBase;
+	public CToolMoveFinger m_CToolMoveFinger;
+	public CBlockBase m_DraggingBlockStart;
+	public Color m_ColorNormal = Color.white;
+	public Color m_ColorOnDrag = new Color(1f, 1f, 1f, 0.5f);
+	public Color m_ColorNoMove = new Color(1f, 0.4f, 0.4f, 1f);
+	public float m_timeDraggingBlockStart;
+	public float m_fDraggingBlockDuration = 2.5f;
+	public bool m_bOnReqMoveBlock;
+	bool m_bOnFlinchDragBlock;
+	bool m_bShowDragLeftTimeProgress;
+	int m_iGoldFinger_Rank;
+
+	public bool IsOnDraggingBlock { get; set; }
+
+	public bool ShowDragLeftTimeProgress
+	{
+		get { return m_bShowDragLeftTimeProgress; }
+		set
+		{
+			m_bShowDragLeftTimeProgress = value;
+			if(null != m_CToolMoveFinger)
+				m_CToolMoveFinger.gameObject.SetActive(value);
+		}
+	}
+
+	/// <summary>
+	/// Shows the draining gauge of the drag's last seconds above the finger (board-local position).
+	/// </summary>
+	public void ReqShowDragLeftTimeProgress(Vector3 posLocal)
+	{
+		posLocal.y += 0.1f;
+		m_CToolMoveFinger.transform.localPosition = posLocal;
+		ShowDragLeftTimeProgress = true;
+	}
+
+	//===================================
+	// Tools and boosters
+	//===================================
+	bool HasBonusTime, HasBonusMoves, HasBonusScore, HasBonusMana, HasBonusRandomItem;
+	eItemId m_SelectedToolId;
+	int m_SelectedToolCol;
+	int m_SelectedToolRow;
+	GameObject m_SelectedToolTween;
+	CToolDrillH[] m_Tools_DrillH;
+	int m_iTools_DrillH_Index;
+	CToolDrillV[] m_Tools_DrillV;
+	int m_Tools_DrillV_Index;
+	CBlockPiece m_bpSelectedRandomItem;
+
+	// Bomb patterns by rank (row = rank - 1): cross, wide cross, 3x3.
+	static readonly int[] BombTableCount = { 5, 9, 9 };
+	static readonly int[,] BombTableX = {
+		{ 0, -1, 1, 0, 0, 0, 0, 0, 0 },
+		{ 0, -1, 1, 0, 0, -2, 2, 0, 0 },
+		{ -1, 0, 1, -1, 0, 1, -1, 0, 1 } };
+	static readonly int[,] BombTableY = {
+		{ 0, 0, 0, -1, 1, 0, 0, 0, 0 },
+		{ 0, 0, 0, -1, 1, 0, 0, -2, 2 },
+		{ 1, 1, 1, 0, 0, 0, -1, -1, -1 } };
+
+	//===================================
+	// Work lists
+	//===================================
+	List<sItemAction> m_ItemActions = new List<sItemAction>();
+	List<CBlockPiece> m_bpReqDestroyConnectedBlock = new List<CBlockPiece>();
+	public List<CBlockPiece> m_lstTreasureSet = new List<CBlockPiece>();
+	List<CBlockPiece> m_bpBatWorks = new List<CBlockPiece>();
+	List<CBlockPiece> m_bpQuakeWorks = new List<CBlockPiece>();
+	List<CBlockPiece> m_bpsCheckGearWork = new List<CBlockPiece>();
+	List<CBlockPiece> m_bpsCheckGearWork_Complete = new List<CBlockPiece>();
+	List<CBlockPiece> m_lstCheckPieces = new List<CBlockPiece>();
+	List<CBlockPiece> m_lstClosedBlocks = new List<CBlockPiece>();
+	List<CBlockPiece> m_lstClosedGroupBlocks = new List<CBlockPiece>();
+	List<CBlockPiece> m_lstOpenedGroupBlocks = new List<CBlockPiece>();
+	List<CBlockPiece> m_lstRandomItem = new List<CBlockPiece>();
+	List<CBlockPiece> m_lstSameColorBlocks = new List<CBlockPiece>();
+	List<CBlockPiece> m_lstSelectedSameColorBlocks = new List<CBlockPiece>();
+	List<CBlockPiece> m_lstSplashDamageBlocks = new List<CBlockPiece>();
+	List<CBlockPiece> m_lstSuggestedPieces = new List<CBlockPiece>();
+	List<CBlockPiece> m_lstSaveScreenBlock;
+	List<CGridPiece> m_lstSaveScreenGrid;
+	List<CBlockPiece>[] m_lstConnectedBlocks = new List<CBlockPiece>[64];
+	List<CBlockPiece>[] m_lstWorkBlocks = new List<CBlockPiece>[64];
+	List<CBlockPiece>[] m_lstMatchablePieces = new List<CBlockPiece>[5];
+	List<CGridPiece> m_lstFindPath = new List<CGridPiece>();
+	List<CGridPiece> m_lstOpenSet = new List<CGridPiece>();
+	List<CGridPiece> m_lstCloseSet = new List<CGridPiece>();
+	List<Transform> m_lstDynamiteReady = new List<Transform>();
+	CBlockPiece[] m_bpNeighbor = new CBlockPiece[4];
+	CGridPiece[] m_gpNeighbor = new CGridPiece[4];
+	CBlockPiece[] m_bpObstacleWork = new CBlockPiece[8];
+	CGridPiece[] m_gpObstacleWork = new CGridPiece[8];
+
+	//===================================
+	// Unity
+	//===================================
+	void Awake()
+	{
+		THIS = this;
+
+		for(int i = 0; i < 64; i++)
+		{
+			m_lstConnectedBlocks[i] = new List<CBlockPiece>();
+			m_lstWorkBlocks[i] = new List<CBlockPiece>();
+		}
+		for(int i = 0; i < 5; i++)
+			m_lstMatchablePieces[i] = new List<CBlockPiece>();
+	}
+
+	void Start()
+	{
+		CreateLevelBoard();
+		InitManager();
+	}
+
+	void Update()
+	{
+		// Blocks do not fall while one is held by the finger; the drop requests gravity again.
+		if(0 < m_iReqGravityWork && false == m_bIsOnGravityWork && false == IsOnDraggingBlock)
+			StartCoroutine(CoGravityWork());
+	}
+
+	//===================================
+	// Board set-up
+	//===================================
+	/// <summary>
+	/// Builds the cells and blocks of the open level (CLevelManager.m_LevelData).
+	/// </summary>
+	void CreateLevelBoard()
+	{
+		CLevelData levelData = CLevelManager.Instance.m_LevelData;
+		m_iRows = levelData.blocks.Count;
+		m_iCols = levelData.blocks[0].Count;
+
+		// Fall time by the number of rows fallen.
+		m_tblMoveTime = new float[m_iRows];
+		for(int i = 0; i < m_iRows; i++)
+			m_tblMoveTime[i] = 0.08f + 0.04f * i;
+
+		PrepareGetGridPos();
+		m_GridPieces = new CGridPiece[m_iCols, m_iRows];
+		for(int iRow = 0; iRow < m_iRows; iRow++)
+		{
+			for(int iCol = 0; iCol < m_iCols; iCol++)
+			{
+				CGridPiece gp = new CGridPiece(iCol, iRow);
+				gp.CreateGridPiece();
+				m_GridPieces[iCol, iRow] = gp;
+
+				int iBlockData = levelData.blocks[m_iRows - 1 - iRow][iCol];
+				if(0 != iBlockData && false == gp.m_bIsVoid)
+					CreateBlock(gp, iBlockData);
+			}
+		}
+		m_iBlockCount_Now = m_iBlockCount_Startup;
+	}
+
+	void CreateBlock(CGridPiece gp, int iBlockData)
+	{
+		CBlockPiece bp = new CBlockPiece(iBlockData, gp.m_iCol, gp.m_iRow);
+		bp.m_iBlock_UID = ++m_iBlockUID;
+		bp.CreateBlockPiece();
+		gp.m_CBlockPiece = bp;
+		gp.m_bIsEmpty = false;
+	}
+
+	public int GetGridId(int iCol, int iRow)
+	{
+		return CLevelManager.Instance.m_LevelData.grids[m_iRows - 1 - iRow][iCol];
+	}
+
+	/// <summary>
+	/// Puts the board in its idle, playable state: the view on the top row, no drag, no work
+	/// pending. Used at level start and when play continues after the moves ran out.
+	/// </summary>
+	public void InitManager()
+	{
+		m_bOnReqMoveBlock = false;
+		m_bIsOnConnectedBlockDestroyed = false;
+		m_iIsOnToolMode = 0;
+		m_iOnGetItems = 0;
+		m_iReqMovesWork = 0;
+		m_ItemActions.Clear();
+		m_bpReqDestroyConnectedBlock.Clear();
+
+		IsOnDraggingBlock = false;
+		m_DraggingBlockStart = null;
+		ShowDragLeftTimeProgress = false;
+		m_OnDraggingBlockBase.gameObject.SetActive(false);
+		m_spCantMove.gameObject.SetActive(false);
+
+		ScreenRow_Top = GetScreenRow_Top();
+		ScrollRow = ScreenRow_Top;
+		m_posLevelBoard = GetLevelBoardPos(ScreenRow_Top);
+		m_LevelBoard.transform.localPosition = m_posLevelBoard;
+		m_timeLastTime = Time.realtimeSinceStartup;
+	}
+
+	/// <summary>
+	/// The highest row that holds a block, so the view follows the surface as it is dug away.
+	/// </summary>
+	public int GetScreenRow_Top()
+	{
+		int iRowMin = Mathf.Min(c_iScreenRows - 1, m_iRows - 1);
+		for(int iRow = m_iRows - 1; iRow > iRowMin; iRow--)
+		{
+			for(int iCol = 0; iCol < m_iCols; iCol++)
+			{
+				if(null != GetBlockPiece(iCol, iRow))
+					return iRow;
+			}
+		}
+		return iRowMin;
+	}
+
+	/// <summary>
+	/// Puts a new block in an empty cell and lets it fall; returns the fall time.
+	/// </summary>
+	public float ReqSpawnBlock(int iCol, int iRow, int iBlockData)
+	{
+		CGridPiece gp = GetGridPiece(iCol, iRow);
+		if(null == gp || false == gp.m_bIsEmpty || gp.IsClosed())
+			return 0f;
+
+		int iStartup = m_iBlockCount_Startup;
+		CreateBlock(gp, iBlockData);
+		if(iStartup < m_iBlockCount_Startup)
+			m_iBlockCount_Now++;
+
+		return ReqMoveDownBlock(iCol, iRow);
+	}
+
+	//===================================
+	// Input
+	//===================================
+	public bool IsInputLock
+	{
+		get
+		{
+			return m_bIsOnGravityWork || 0 < m_iReqGravityWork || m_bIsOnConnectedBlockDestroyed || 0 < m_iIsOnToolMode
+				|| IsOnBat || IsOnPreviewMode || CGameManager.THIS.MenuMode || CGameManager.THIS.LevelCompleted;
+		}
+	}
+
+	//===================================
+	// Gravity and the turn
+	//===================================
+	/// <summary>
+	/// Asks for the board to settle after fDelay seconds: blocks fall, queued matches and item
+	/// actions run and, once nothing is busy, the view scrolls, the obstacles take their turn after
+	/// a move and the mission is checked. (false) asks for nothing.
+	/// </summary>
+	public void ReqGravityWork(bool bReq, float fDelay = 0f)
+	{
+		if(false == bReq)
+			return;
+
+		if(0f < fDelay)
+			StartCoroutine(CoReqGravityWork(fDelay));
+		else
+			m_iReqGravityWork++;
+	}
+
+	IEnumerator CoReqGravityWork(float fDelay)
+	{
+		yield return new WaitForSeconds(fDelay);
+		m_iReqGravityWork++;
+	}
+
+	IEnumerator CoGravityWork()
+	{
+		m_bIsOnGravityWork = true;
+
+		while(0 < m_iReqGravityWork)
+		{
+			m_iReqGravityWork = 0;
+
+			// Bottom rows first, so each block lands on the ones already settled below it.
+			float fWait = 0f;
+			for(int iRow = 1; iRow < m_iRows; iRow++)
+			{
+				for(int iCol = 0; iCol < m_iCols; iCol++)
+					fWait = Mathf.Max(fWait, ReqMoveDownBlock(iCol, iRow));
+			}
+			if(0f < fWait)
+			{
+				PlaySound_BlockFalling();
+				yield return new WaitForSeconds(fWait);
+			}
+
+			// Blocks dropped by a drag are matched once they have landed.
+			for(int i = 0; i < m_bpReqDestroyConnectedBlock.Count; i++)
+			{
+				CBlockPiece bp = m_bpReqDestroyConnectedBlock[i];
+				if(null != bp.m_CBlockBase && false == bp.m_bOnDestroying)
+					ReqDestroyConnectedBlocks(bp.m_iCol, bp.m_iRow, true);
+			}
+			m_bpReqDestroyConnectedBlock.Clear();
+
+			// Tool items broken in a match fire now.
+			for(int i = 0; i < m_ItemActions.Count; i++)
+			{
+				sItemAction action = m_ItemActions[i];
+				switch(action.ItemId)
+				{
+				case eItemId.eToolDrillH:
+					ReqDestroyHorizontalBlocks(action.iCol, action.iRow, action.iItemRank);
+					break;
+				case eItemId.eToolDrillV:
+					ReqDestroyVerticalBlocks(action.iCol, action.iRow, action.iItemRank);
+					break;
+				case eItemId.eToolDynamite:
+					ReqDestroySameBlocks(action.iCol, action.iRow, action.iColor, action.iItemRank);
+					break;
+				case eItemId.eToolBomb:
+					ReqDestroyAreaBlocks(action.iCol, action.iRow, action.iItemRank);
+					break;
+				}
+			}
+			m_ItemActions.Clear();
+
+			// A treasure-map piece that reaches the bottom row of the view is collected.
+			for(int i = m_lstTreasureSet.Count - 1; i >= 0; i--)
+			{
+				if(ScreenRow_Bottom >= m_lstTreasureSet[i].m_iRow)
+					StartCoroutine(CoGetTreasureSetWork(m_lstTreasureSet[i]));
+			}
+		}
+
+		if(false == m_bIsOnConnectedBlockDestroyed && 0 == m_iIsOnToolMode && 0 == m_iOnGetItems && 0 == m_iOnCreateRandomItem && 0 == m_iReqGravityWork)
+		{
+			int iScreenRowTop = GetScreenRow_Top();
+			if(ScreenRow_Top != iScreenRowTop)
+			{
+				ScreenRow_Top = iScreenRowTop;
+				yield return StartCoroutine(CoScrollDown(ScreenRow_Top));
+			}
+
+			CheckMissionComplete(true);
+			if(0 < m_iReqMovesWork && false == CGameManager.THIS.LevelCompleted)
+			{
+				m_iReqMovesWork = 0;
+				StartCoroutine(CoShowGoodJobMessage());
+
+				// A spider starts counting down once it has come into view.
+				for(int iCol = 0; iCol < m_iCols; iCol++)
+				{
+					for(int iRow = ScreenRow_Bottom; iRow <= ScreenRow_Top; iRow++)
+					{
+						CBlockPiece bp = GetBlockPiece(iCol, iRow);
+						if(null != bp && CBlockPiece.eBlockType.eSpider == bp.BlockType)
+							bp.IsSpiderActivated = true;
+					}
+				}
+				yield return StartCoroutine(CoAfterMoveObstableWorks());
+				if(0 < CGameManager.THIS.BatSetCount)
+				{
+					CGameManager.THIS.BatLeftCount--;
+					if(0 >= CGameManager.THIS.BatLeftCount)
+						StartCoroutine(CoDoBatWork());
+				}
+				yield return StartCoroutine(CoQuakeWorks());
+
+				// Settle what the obstacles moved, then check the mission again.
+				m_iReqGravityWork++;
+			}
+			else
+			{
+				m_iReqMovesWork = 0;
+				CheckMissionComplete(false);
+			}
+		}
+
+		m_bIsOnGravityWork = false;
+	}
+
+	IEnumerator CoGetTreasureSetWork(CBlockPiece bp)
+	{
+		m_iOnGetItems++;
+		yield return StartCoroutine(CoGetTreasureSet(bp));
+		m_iOnGetItems--;
+	}
+
+	/// <summary>
+	/// Before: has the move met the mission, or made it unreachable. After: what is left to play.
+	/// </summary>
+	void CheckMissionComplete(bool bBefore)
+	{
+		switch(CLevelManager.Instance.MissionName)
+		{
+		case "score":
+			if(bBefore) Check_Score_MissionComplete_Before(); else Check_Score_MissionComplete_After();
+			break;
+		case "percent":
+			if(bBefore) Check_Percent_MissionComplete_Before(); else Check_Percent_MissionComplete_After();
+			break;
+		case "treasure":
+			if(bBefore) Check_Treasure_MissionComplete_Before(); else Check_Treasure_MissionComplete_After();
+			break;
+		case "set":
+			if(bBefore) Check_TreasureSet_MissionComplete_Before(); else Check_TreasureSet_MissionComplete_After();
+			break;
+		}
+	}
+
+	//===================================
+	// Items taken from broken blocks
+	//===================================
+	public void ReqGetMission()
+	{
+		CGameManager.THIS.MissionCount++;
+	}
+
+	/// <summary>
+	/// Magic water: one more move.
+	/// </summary>
+	public void ReqGetFood(int iCol, int iRow)
+	{
+		CGameManager.THIS.LeftMoves++;
+	}
+
+	public void ReqGetItem(int iCol, int iRow)
+	{
+		CGameManager.THIS.ItemCountLevel++;
+	}
+
+	public void ReqGetCoin(Vector3 pos, int iAmount, int iCol, int iRow)
+	{
+		CGameManager.THIS.GoldCountLevel += iAmount;
+	}
+
     //===================================
     // Coroutine function
     //===================================

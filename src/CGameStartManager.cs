@@ -457,7 +457,7 @@ public class CGameStartManager : MonoBehaviour
 	//----------------------------------------------------------------------------------
 	public void DoKakaoButton()
 	{
-		StartCoroutine(CoReqGameStart());
+		StartCoroutine(CoDoKakao());
 	}
 	
 	//----------------------------------------------------------------------------------

@@ -174,19 +174,19 @@ public class CHudPanel : MonoBehaviour {
 			if (ScorePoint > ScorePoint_1 && !m_bScoreTarget1) {
 				m_bScoreTarget1 = true;
 				m_spScorePointTarget1.sprite2D = CGameManager.THIS.spScore_Star_On;
-                StartCoroutine(CoShowScoreTarget(m_spScorePointTarget1.transform.position, ScorePoint));
+                StartCoroutine(CoShowScoreTarget(m_spScorePointTarget1.transform.position, 1));
             }
 
 			if (ScorePoint > ScorePoint_2 && !m_bScoreTarget2) {
 				m_bScoreTarget2 = true;
 				m_spScorePointTarget2.sprite2D = CGameManager.THIS.spScore_Star_On;
-				StartCoroutine(CoShowScoreTarget(m_spScorePointTarget2.transform.position, ScorePoint));
+				StartCoroutine(CoShowScoreTarget(m_spScorePointTarget2.transform.position, 2));
 			}
 
 			if (ScorePoint > ScorePoint_3 && !m_bScoreTarget3) {
 				m_bScoreTarget3 = true;
 				m_spScorePointTarget3.sprite2D = CGameManager.THIS.spScore_Star_On;
-				StartCoroutine(CoShowScoreTarget(m_spScorePointTarget3.transform.position, ScorePoint));
+				StartCoroutine(CoShowScoreTarget(m_spScorePointTarget3.transform.position, 3));
 			}
 
 			// Each score change starts a new gauge coroutine. An earlier one may still be running

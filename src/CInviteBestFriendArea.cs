@@ -198,7 +198,7 @@ public class CInviteBestFriendArea : MonoBehaviour {
 					}
 
                     // The invite menu slot is hidden after a best-friend reward.
-                    CLobbyManager.THIS.m_CLobbyMenu.m_MenuSlots[(int)CLobbyMenu.ESlotKind.invite].gameObject.SetActive(false);
+                    CLobbyManager.THIS.m_CLobbyMenu.m_MenuSlots[7].gameObject.SetActive(false);
 					CLobbyManager.THIS.ReqShowPanel(CLobbyManager.THIS.ICompleteInvitePanel.gameObject, true, false);
 				}
 				// The best-friend panel closes on any successful send, in either mode.

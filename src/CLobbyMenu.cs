@@ -89,7 +89,7 @@ public class CLobbyMenu : MonoBehaviour {
 		case 6: // 크리스탈 교환
 			break;
 		case 7:	// Best Friend 초대
-			CLobbyManager.THIS.IInviteBestFriendsPanel.SetMode = CInviteBestFriendsPanel.eBestFriendsInviteMode.INVITE;
+			CLobbyManager.THIS.IInviteBestFriendsPanel.SetMode = (int)CResultFriendInvitePanel.ResultFriendInMode.bestfriend;
 			CLobbyManager.THIS.IInviteBestFriendsPanel.Refresh();
 			CLobbyManager.THIS.ReqShowPanel(CLobbyManager.THIS.IInviteBestFriendsPanel.gameObject, true);
 			break;

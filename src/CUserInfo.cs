@@ -391,7 +391,7 @@ public class CUserInfo
                                     CInventory.Instance.m_UserItemData.BoosterData.Add(newBoosterItem);
 
                                     CBoardManager.eItemId toolId = CBoardManager.GetToolId(newBoosterItem.itemName);
-                                    if (CBoardManager.eItemId.eItem_Invalid != toolId)
+                                    if (CBoardManager.eItemId.eNull != toolId)
                                     {
                                         // Only the first booster per tool id goes into the map. A
                                         // later key that maps to the same tool is kept in

@@ -1,0 +1,118 @@
+using System;
+using System.Globalization;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+namespace Host
+{
+	// The player's hand and eyes over the frame loop; the program and the tests both use it.
+	public static class Player
+	{
+		public const float CommandSeconds = 0.5f;
+
+		// A fresh start: no objects, time 0, scene 0 (the splash) built.
+		public static void Boot()
+		{
+			if (Resources.DataDir == null)
+				foreach (AssemblyMetadataAttribute m in typeof(Player).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>())
+					if (m.Key == "DataDir") Resources.DataDir = m.Value;
+			Engine.Reset();
+			Application.SceneNames = Scenes.Names;
+			Application.SceneBuilder = Scenes.Build;
+			Application.LoadNow(Scenes.Names[0]);
+		}
+
+		public static string Scene { get { return Application.loadedLevelName; } }
+		public static bool Quit { get { return Application.quitRequested; } }
+
+		public static void RunSeconds(float seconds)
+		{
+			int frames = (int)Math.Round(seconds / Engine.FrameStep);
+			for (int i = 0; i < frames && !Quit; i++) Engine.Frame();
+		}
+
+		// A message to an active object named by path ("UI Root/Panel/OkButton") or by name or by the end of its path.
+		public static bool Send(string target, string method, string arg)
+		{
+			GameObject go = Find(target);
+			if (go == null) return false;
+			go.SendMessage(method, arg, SendMessageOptions.RequireReceiver);
+			return true;
+		}
+		static GameObject Find(string target)
+		{
+			GameObject go = GameObject.Find(target);
+			if (go != null) return go;
+			foreach (GameObject root in Engine.Roots())
+				foreach (Transform t in root.GetComponentsInChildren<Transform>())
+					if (("/" + Path(t)).EndsWith("/" + target)) return t.gameObject;
+			return null;
+		}
+		static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
+
+		public static void Key(string key) { Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), key, true)); }
+
+		// The screen: active objects as an indented tree, with the text and sprite names their widgets carry.
+		public static string Show()
+		{
+			StringBuilder sb = new StringBuilder();
+			foreach (GameObject root in Engine.Roots()) Show(root.transform, 0, sb);
+			return sb.ToString();
+		}
+		static void Show(Transform t, int depth, StringBuilder sb)
+		{
+			if (!t.gameObject.activeSelf) return;
+			sb.Append(' ', depth * 2).Append(t.name);
+			foreach (Component c in t.GetComponents<Component>())
+			{
+				string s = Prop(c, "text");
+				if (!string.IsNullOrEmpty(s)) sb.Append(" \"").Append(s.Replace("\n", "\\n")).Append('"');
+				s = Prop(c, "spriteName") ?? Prop(c, "sprite2D") ?? Prop(c, "sprite");
+				if (!string.IsNullOrEmpty(s)) sb.Append(" [").Append(s).Append(']');
+			}
+			sb.Append('\n');
+			foreach (Transform c in t) Show(c, depth + 1, sb);
+		}
+		static string Prop(Component c, string name)
+		{
+			PropertyInfo p = c.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public);
+			FieldInfo f = p == null ? c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public) : null;
+			object v = p != null && p.CanRead ? p.GetValue(c) : f != null ? f.GetValue(c) : null;
+			UnityEngine.Object o = v as UnityEngine.Object;
+			return o != null ? o.name : v as string;
+		}
+
+		// One typed line; returns what it prints.
+		public static string Do(string line)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#")) return "";
+			string[] w = line.Split(new[] { ' ' }, 2);
+			string rest = w.Length > 1 ? w[1].Trim() : "";
+			switch (w[0])
+			{
+				case "wait":
+					RunSeconds(float.Parse(rest, CultureInfo.InvariantCulture));
+					return "";
+				case "show":
+					return Show();
+				case "key":
+					Key(rest);
+					RunSeconds(CommandSeconds);
+					return "";
+				case "send":
+					// send <object> <Method> [arg]; an object name with spaces is written with quotes: send "UI Root/Ok" OnClick
+					string target, tail;
+					if (rest.StartsWith("\"")) { int q = rest.IndexOf('"', 1); target = rest.Substring(1, q - 1); tail = rest.Substring(q + 1).Trim(); }
+					else { string[] p = rest.Split(new[] { ' ' }, 2); target = p[0]; tail = p.Length > 1 ? p[1] : ""; }
+					string[] ma = tail.Split(new[] { ' ' }, 2);
+					if (!Send(target, ma[0], ma.Length > 1 ? ma[1] : null)) return "(no active object " + target + ")\n";
+					RunSeconds(CommandSeconds);
+					return "";
+				default:
+					return "(unknown command " + w[0] + ")\n";
+			}
+		}
+	}
+}

@@ -1,0 +1,50 @@
+// Stand-in for NGUI's UIGrid: lays its active children out in cells, row by row (or column by column).
+using UnityEngine;
+
+public class UIGrid : MonoBehaviour
+{
+	public enum Arrangement
+	{
+		Horizontal,
+		Vertical,
+	}
+
+	public Arrangement arrangement = Arrangement.Horizontal;
+	public int maxPerLine = 0;
+	public float cellWidth = 200f;
+	public float cellHeight = 200f;
+	public bool repositionNow = false;
+
+	void Update()
+	{
+		if (repositionNow)
+		{
+			repositionNow = false;
+			Reposition();
+		}
+	}
+
+	public void Reposition()
+	{
+		int x = 0;
+		int y = 0;
+		for (int i = 0; i < transform.childCount; ++i)
+		{
+			Transform t = transform.GetChild(i);
+			if (!t.gameObject.activeSelf)
+				continue;
+
+			float depth = t.localPosition.z;
+			if (arrangement == Arrangement.Horizontal)
+				t.localPosition = new Vector3(cellWidth * x, -cellHeight * y, depth);
+			else
+				t.localPosition = new Vector3(cellWidth * y, -cellHeight * x, depth);
+
+			if (++x >= maxPerLine && maxPerLine > 0)
+			{
+				x = 0;
+				++y;
+			}
+		}
+	}
+}
