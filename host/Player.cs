@@ -53,7 +53,8 @@ namespace Host
 
 		public static void Key(string key) { Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), key, true)); }
 
-		// The screen: active objects as an indented tree, with the text and sprite names their widgets carry.
+		// The screen: active objects as an indented tree (not those hidden from the hierarchy), with the text and sprite names
+		// their widgets carry.
 		public static string Show()
 		{
 			StringBuilder sb = new StringBuilder();
@@ -62,23 +63,28 @@ namespace Host
 		}
 		static void Show(Transform t, int depth, StringBuilder sb)
 		{
-			if (!t.gameObject.activeSelf) return;
+			if (!t.gameObject.activeSelf || (t.gameObject.hideFlags & HideFlags.HideInHierarchy) != 0) return;
 			sb.Append(' ', depth * 2).Append(t.name);
 			foreach (Component c in t.GetComponents<Component>())
 			{
 				string s = Prop(c, "text");
 				if (!string.IsNullOrEmpty(s)) sb.Append(" \"").Append(s.Replace("\n", "\\n")).Append('"');
-				s = Prop(c, "spriteName") ?? Prop(c, "sprite2D") ?? Prop(c, "sprite");
+				s = Prop(c, "spriteName") ?? Prop(c, "sprite2D") ?? Prop(c, "sprite") ?? Prop(Get(c, "CurrentSprite"), "name");
 				if (!string.IsNullOrEmpty(s)) sb.Append(" [").Append(s).Append(']');
 			}
 			sb.Append('\n');
 			foreach (Transform c in t) Show(c, depth + 1, sb);
 		}
-		static string Prop(Component c, string name)
+		static object Get(object c, string name)
 		{
+			if (c == null) return null;
 			PropertyInfo p = c.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public);
 			FieldInfo f = p == null ? c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public) : null;
-			object v = p != null && p.CanRead ? p.GetValue(c) : f != null ? f.GetValue(c) : null;
+			return p != null && p.CanRead ? p.GetValue(c) : f != null ? f.GetValue(c) : null;
+		}
+		static string Prop(object c, string name)
+		{
+			object v = Get(c, name);
 			UnityEngine.Object o = v as UnityEngine.Object;
 			return o != null ? o.name : v as string;
 		}

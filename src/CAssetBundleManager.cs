@@ -63,8 +63,8 @@ public class CAssetBundleManager
 			if(!string.IsNullOrEmpty(download.error))
 			{
 				Debug.Log("CAssetBundleManager : " + url + " : " + download.error);
+				// The work stays unfinished, so the start screen sees the error and retries.
 				m_DownloadingErrors[strFileName] = download.error;
-				IsOnAssetBundleWork = false;
 				yield break;
 			}
 

@@ -29,13 +29,14 @@ public class CCostumeManager
 	CCharacterCostume m_Costume;
 	string m_strServerCostume;
 
-	// The server's copy; what differs from it is sent.
+	// Set from the server's answers, which also keeps the server's copy to compare with.
 	public CCharacterCostume m_CharacterCostume
 	{
 		get { return m_Costume; }
 		set { m_Costume = value; m_strServerCostume = JsonConvert.SerializeObject(value); }
 	}
 
+	// Until the server answers: the free costume of each part.
 	CCostumeManager()
 	{
 		CCharacterCostume costume = new CCharacterCostume();

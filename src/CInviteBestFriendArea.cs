@@ -94,7 +94,7 @@ public class CInviteBestFriendArea : MonoBehaviour {
 		}
 		m_bOnclickBestFriendInvite = true;
 		
-		CLobbyManager.THIS.IResultFriendInvitePanel_kakao.SetMode(CResultFriendInvitePanel.ResultFriendInMode.bestfriend);
+		CLobbyManager.THIS.IResultFriendInvitePanel_kakao.SetMode((int)CResultFriendInvitePanel.ResultFriendInMode.bestfriend);
 		CLobbyManager.THIS.IResultFriendInvitePanel_kakao.FriendName = m_InvitableFriendInfos.name;
 		
 		yield return StartCoroutine(CCoFuncEx.CoShowResultFriendInvitePanel(CLobbyManager.THIS.IResultFriendInvitePanel_kakao));

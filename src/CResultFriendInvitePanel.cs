@@ -6,6 +6,8 @@ using UnityEngine;
 /// </summary>
 public class CResultFriendInvitePanel : MonoBehaviour 
 {
+    public enum ResultFriendInMode { bestfriend, moves5, heart }
+
     private GameObject m_FriendList;
     private GameObject m_FriendSelect;
 

@@ -40,15 +40,15 @@ namespace KiiCorp.Cloud.Storage
 
 	public class KiiServerCodeEntry
 	{
-		public readonly string EntryName;
+		readonly string m_Name;
 
-		internal KiiServerCodeEntry(string name) { EntryName = name; }
+		internal KiiServerCodeEntry(string name) { m_Name = name; }
 
 		// Runs the server code now; throws CloudException when it fails (a server code that breaks answers 400).
 		public KiiServerCodeExecResult Execute(KiiServerCodeEntryArgument args)
 		{
 			JToken returned;
-			try { returned = GameServer.ServerCode.Execute(EntryName, KiiUser.CurrentUser == null ? null : KiiUser.CurrentUser.m_User, args.m_Args); }
+			try { returned = GameServer.ServerCode.Execute(m_Name, KiiUser.CurrentUser == null ? null : KiiUser.CurrentUser.m_User, args.m_Args); }
 			catch (CloudException) { throw; }
 			catch (Exception e) { throw new CloudException(400, "{\"errorCode\":\"SERVER_CODE_ERROR\",\"message\":" + JsonConvert.ToString(e.Message) + "}"); }
 			JObject envelope = new JObject();

@@ -10,7 +10,7 @@ namespace UnityEngine
 	{
 		internal static bool Serialized(FieldInfo f)
 		{
-			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
+			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
 		}
 
@@ -66,13 +66,13 @@ namespace UnityEngine
 			return go;
 		}
 
-		// Inspector fields are copied; the engine stand-ins' own state too. References inside the tree go to the copies.
+		// Inspector fields are copied; the engine stand-ins' own state too, except what is marked [NonSerialized]. References inside the tree go to the copies.
 		static void Fields(Component src, Component dst, Dictionary<Object, Object> map)
 		{
 			for (Type t = src.GetType(); t != typeof(Behaviour) && t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsStatic || f.IsLiteral) continue;
+					if (f.IsStatic || f.IsLiteral || f.IsNotSerialized) continue;
 					if (!Serialized(f) && t.Assembly != typeof(Object).Assembly) continue;
 					f.SetValue(dst, Value(f.GetValue(src), map));
 				}

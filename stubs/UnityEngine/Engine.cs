@@ -232,7 +232,9 @@ namespace UnityEngine
 		}
 
 		// Inspector fields of engine-object type left empty get blank placeholders: a component (or transform) on a blank child
-		// named after the field, a blank prefab-like object for a GameObject, a blank asset. Two levels deep at most.
+		// named after the field, a blank prefab-like object for a GameObject, a blank asset; so do the empty elements of such
+		// arrays (an array left null stays null). Hidden fields are not set in the inspector and stay as they are. A null string
+		// is "", as Unity serialises it. Two levels deep at most.
 		internal static void FillBlanks(Component c)
 		{
 			if (s_FillDepth >= 2) return;
@@ -242,7 +244,15 @@ namespace UnityEngine
 				for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						if (!Clone.Serialized(f) || !typeof(Object).IsAssignableFrom(f.FieldType) || f.GetValue(c) != null) continue;
+						if (!Clone.Serialized(f)) continue;
+						object v = f.GetValue(c);
+						if (f.FieldType == typeof(string) && v == null) f.SetValue(c, "");
+						if (f.IsDefined(typeof(HideInInspector), false)) continue;
+						Array a = v as Array;
+						if (a != null && typeof(Object).IsAssignableFrom(a.GetType().GetElementType()))
+							for (int i = 0; i < a.Length; i++)
+								if (a.GetValue(i) == null) a.SetValue(MakeBlank(a.GetType().GetElementType(), f.Name, c.transform), i);
+						if (!typeof(Object).IsAssignableFrom(f.FieldType) || v != null) continue;
 						Object blank = MakeBlank(f.FieldType, f.Name, c.transform);
 						if (blank != null) f.SetValue(c, blank);
 					}
