@@ -18,6 +18,7 @@ namespace Host
 				foreach (AssemblyMetadataAttribute m in typeof(Player).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>())
 					if (m.Key == "DataDir") Resources.DataDir = m.Value;
 			Engine.Reset();
+			s_Held = null;
 			Application.SceneNames = Scenes.Names;
 			Application.SceneBuilder = Scenes.Build;
 			Application.LoadNow(Scenes.Names[0]);
@@ -29,7 +30,43 @@ namespace Host
 		public static void RunSeconds(float seconds)
 		{
 			int frames = (int)Math.Round(seconds / Engine.FrameStep);
-			for (int i = 0; i < frames && !Quit; i++) Engine.Frame();
+			for (int i = 0; i < frames && !Quit; i++)
+			{
+				if (s_Held != null) s_Held.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
+				Engine.Frame();
+			}
+		}
+
+		// The finger on a 2D collider, as Unity's mouse messages and tk2d's touch have it: down on the collider whose centre
+		// is nearest the point (the board's cells tile it), OnMouseDrag to it every frame while down, and on release
+		// OnMouseUp, then the tk2d item's click if the finger is still on it.
+		static GameObject s_Held;
+		static GameObject Under(Vector3 p)
+		{
+			GameObject best = null;
+			float d = float.MaxValue;
+			foreach (GameObject root in Engine.Roots())
+				foreach (Collider2D c in root.GetComponentsInChildren<Collider2D>())
+				{
+					Vector3 v = c.transform.position - p;
+					float dd = v.x * v.x + v.y * v.y;
+					if (c.enabled && dd < d) { d = dd; best = c.gameObject; }
+				}
+			return best;
+		}
+		public static void Touch(float x, float y)
+		{
+			Input.mousePosition = new Vector3(x, y, 0);
+			s_Held = Under(Input.mousePosition);
+			if (s_Held != null) s_Held.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+		}
+		public static void Release()
+		{
+			GameObject held = s_Held;
+			s_Held = null;
+			if (held == null) return;
+			held.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+			if (held != null && Under(Input.mousePosition) == held) held.SendMessage("SimpleClick", SendMessageOptions.DontRequireReceiver);
 		}
 
 		// A message to an active object named by path ("UI Root/Panel/OkButton") or by name or by the end of its path.
@@ -103,6 +140,28 @@ namespace Host
 					return "";
 				case "show":
 					return Show();
+				case "mouse":
+					// mouse <x> <y>: where the finger is on the screen, read by the next touch or drag
+					string[] xy = rest.Split(' ');
+					Input.mousePosition = new Vector3(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture), 0);
+					return "";
+				case "touch":
+					// touch <x> <y>: the finger goes down at that screen point; mouse moves it, release lifts it
+					string[] txy = rest.Split(' ');
+					Touch(float.Parse(txy[0], CultureInfo.InvariantCulture), float.Parse(txy[1], CultureInfo.InvariantCulture));
+					RunSeconds(CommandSeconds);
+					return "";
+				case "release":
+					Release();
+					RunSeconds(CommandSeconds);
+					return "";
+				case "scene":
+					// scene <Name> [level]: opens a scene as Unity's editor can (GameLevel with that level number)
+					string[] nl = rest.Split(' ');
+					if (nl.Length > 1) CUserInfo.Instance.LevelNo = int.Parse(nl[1], CultureInfo.InvariantCulture);
+					Application.LoadLevel(nl[0]);
+					RunSeconds(CommandSeconds);
+					return "";
 				case "key":
 					Key(rest);
 					RunSeconds(CommandSeconds);

@@ -38,9 +38,9 @@ public class CLobbyManager : MonoBehaviour
 	public Sprite spBoosterSlotNormal;
 	public Sprite spBoosterSlotSelected;
 	/// <summary>
-	/// Grade backgrounds of a tool, one per rank from rank 1.
+	/// Grade backgrounds of a tool, one per rank from rank 1 (ranks run 1 to 5).
 	/// </summary>
-	public Sprite[] spItemGradeBG;
+	public Sprite[] spItemGradeBG = new Sprite[5];
 
 	public AudioSource m_asBGM;
 	public AudioSource m_asSoundEffect;
@@ -399,6 +399,15 @@ public class CLobbyManager : MonoBehaviour
 		m_CHudPanelLobby.HeartCountMax = CUserInfo.Instance.HeartCountMax;
 		m_CHudPanelLobby.HeartCount = CUserInfo.Instance.HeartCount;
 		m_CHudPanelLobby.HeartWaitingTime = CUserInfo.Instance.HeartWaitingTime;
+	}
+
+	/// <summary>
+	/// The lobby's bag button (NGUI).
+	/// </summary>
+	public void OnInventoryButton()
+	{
+		IInventoryPanel.Refresh();
+		ReqShowPanel(IInventoryPanel.gameObject, true);
 	}
 
 	public void RefreshMenuSlot()

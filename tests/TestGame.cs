@@ -1,5 +1,8 @@
+using System;
 using System.IO;
+using System.Reflection;
 using Host;
+using KiiCorp.Cloud.Storage;
 using UnityEngine;
 using Xunit;
 
@@ -8,13 +11,58 @@ using Xunit;
 
 namespace Tests
 {
-	// Starts the game through the host's scene table and loop, with its own empty PlayerPrefs file.
+	// Starts the game through the host's scene table and loop, from a clean state: an empty PlayerPrefs file, nobody signed in
+	// to the Kii and Kakao stand-ins, and no game singleton or bundle state left from an earlier test.
 	public static class TestGame
 	{
 		public static void Boot()
 		{
-			PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N") + ".json");
+			PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId + ".json");
+			File.Delete(PlayerPrefs.FilePath);
+			KiiUser.LogOut();
+			KakaoNativeExtension.Unregister(() => { }, (code, message) => { });
+			foreach (Type t in typeof(CUserInfo).Assembly.GetTypes())
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+					if (f.FieldType == t && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
+			CAssetBundleManager.IsOnAssetBundleWork = CAssetBundleManager.IsInitManager = CAssetBundleManager.IsInitialized = false;
+			CAssetBundleManager.m_DownloadingWWWs.Clear();
+			CAssetBundleManager.m_DownloadingErrors.Clear();
+			CFriendManager.m_bFriendsInfoPrepared = false;
+			CFriendManager.m_mapFriendInfoEx.Clear();
+			CFriendManager.m_lstFriendsRank.Clear();
+			CFriendManager.m_lstInvitableFriendInfo.Clear();
+			CAdvManager.m_RewardList.Clear();
+			((System.Collections.IList)typeof(CPopupManager).GetField("m_ShowPanels", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			CPopupManager.m_bMenuMode = false;
 			Player.Boot();
+		}
+
+		// Runs until the object at the path is active (or the seconds run out); true if it is.
+		public static bool RunUntil(string path, float seconds = 30f)
+		{
+			for (float t = 0; t < seconds && GameObject.Find(path) == null; t += 0.1f) Player.RunSeconds(0.1f);
+			return GameObject.Find(path) != null;
+		}
+
+		// Boots and runs until the start screen shows its connect button.
+		public static void ToStartScreen()
+		{
+			Boot();
+			Assert.True(RunUntil("UI Root/GameConnect"), "no connect button");
+		}
+
+		// Then agrees to both terms and connects, and runs until the lobby is open.
+		public static void ToLobby()
+		{
+			ToStartScreen();
+			foreach (string check in new[] { "CheckButton1Click", "CheckButton2Click" })
+			{
+				Player.Do("send GameStartManager " + check);
+				Player.Do("send YesNoPanel_provision(Clone) OnYesButton");
+			}
+			Player.Do("send GameStartManager DoKakaoButton");
+			Assert.True(RunUntil("LobbyManager"), "no lobby");
+			Player.RunSeconds(1f);
 		}
 	}
 }

@@ -56,13 +56,15 @@ namespace UnityEngine
 		public T LoadAsset<T>(string name) where T : Object { return (T)Resources.Get(name, typeof(T)); }
 	}
 
-	// A download that is done at once: a bundle whose text assets are the files of data/.
+	// A download that takes Seconds of simulated time: a bundle whose text assets are the files of data/.
 	public class WWW
 	{
+		const float Seconds = 0.15f;
 		readonly string m_Url;
+		readonly float m_Start = Time.realtimeSinceStartup;
 		public WWW(string url) { m_Url = url; }
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
+		public bool isDone { get { return progress >= 1f; } }
+		public float progress { get { return Mathf.Clamp01((Time.realtimeSinceStartup - m_Start + 1e-4f) / Seconds); } }
 		public string error { get { return null; } }
 		public AssetBundle assetBundle { get { return new AssetBundle { name = Path.GetFileName(m_Url) }; } }
 	}
