@@ -162,6 +162,13 @@ namespace Host
 					Application.LoadLevel(nl[0]);
 					RunSeconds(CommandSeconds);
 					return "";
+				case "type":
+					// type <object> <text>: the keyboard fills that object's text input
+					string[] ot = rest.Split(new[] { ' ' }, 2);
+					GameObject input = Find(ot[0]);
+					if (input == null) return "(no active object " + ot[0] + ")\n";
+					input.GetComponent<UIInput>().value = ot.Length > 1 ? ot[1] : "";
+					return "";
 				case "key":
 					Key(rest);
 					RunSeconds(CommandSeconds);

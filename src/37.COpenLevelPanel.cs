@@ -152,6 +152,7 @@ public class COpenLevelPanel : MonoBehaviour
 
     public void RefreshFriendToolSlot()
     {
+        m_MissionView2.FindChild("NormalMode").FindChild("FriendSelectSlot").GetComponent<CFriendSelectSlot>().Refresh();
     }
 
     void CheckTutorialMode()

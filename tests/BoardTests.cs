@@ -1,5 +1,4 @@
 using System.Globalization;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -15,11 +14,7 @@ namespace Tests
 		// Until the lobby's way in is joined, the level is opened as Unity's editor can, once the start screen has signed in.
 		static void OpenLevel(int iLevelNo)
 		{
-			TestGame.Boot();
-			// The popup stack is static: panels a test before left open would keep menu mode on.
-			((System.Collections.IList)typeof(CPopupManager).GetField("m_ShowPanels", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-			// The start screen signs in as a guest (user info, rank table, energy gauge) and then shows its connect button.
-			for (int i = 0; i < 40 && GameObject.Find("GameConnect") == null; i++) Player.RunSeconds(0.5f);
+			TestGame.ToStartScreen();
 			Player.Do("scene GameLevel " + iLevelNo);
 			Player.RunSeconds(3f);
 			Player.Do("send TutorialPanel(Clone) OnOK");
@@ -81,7 +76,12 @@ namespace Tests
 		{
 			OpenLevel(1);
 			CBlockPiece lone = Block(0, 5);
-			Tap(0, 5);
+			Player.Do("touch " + At(Cell(0, 5)));
+			Player.Release();
+			Player.RunSeconds(0.1f);
+			Assert.True(lone.m_CBlockBase.transform.localScale.x < 1f);
+			Player.RunSeconds(2f);
+			Assert.Equal(1f, lone.m_CBlockBase.transform.localScale.x);
 			Assert.Same(lone, Block(0, 5));
 			Assert.Equal(3, Game.LeftMoves);
 			Assert.Equal(0, Game.ScorePointLevel);
@@ -104,6 +104,7 @@ namespace Tests
 			float y = Board.m_LevelBoard.transform.localPosition.y;
 			Tap(0, 9);
 			Assert.Equal(8, Board.ScreenRow_Top);
+			Assert.Equal(1, Board.ScreenRow_Bottom);
 			Assert.True(Board.m_LevelBoard.transform.localPosition.y > y);
 			Assert.Contains("DepthLabel \"1\"", Player.Show());
 		}
@@ -117,7 +118,7 @@ namespace Tests
 			Assert.True(Game.LevelCompleted);
 			Assert.Contains("LevelCompletePanel", Player.Show());
 		}
-	
+
 		[Fact]
 		public void ObstaclesActBetweenMoves()
 		{
@@ -277,34 +278,6 @@ namespace Tests
 				for (int c = 0; c < Board.m_iCols; c++)
 					if (Block(c, r) != null && 0 < Block(c, r).m_iPollutionLevel) n++;
 			return n;
-		}
-
-		[Fact]
-		public void Explore()
-		{
-			OpenLevel(3);
-			Dump();
-			Tap(3, 9); Dump();
-			Tap(5, 9); Dump();
-			Tap(0, 9); Dump();
-			Player.RunSeconds(3f); Dump();
-			Tap(3, 7); Dump();
-			Player.RunSeconds(5f); Dump();
-		}
-		static void Dump()
-		{
-			string s = "moves " + Game.LeftMoves + " bat " + Game.BatLeftCount + " quake " + Game.QuakeLeftCount + " top " + Board.ScreenRow_Top + " mission " + Game.MissionCount + " T " + Board.LeftTreasureCount + " completed " + Game.LevelCompleted + "\n";
-			for (int r = Board.m_iRows - 1; r >= 0; r--)
-			{
-				for (int c = 0; c < Board.m_iCols; c++)
-				{
-					CBlockPiece bp = Block(c, r);
-					s += bp == null ? "  .   " : string.Format(" {0}{1}{2}{3}{4} ", (int)bp.BlockType, bp.m_iBlockColor, bp.m_iFrozenLevel > 0 ? "F" : " ", bp.m_iPollutionLevel > 0 ? "P" : " ", bp.m_eItemId == CBoardManager.eItemId.eNull ? " " : bp.m_eItemId.ToString().Substring(1, 1));
-				}
-				s += "\n";
-			}
-			System.Console.Error.WriteLine(s);
-			System.IO.File.AppendAllText("/tmp/h11dump.txt", s + "\n");
 		}
 	}
 }

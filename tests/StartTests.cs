@@ -62,6 +62,19 @@ namespace Tests
 			Assert.True(CUserInfo.Instance.Initialized);
 		}
 
+		// After a connect, Kakao keeps its token: the next run signs in to the server by the Kakao id and makes no guest.
+		[Fact]
+		public void TheNextRunAfterAKakaoConnectSignsInByTheKakaoId()
+		{
+			TestGame.ToLobby();
+			TestGame.Boot();
+			KakaoNativeExtension.Login(() => { }, (code, message) => { });
+			Assert.True(TestGame.RunUntil("UI Root/GameConnect"));
+			Assert.Equal(KakaoLocalUser.Instance.userId, KiiUser.CurrentUser.Username);
+			Assert.Equal("", PlayerPrefs.GetString("UUID"));
+			Assert.True(CUserInfo.Instance.Initialized);
+		}
+
 		[Fact]
 		public void EachTermOpensItsYesNoPanelWhereYesChecksAndNoClears()
 		{

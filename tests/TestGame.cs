@@ -21,6 +21,7 @@ namespace Tests
 			File.Delete(PlayerPrefs.FilePath);
 			KiiUser.LogOut();
 			KakaoNativeExtension.Unregister(() => { }, (code, message) => { });
+			KakaoNativeExtension.SentMessages.Clear();
 			foreach (Type t in typeof(CUserInfo).Assembly.GetTypes())
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 					if (f.FieldType == t && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);

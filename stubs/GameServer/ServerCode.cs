@@ -3,6 +3,7 @@
 // the client reads (a profile object on success, a short text on a refusal).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using KiiCorp.Cloud.Core;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -130,9 +131,11 @@ namespace GameServer
 			throw new CloudException(404, "{\"errorCode\":\"ENTRY_NOT_FOUND\",\"message\":\"No server code entry " + name + "\"}");
 		}
 
-		// The data version and the addresses of the five asset bundles: names under data/, where the engine stand-in reads them.
+		// The data version and the addresses of the five asset bundles: names under data/, where the engine stand-in reads them;
+		// and the game's own entry in the friend list.
 		static JObject WithDataVersion(JObject payload)
 		{
+			payload["NPCInfo"] = new JObject { [NpcId] = Npc(Now()) };
 			payload["dataVersion"] = new JObject
 			{
 				["Version"] = "1",
@@ -147,6 +150,25 @@ namespace GameServer
 				},
 			};
 			return payload;
+		}
+
+		// The game's own player in every friend list, under the key the client looks it up by: it lends the first three rank-1
+		// tools after the gold finger, in slots 1 to 3.
+		const string NpcId = "vellaren";
+		static ServerUser s_Npc;
+		static JObject Npc(long now)
+		{
+			if (s_Npc == null)
+			{
+				s_Npc = new ServerUser(NpcId, "", now) { Username = NpcId };
+				List<int> ids = ServerTables.FirstRankItemIds();
+				for (int i = 1; i < ServerUser.SlotCount; i++)
+				{
+					ServerUser.Item item = s_Npc.AddItem(ids[i], 1);
+					s_Npc.Slots[i] = new ServerUser.Slot { open = 1, ItemIndex = item.itemIndex, ItemCode = item.itemId, ItemRank = 1, InUse = 1 };
+				}
+			}
+			return s_Npc.Payload(now);
 		}
 
 		// Names the user by a Kakao id (its sign-in name and password from then on), unless another user has it.
@@ -309,16 +331,26 @@ namespace GameServer
 			return user.Payload(now);
 		}
 
-		// The profiles of the users named by the ids, keyed by id; "not found" when none is a user here.
+		// The profiles of the users named by the ids, keyed by id, or of the other players; "not found" when none is known.
 		static JToken GetFriendData(List<string> ids, long now)
 		{
 			JObject found = new JObject();
+			JObject others = OtherPlayers();
 			foreach (string id in ids)
 			{
 				ServerUser friend = s_Users.Find(u => u.Username != null && u.Username == id);
 				if (friend != null) found[id] = friend.Payload(now);
+				else if (others != null && others[id] != null) found[id] = others[id];
 			}
 			return found.Count > 0 ? (JToken)found : "not found";
+		}
+
+		// Players who are not users of this run, with the profiles this server keeps of them, keyed by Kakao id: the "players"
+		// of the social file that the Kakao stand-in reads (KAKAO_FRIENDS_FILE), if any.
+		static JObject OtherPlayers()
+		{
+			string file = Environment.GetEnvironmentVariable("KAKAO_FRIENDS_FILE");
+			return string.IsNullOrEmpty(file) ? null : JObject.Parse(File.ReadAllText(file))["players"] as JObject;
 		}
 	}
 }

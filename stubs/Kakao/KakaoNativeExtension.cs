@@ -1,7 +1,7 @@
 // Stands in for the Kakao SDK (sign-in, friends, game messages): one local player signs in; no token is cached until then,
 // so a new run starts as a guest. Friends and received messages come from the JSON file named by KAKAO_FRIENDS_FILE
-// ({"friends": [KakaoFriend...], "messages": [KakaoMessage...]}; none when unset). What the game sends is kept in
-// SentMessages and printed on standard output. Callbacks run before the call returns.
+// ({"friends": [KakaoFriend...], "messages": [KakaoMessage...]}; none when unset; its "players" are for the GameServer
+// stand-in). What the game sends is kept in SentMessages and printed on standard output. Callbacks run before the call returns.
 using System;
 using System.Collections.Generic;
 using System.IO;
