@@ -69,7 +69,8 @@ namespace Host
 			if (held != null && Under(Input.mousePosition) == held) held.SendMessage("SimpleClick", SendMessageOptions.DontRequireReceiver);
 		}
 
-		// A message to an active object named by path ("UI Root/Panel/OkButton") or by name or by the end of its path.
+		// A message to an active object named by path ("UI Root/Panel/OkButton") or by name or by the end of its path; "#n" after
+		// it picks the n-th such object, counting from 1 in tree order (rows of a list share a name).
 		public static bool Send(string target, string method, string arg)
 		{
 			GameObject go = Find(target);
@@ -79,11 +80,13 @@ namespace Host
 		}
 		static GameObject Find(string target)
 		{
-			GameObject go = GameObject.Find(target);
+			int n = 1, hash = target.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(target.Substring(hash + 1), out n)) target = target.Substring(0, hash);
+			GameObject go = n == 1 ? GameObject.Find(target) : null;
 			if (go != null) return go;
 			foreach (GameObject root in Engine.Roots())
 				foreach (Transform t in root.GetComponentsInChildren<Transform>())
-					if (("/" + Path(t)).EndsWith("/" + target)) return t.gameObject;
+					if (("/" + Path(t)).EndsWith("/" + target) && --n == 0) return t.gameObject;
 			return null;
 		}
 		static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }

@@ -36,7 +36,7 @@ public class COpenSlotQuestionPanel : MonoBehaviour
         }
     }
 
-    void Start()
+    void OnEnable()
     {
         // Prices are set only when 2 or 3 slots are open; any other count leaves both prices at 0.
         if (CInventory.Instance.m_iOpenSlotCount == 2)

@@ -257,6 +257,8 @@ public class CLobbyManager : MonoBehaviour
 	void Awake()
 	{
 		THIS = this;
+		// Panels of an earlier scene are gone with it.
+		CPopupManager.ClearAll();
 
 		m_UIRoot = GameObject.Find("UI Root");
 		m_CLobbyMenu = GameObject.Find("LobbyMenu").GetComponent<CLobbyMenu>();

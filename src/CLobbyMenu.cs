@@ -76,6 +76,7 @@ public class CLobbyMenu : MonoBehaviour {
 		case 3:	// 랭킹
 			break;
 		case 4:	// 설정
+			CLobbyManager.THIS.IOptionPanel.Refresh();
 			CLobbyManager.THIS.ReqShowPanel(CLobbyManager.THIS.IOptionPanel.gameObject, true);
 			break;
 		case 5:	// 친구초대

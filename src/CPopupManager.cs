@@ -40,6 +40,8 @@ public class CPopupManager: MonoBehaviour {
 	
     public static void ClearAll()
     {
+        m_ShowPanels.Clear();
+        MenuMode = false;
     }
 	
     /// <summary>

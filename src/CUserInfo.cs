@@ -774,9 +774,7 @@ public class CUserInfo
 
 						if( 5 > HeartCount )
 						{
-							// The leftover time is added rather than subtracted, which moves the
-							// base timestamp later than the current time.
-							m_lHeartFinalChangeTime = lCurTime + lIncludeTime;
+							m_lHeartFinalChangeTime = lCurTime - lIncludeTime;
 						}
 					}
 				}

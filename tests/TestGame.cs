@@ -33,8 +33,8 @@ namespace Tests
 			CFriendManager.m_lstFriendsRank.Clear();
 			CFriendManager.m_lstInvitableFriendInfo.Clear();
 			CAdvManager.m_RewardList.Clear();
-			((System.Collections.IList)typeof(CPopupManager).GetField("m_ShowPanels", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-			CPopupManager.m_bMenuMode = false;
+			CAdvManager.m_mapBonusInfo.Clear();
+			CPopupManager.ClearAll();
 			Player.Boot();
 		}
 

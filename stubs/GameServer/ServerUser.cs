@@ -127,27 +127,22 @@ namespace GameServer
 			return Array.Exists(Slots, s => s.ItemIndex == item.itemIndex);
 		}
 
-		// A new tool in the bag at the next index; null when the bag is full.
+		// A new tool in the bag at the index after the last; null when the bag is full.
 		internal Item AddItem(int itemId, int itemRank)
 		{
 			if (Items.Count >= BagSize) return null;
-			Item item = new Item { itemIndex = Items.Count, itemId = itemId, itemRank = itemRank };
+			Item item = new Item { itemIndex = Items.Count == 0 ? 0 : Items.Max(x => x.itemIndex) + 1, itemId = itemId, itemRank = itemRank };
 			Items.Add(item);
 			return item;
 		}
 
-		// Takes a tool out of the bag; the bag's indexes stay 0..n-1 and the slots follow their tools.
+		// Takes a tool out of the bag and out of its slot; the other tools keep their indexes (the client re-shows a tool
+		// by its index after an upgrade).
 		internal void RemoveItem(Item item)
 		{
 			Items.Remove(item);
 			foreach (Slot slot in Slots)
 				if (slot.ItemIndex == item.itemIndex) { slot.ItemIndex = -1; slot.ItemCode = 0; slot.ItemRank = 0; slot.InUse = 0; }
-			for (int i = 0; i < Items.Count; i++)
-			{
-				foreach (Slot slot in Slots)
-					if (slot.ItemIndex == Items[i].itemIndex) slot.ItemIndex = i;
-				Items[i].itemIndex = i;
-			}
 		}
 
 		// The pending fields that set a state: sending them twice does no harm.
