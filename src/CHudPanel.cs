@@ -643,6 +643,7 @@ public class CHudPanel : MonoBehaviour {
 		CGameManager.THIS.ShowLoadingProgress(false);
 		if (CServerManager.Instance.RetryLevelResult) {
 			CGameManager.THIS.LeftMoves += 5;
+			CUserInfo.Instance.Diamond -= CConfigEx.ConfigInfo.Retry_Level_Price;
 		}
 		CGameManager.THIS.MenuMode = false;
 	}

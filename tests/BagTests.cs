@@ -53,6 +53,7 @@ namespace Tests
 		{
 			Tap(Cell(Bag, n), "OnInvenSlotClick");
 			Player.Do("send ToolInfoPanel(Clone) OnUpgradeButtonClick");
+			Assert.NotNull(Find("UI Root/UpgradePanel(Clone)"));
 			return Find("UI Root/UpgradePanel(Clone)/BuildUpButton") != null;
 		}
 		static void Upgrade()
@@ -178,7 +179,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void WithoutItsMaterialOrEnoughGoldTheUpgradePanelOffersGoldInsteadAndNothingIsSpent()
+		public void WithoutItsMaterialOrEnoughGoldTheUpgradeIsNotOfferedAndTheServerRefusesIt()
 		{
 			OpenBag(1001, 1000, 1100);
 
@@ -186,7 +187,10 @@ namespace Tests
 			Assert.False(OpenUpgrade(2));
 			Assert.NotNull(Find("UI Root/UpgradePanel(Clone)/Impossible"));
 			Assert.NotNull(Find("UI Root/UpgradePanel(Clone)/Gold/Button"));
-			Player.Do("send UpgradePanel(Clone) OnCancel");
+			// Asked all the same, the server refuses and the panel says so.
+			Upgrade();
+			Assert.Equal(Localization.Get("FailedtoUpgradeNotEnoughGoldDiamond"), Text("UI Root/OkPanel(Clone)/MessageLabel"));
+			Player.Do("send OkPanel(Clone) OnOkButton");
 
 			// Two boosters bought for gold leave none for the pickaxe.
 			for (int i = 0; i < 2; i++)
@@ -196,6 +200,7 @@ namespace Tests
 			}
 			Assert.Equal(0, CUserInfo.Instance.Gold);
 			Assert.False(OpenUpgrade(0));
+			Assert.Equal(3, Inventory.m_UserItemData.Data.Count);
 			Assert.All(Inventory.m_UserItemData.Data, x => Assert.Equal(1, x.itemRank));
 		}
 

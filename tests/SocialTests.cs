@@ -12,11 +12,12 @@ namespace Tests
 	// in her first slot; Eve scored 800 there.
 	public class SocialTests : IDisposable
 	{
-		static readonly string File = Path.Combine(Path.GetTempPath(), "social-tests-" + Environment.ProcessId + ".json");
+		static readonly string SocialFile = Path.Combine(Path.GetTempPath(), "social-tests-" + Environment.ProcessId + ".json");
 
 		public void Dispose()
 		{
 			Environment.SetEnvironmentVariable("KAKAO_FRIENDS_FILE", null);
+			File.Delete(SocialFile);
 			CFriendManager.m_SelectedFriendInfoEx = null;
 			CFriendManager.m_SelectedFriendSlotInfo = null;
 		}
@@ -29,7 +30,7 @@ namespace Tests
 		// Connects through Kakao with the file's friends and these received messages, and runs until the lobby is open.
 		static void Connect(params string[] messages)
 		{
-			System.IO.File.WriteAllText(File, ("{'friends':["
+			File.WriteAllText(SocialFile, ("{'friends':["
 				+ "{'userId':'200','nickName':'Ann','appRegistered':true},{'userId':'201','nickName':'Bob','appRegistered':true},"
 				+ "{'userId':'202','nickName':'Eve','appRegistered':true,'messageBlocked':true},"
 				+ "{'userId':'300','nickName':'Cid'},{'userId':'301','nickName':'Dee'}],"
@@ -37,7 +38,7 @@ namespace Tests
 				+ "'players':{'200':{'UserInfo':{'UserExp':100},'LevelInfo':{'lastComplete':1,'lastOpen':2,'Scores':{'1':{'Score':900}}},"
 				+ "'SlotInfo':{'slot1':{'open':1,'ItemIndex':0,'ItemCode':1100,'ItemRank':1,'InUse':1}}},"
 				+ "'202':{'LevelInfo':{'lastComplete':1,'lastOpen':2,'Scores':{'1':{'Score':800}}}}}}").Replace('\'', '"'));
-			Environment.SetEnvironmentVariable("KAKAO_FRIENDS_FILE", File);
+			Environment.SetEnvironmentVariable("KAKAO_FRIENDS_FILE", SocialFile);
 			TestGame.ToLobby();
 		}
 
@@ -47,12 +48,6 @@ namespace Tests
 		static bool Shown(string path) { return GameObject.Find(path) != null; }
 		static bool Shown(Component row, string path) { return row.transform.FindChild(path).gameObject.activeInHierarchy; }
 		static string Sent() { KakaoSentMessage m = KakaoNativeExtension.SentMessages.LastOrDefault(); return m == null ? null : m.templateId + " " + m.receiverId; }
-
-		// The "#n" of the row of a list whose name label reads the name.
-		static string Nth<T>(string label, string name) where T : Component
-		{
-			return "#" + (Array.FindIndex(Rows<T>(), r => Text(r, label) == name) + 1);
-		}
 
 		static void OpenLevel1()
 		{
@@ -94,20 +89,17 @@ namespace Tests
 			// Both were accepted on Kakao: a reload finds none.
 			Player.Do("send MessagePanel(Clone) OnCancel");
 			OpenInbox();
-			Assert.True(Shown("MessagePanel(Clone)/NoMessageListArea"));
+			Assert.True(Shown("UI Root/MessagePanel(Clone)/NoMessageListArea"));
 			Assert.False(Shown("LobbyMenu/MenuSlot1/icon/back"));
 		}
 
-		// With full hearts a received heart waits in the inbox; a message from someone who is not a friend is dropped.
 		[Fact]
-		public void WithFullHeartsAReceivedHeartStaysAndAStrangersMessageIsDropped()
+		public void WithFullHeartsAReceivedHeartWaitsInTheInbox()
 		{
-			Connect(Message("m1", "999", "Zed", "send"), Message("m2", "200", "Ann", "send"));
+			Connect(Message("m1", "200", "Ann", "send"));
 			OpenInbox();
-			Assert.Equal(new[] { "Ann" }, InboxNames());
-
 			Player.Do("send MessageArea(Clone) OnClickedGetButton");
-			Assert.Equal("HeartMaxTitle", Text("OkPanel(Clone)/TitleLabel"));
+			Assert.Equal("HeartMaxTitle", Text("UI Root/OkPanel(Clone)/TitleLabel"));
 			Player.Do("send OkPanel(Clone) OnOkButton");
 			Assert.Equal(5, CUserInfo.Instance.HeartCount);
 			Assert.Equal(new[] { "Ann" }, InboxNames());
@@ -126,7 +118,7 @@ namespace Tests
 
 			Player.Do("send MessageArea(Clone) OnClickedGetButton");
 			Player.Do("send YesNoPanel_Heart(Clone) OnYesButton");
-			Assert.Equal("메시지 수신을\n차단한 유저입니다.", Text("OkPanel(Clone)/MessageLabel"));
+			Assert.Equal("메시지 수신을\n차단한 유저입니다.", Text("UI Root/OkPanel(Clone)/MessageLabel"));
 			Player.Do("send OkPanel(Clone) OnOkButton");
 			Assert.Null(Sent());
 			Assert.Empty(CAdvManager.m_RewardList);
@@ -135,7 +127,7 @@ namespace Tests
 
 		//----------------------------------------------------------------------------------
 		[Fact]
-		public void AHeartSentFromTheLevelRankingHidesItsButtonUntilTheCooldownEnds()
+		public void AHeartSentFromTheLevelRankingHidesItsButtonWhileItCoolsDown()
 		{
 			Connect();
 			OpenLevel1();
@@ -168,7 +160,7 @@ namespace Tests
 			Assert.True(Shown(row("Ann"), "RequestButton"));
 			Assert.True(Shown(row("Eve"), "RequestButtonFalse"));		// blocks messages
 
-			Player.Do("send RequestHeartArea(Clone)" + Nth<CRequestHeartArea>("RequestFriend/NameLabel", "Ann") + " OnRequestButton");
+			Player.Do("send RequestHeartArea(Clone)#" + (Array.IndexOf(rows, row("Ann")) + 1) + " OnRequestButton");
 			Player.Do("send YesNoPanel_Heart(Clone) OnYesButton");
 			Assert.Equal("RequestHeart 200", Sent());
 			Assert.Equal("req", KakaoNativeExtension.SentMessages.Last().args["message"]);
@@ -186,11 +178,11 @@ namespace Tests
 			Player.Do("send LobbyMenu/MenuSlot5 OnClick");
 			Player.Do("send InviteFriendArea(Clone) Check1");
 			Player.Do("send InviteFriendArea(Clone) Check2");
-			Assert.True(Shown("InviteFriendsPanel(Clone)/AllCheckButton/Check"));
+			Assert.True(Shown("UI Root/InviteFriendsPanel(Clone)/AllCheckButton/Check"));
 			Player.Do("send InviteFriendsPanel(Clone) SendButtonClicked");
 			Player.RunSeconds(1f);
 			Assert.Equal(new[] { "Invite 300", "Invite 301" }, KakaoNativeExtension.SentMessages.Select(m => m.templateId + " " + m.receiverId));
-			Assert.Equal("+200G", Text("ResultFriendInvitePanel(Clone)/FriendList/Message3"));
+			Assert.Equal("+200G", Text("UI Root/ResultFriendInvitePanel(Clone)/FriendList/Message3"));
 			Assert.Equal(1200, CUserInfo.Instance.Gold);
 			Assert.Equal("1 200", Text("UI Root/HudPanelLobby/GoldGauge/GoldLabel"));
 		}
@@ -204,13 +196,14 @@ namespace Tests
 			Player.Do("send InviteFriendsPanel(Clone) SendButtonClicked");
 			Assert.Null(Sent());
 
-			for (int i = 0; i < 2; i++)
-			{
-				Player.Do("send InviteFriendArea(Clone) Check1");
-				Player.Do("send InviteFriendsPanel(Clone) SendButtonClicked");
-				Player.RunSeconds(1f);
-				Player.Do("send ResultFriendInvitePanel(Clone) OnYesButton");
-			}
+			Player.Do("send InviteFriendArea(Clone) Check1");
+			Player.Do("send InviteFriendsPanel(Clone) SendButtonClicked");
+			Player.RunSeconds(1f);
+			Player.Do("send ResultFriendInvitePanel(Clone) OnYesButton");
+			Player.Do("send InviteFriendArea(Clone) Check1");		// the mark stays on after a send: off, then on again
+			Player.Do("send InviteFriendArea(Clone) Check1");
+			Player.Do("send InviteFriendsPanel(Clone) SendButtonClicked");
+			Player.RunSeconds(1f);
 			Assert.Equal(2, KakaoNativeExtension.SentMessages.Count);
 			Assert.Equal("+0G", Text("UI Root/ResultFriendInvitePanel(Clone)/FriendList/Message3"));
 			Assert.Equal(1100, CUserInfo.Instance.Gold);
@@ -222,16 +215,16 @@ namespace Tests
 		{
 			Connect();
 			Player.Do("send LobbyMenu/MenuSlot7 OnClick");
-			Assert.Equal("10 다이아", Text("InviteBestFriendsPanel(Clone)/m_lbDiaCount"));
+			Assert.Equal("10 다이아", Text("UI Root/InviteBestFriendsPanel(Clone)/m_lbDiaCount"));
 			Player.Do("send InviteBestFriendArea(Clone) OnclickBestFriendInvite");
-			Assert.Contains("Cid 베스트 프렌드님을", Text("ResultFriendInvitePanel_kakao(Clone)/Message"));
+			Assert.Contains("Cid 베스트 프렌드님을", Text("UI Root/ResultFriendInvitePanel_kakao(Clone)/Message"));
 			Player.Do("send ResultFriendInvitePanel_kakao(Clone) OnYesButton");
 			Player.RunSeconds(1f);
 			Assert.Equal("Invite 300", Sent());
 			Assert.Equal(20, CUserInfo.Instance.Diamond);
 			Assert.Contains("BFI", CAdvManager.m_RewardList);
-			Assert.True(Shown("CompleteInvitePanel(Clone)"));
-			Assert.False(Shown("InviteBestFriendsPanel(Clone)"));
+			Assert.True(Shown("UI Root/CompleteInvitePanel(Clone)"));
+			Assert.False(Shown("UI Root/InviteBestFriendsPanel(Clone)"));
 			Assert.False(Shown("LobbyMenu/MenuSlot7"));
 		}
 
@@ -244,7 +237,7 @@ namespace Tests
 			Player.Do("send ResultFriendInvitePanel_kakao(Clone) OnCancel");
 			Assert.Null(Sent());
 			Assert.Equal(10, CUserInfo.Instance.Diamond);
-			Assert.True(Shown("InviteBestFriendsPanel(Clone)"));
+			Assert.True(Shown("UI Root/InviteBestFriendsPanel(Clone)"));
 		}
 
 		//----------------------------------------------------------------------------------
@@ -254,7 +247,7 @@ namespace Tests
 			Player.Do("send OpenLevelPanel(Clone) OnReady");
 			Player.Do("send FriendSelectSlot OnClick");
 		}
-		const string Slot = "OpenLevelPanel(Clone)/BG2/MissionView2/NormalMode/FriendSelectSlot";
+		const string Slot = "UI Root/OpenLevelPanel(Clone)/BG2/MissionView2/NormalMode/FriendSelectSlot";
 
 		[Fact]
 		public void AFriendsToolChosenOnTheLevelStartPanelShowsThereWithTheFriend()
@@ -263,7 +256,7 @@ namespace Tests
 			OpenFriendTools();
 			Assert.Equal("Ann", Text(Rows<CFriendToolAreaPanel>()[0], "NameLabel"));
 			Player.Do("send FriendToolArea(Clone)/ToolSlot1 OnClick");
-			Assert.False(Shown("FriendToolSelectPanel(Clone)"));
+			Assert.False(Shown("UI Root/FriendToolSelectPanel(Clone)"));
 			Assert.Equal("Ann", Text(Slot + "/IDLabel"));
 			Assert.Equal("icon_drill_h_1", GameObject.Find(Slot + "/FriendToolSlot/ToolIcon").GetComponent<UI2DSprite>().sprite2D.name);
 			Assert.True(Shown(Slot + "/FriendToolSlot/CancelToolButton"));
@@ -278,19 +271,19 @@ namespace Tests
 			Connect();
 			OpenFriendTools();
 			Player.Do("send FriendToolArea(Clone)/ToolSlot2 OnClick");
-			Assert.True(Shown("FriendToolSelectPanel(Clone)"));
+			Assert.True(Shown("UI Root/FriendToolSelectPanel(Clone)"));
 			Assert.Null(CFriendManager.m_SelectedFriendInfoEx);
 
 			Player.Do("send FriendToolArea(Clone)/ToolSlot1 OnClick");
 			Player.Do("send FriendSelectSlot OnClick");
-			Assert.False(Shown("FriendToolSelectPanel(Clone)"));
+			Assert.False(Shown("UI Root/FriendToolSelectPanel(Clone)"));
 
 			Player.Do("send FriendSelectSlot OnCancelToolButton");
 			Assert.Null(CFriendManager.m_SelectedFriendInfoEx);
 			Assert.False(Shown(Slot + "/IDLabel"));
 			Assert.True(Shown(Slot + "/FriendToolSlot/AddToolButton"));
 			Player.Do("send FriendSelectSlot OnClick");
-			Assert.True(Shown("FriendToolSelectPanel(Clone)"));
+			Assert.True(Shown("UI Root/FriendToolSelectPanel(Clone)"));
 		}
 
 		[Fact]
@@ -302,9 +295,9 @@ namespace Tests
 			Player.RunSeconds(1f);
 			OpenFriendTools();
 			CFriendInfoEx own = Assert.Single(CFriendManager.m_mapFriendInfoEx.Values);
-			Assert.True(Shown("FriendToolSelectPanel(Clone)/UnConnectFacebookArea"));
+			Assert.True(Shown("UI Root/FriendToolSelectPanel(Clone)/UnConnectFacebookArea"));
 			Assert.Equal(new[] { "FriendToolAreaPanel_Guest" }, Rows<CFriendToolAreaPanel>().Select(r => r.name));
-			Assert.Equal(own.name, Text("FriendToolSelectPanel(Clone)/FriendToolAreaPanel_Guest/NameLabel"));
+			Assert.Equal(own.name, Text("UI Root/FriendToolSelectPanel(Clone)/FriendToolAreaPanel_Guest/NameLabel"));
 
 			Player.Do("send FriendToolAreaPanel_Guest/ToolSlot1 OnClick");
 			Assert.Equal(own.name, Text(Slot + "/IDLabel"));

@@ -1,18 +1,52 @@
 // Stands in for the game's server code on Kii Cloud, run in-process by the Kii stand-in: its users are kept in memory for
-// the run, and each server function applies the plain effect its name and arguments state and answers the returnedValue
-// the client reads (a profile object on success, a short text on a refusal).
+// the run (or in the file that GAME_SERVER names), and each server function applies the plain effect its name and
+// arguments state and answers the returnedValue the client reads (a profile object on success, a short text on a refusal).
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using KiiCorp.Cloud.Core;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
 
 namespace GameServer
 {
 	internal static class ServerCode
 	{
-		static readonly List<ServerUser> s_Users = new List<ServerUser>();
+		// GAME_SERVER names a file that keeps the users from one run to the next, as the real server does; unset, they last
+		// for the run.
+		static readonly string s_File = Environment.GetEnvironmentVariable("GAME_SERVER");
+		static readonly JsonSerializerSettings s_Json = new JsonSerializerSettings { ContractResolver = new AllFields(), ObjectCreationHandling = ObjectCreationHandling.Replace };
+		static readonly List<ServerUser> s_Users = s_File != null && File.Exists(s_File)
+			? JsonConvert.DeserializeObject<List<ServerUser>>(File.ReadAllText(s_File), s_Json) : new List<ServerUser>();
+
+		internal static void Save()
+		{
+			if (s_File != null) File.WriteAllText(s_File, JsonConvert.SerializeObject(s_Users, s_Json));
+		}
+
+		class AllFields : DefaultContractResolver
+		{
+			protected override List<MemberInfo> GetSerializableMembers(Type t)
+			{
+				return new List<MemberInfo>(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic));
+			}
+
+			protected override JsonObjectContract CreateObjectContract(Type t)
+			{
+				JsonObjectContract c = base.CreateObjectContract(t);
+				c.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+				return c;
+			}
+
+			protected override JsonProperty CreateProperty(MemberInfo m, MemberSerialization ms)
+			{
+				JsonProperty p = base.CreateProperty(m, ms);
+				p.Readable = p.Writable = true;
+				return p;
+			}
+		}
 		static readonly Random s_Random = new Random(1);
 
 		// The calls after whose reply the client drops its pending changes: only these take the changes that count up or
@@ -39,6 +73,7 @@ namespace GameServer
 		internal static void Delete(ServerUser user)
 		{
 			s_Users.Remove(user);
+			Save();
 		}
 
 		// Runs a server function for the signed-in user (none for "PseudoUser") and gives its returnedValue.
@@ -97,7 +132,10 @@ namespace GameServer
 				return OpenSlot(user, (int)args["iType"], (int)args["slotNum"], now);
 
 			case "ItemUpgrade20150826":
-				return ItemUpgrade(user, JsonConvert.DeserializeObject<ServerUser.Item>((string)args["item"]), now);
+				// The client reads this reply as a profile with no check: a refusal comes back as an error.
+				JToken upgraded = ItemUpgrade(user, JsonConvert.DeserializeObject<ServerUser.Item>((string)args["item"]), now);
+				if (upgraded.Type == JTokenType.String) throw new CloudException(400, "{\"errorCode\":\"UPGRADE_REFUSED\",\"message\":\"" + upgraded + "\"}");
+				return upgraded;
 
 			case "RetryLevel":
 				return user.Spend(0, ServerTables.Config("Retry_Level_Price")) ?? "success";
