@@ -18,8 +18,6 @@ namespace Tests
 		{
 			Environment.SetEnvironmentVariable("KAKAO_FRIENDS_FILE", null);
 			File.Delete(SocialFile);
-			CFriendManager.m_SelectedFriendInfoEx = null;
-			CFriendManager.m_SelectedFriendSlotInfo = null;
 		}
 
 		static string Message(string id, string senderId, string sender, string message)

@@ -32,6 +32,8 @@ namespace Tests
 			CFriendManager.m_mapFriendInfoEx.Clear();
 			CFriendManager.m_lstFriendsRank.Clear();
 			CFriendManager.m_lstInvitableFriendInfo.Clear();
+			CFriendManager.m_SelectedFriendInfoEx = null;
+			CFriendManager.m_SelectedFriendSlotInfo = null;
 			CAdvManager.m_RewardList.Clear();
 			CAdvManager.m_mapBonusInfo.Clear();
 			CPopupManager.ClearAll();
