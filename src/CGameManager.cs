@@ -629,13 +629,15 @@ public class CGameManager : MonoBehaviour
 		m_CHudPanel.HasBat = 0 < m_iBatSetCount;
 		BatLeftCount = m_iBatSetCount;
 
-		LeftMoves = levelData.moves;
+		m_iLeftMoves = levelData.moves;
 
 		m_CToolBox.LoadToolBoxSetting();
 
 		CBoardManager.THIS.BGM = CConfigEx.Instance.BGM;
 		CBoardManager.THIS.SoundEffect = CConfigEx.Instance.SoundEffect;
 		CBoardManager.THIS.UpdateItemProperties();
+		// The HUD takes the moves once, with the moves booster in: a count of 5 or less reaches its label late.
+		LeftMoves = m_iLeftMoves;
 
 		ReqShowPanel(IMissionPanel.gameObject, true);
 		yield return new WaitForSeconds(2.2f);

@@ -191,7 +191,7 @@ namespace Tests
 			Player.RunSeconds(3f);
 			Assert.Equal(1, Game.LeftMoves);
 			Assert.Null(item.m_CBlockBase);
-			Assert.False(Board.IsInputLock);
+			Assert.True(Game.LevelCompleted);	// the drill's column takes the score past level 1's target
 		}
 
 		[Fact]

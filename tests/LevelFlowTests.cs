@@ -1,19 +1,18 @@
+using System.Collections.Generic;
 using System.Globalization;
 using Host;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Tests
 {
-	// A level from the lobby's door to its end and back: the start panel, the loading scene, the tools, pause, continue, failure and completion.
+	// A level from the lobby's door to its end and back: the start panel, the loading scene, the tools, pause, continue,
+	// failure and completion.
 	public class LevelFlowTests
 	{
-		readonly ITestOutputHelper m_out;
-		public LevelFlowTests(ITestOutputHelper o) { m_out = o; }
-
 		static CBoardManager Board { get { return CBoardManager.THIS; } }
 		static CGameManager Game { get { return CGameManager.THIS; } }
+		static string Screen { get { return Player.Show(); } }
 
 		static string At(Vector3 p) { return string.Format(CultureInfo.InvariantCulture, "{0} {1}", p.x, p.y); }
 		static Vector3 Cell(int iCol, int iRow) { return Board.m_LevelBoard.transform.TransformPoint(Board.GetGridPos(iCol, iRow)); }
@@ -25,8 +24,8 @@ namespace Tests
 			Player.RunSeconds(2f);
 		}
 
-		// From the lobby, the door of level 1 opens its start panel, whose ok goes through the loading scene to the level.
-		static void StartLevel1()
+		// The door of level 1 opens its start panel; its ok goes through the loading scene.
+		static void OpenLevel1()
 		{
 			Player.Do("mouse -360 -40");
 			Player.Do("send Floor1 OnClick");
@@ -35,40 +34,275 @@ namespace Tests
 			Player.RunSeconds(3f);
 		}
 
-		[Fact]
-		public void Explore()
+		// Then closes the level's tutorial, and play begins.
+		static void PlayLevel1()
 		{
-			TestGame.ToLobby();
-			StartLevel1();
+			OpenLevel1();
+			Assert.Equal("GameLevel", Player.Scene);
 			Player.Do("send TutorialPanel(Clone) OnOK");
 			Player.RunSeconds(1f);
+		}
+
+		// Level 1's three moves spent on pairs that score too little to meet its mission.
+		static void SpendAllMoves()
+		{
+			Tap(0, 8);
+			Tap(2, 8);
+			Tap(4, 8);
+		}
+
+		[Fact]
+		public void StartingLevelOneFromItsDoorSpendsAHeartAndOpensTheBoard()
+		{
+			TestGame.ToLobby();
+			Assert.Equal(5, CUserInfo.Instance.HeartCount);
+			OpenLevel1();
+			Assert.Equal("GameLevel", Player.Scene);
+			Assert.Equal(4, CUserInfo.Instance.HeartCount);
+			Assert.Equal(1, CLevelManager.Instance.m_LevelData.level);
+			Assert.Equal(80, Board.m_iBlockCount_Now);
+			string screen = Screen;
+			Assert.Contains("MovesLabel \"3\"", screen);
+			Assert.Contains("ScoreLabel \"60\"", screen);
+			Assert.Contains("TutorialPanel(Clone)", screen);
+		}
+
+		[Fact]
+		public void WithNoHeartLeftTheLevelDoesNotStartAndTheLobbyOffersHearts()
+		{
+			TestGame.ToLobby();
+			for (int i = 0; i < 5; i++)
+			{
+				OpenLevel1();
+				Player.Do("key Escape");
+				Player.Do("send QuitLevelPanel(Clone) OnQuitButton");
+				Player.RunSeconds(2f);
+			}
+			Assert.Equal(0, CUserInfo.Instance.HeartCount);
+			OpenLevel1();
+			Assert.Equal("GameLoading", Player.Scene);
+			Assert.Contains("OkPanel(Clone)", Screen);
+			Player.Do("send OkPanel(Clone) OnOkButton");
+			Player.RunSeconds(2f);
+			Assert.Equal("GameLobby", Player.Scene);
+			Assert.Contains("BuyHeartAlarmPanel(Clone)", Screen);
+			Assert.Equal(0, CUserInfo.Instance.HeartCount);
+		}
+
+		[Fact]
+		public void EachToolSpendsOneAndBreaksItsBlocks()
+		{
+			TestGame.ToLobby();
+			PlayLevel1();
 			Player.Do("send ToolSlot1 OnClick");
-			m_out.WriteLine(Player.Show());
+			Assert.Contains("InstantMarketPanel(Clone)", Screen);
 			foreach (string b in new[] { "Drill1_Gold", "Drill2_Gold", "Dynamite_Diamond", "Bomb_Diamond" })
 			{
-				m_out.WriteLine(Player.Do("send " + b + " OnClick"));
-				m_out.WriteLine(Player.Do("send BuyNowPanel(Clone) OnYesButton"));
-				Player.RunSeconds(1f);
-				m_out.WriteLine(Player.Do("send OkPanel(Clone) OnOkButton"));
+				Player.Do("send " + b + " OnClick");
+				Player.Do("send OkPanel(Clone) OnOkButton");
 			}
-			m_out.WriteLine(Player.Do("send InstantMarketPanel(Clone) OnCancel"));
-			int[][] at = { new[] { 3, 7 }, new[] { 5, 6 }, new[] { 6, 8 }, new[] { 1, 5 } };
-			int[] slot = { 1, 2, 4, 3 };
-			for (int i = 0; i < 4; i++)
+			Player.Do("send InstantMarketPanel(Clone) OnCancel");
+			Assert.Equal(1000 - 600, CUserInfo.Instance.Gold);
+			Assert.Equal(10 - 6, CUserInfo.Instance.Diamond);
+
+			// Each tool meets level 1's mission by itself: the level is replayed for the next one. The drills break 8 blocks
+			// on their way, the dynamite 10 of the tapped block's colour, the bomb the 3x3 around the tapped one.
+			int[][] use = { new[] { 1, 3, 7, 8 }, new[] { 2, 5, 6, 8 }, new[] { 3, 1, 5, 10 }, new[] { 4, 6, 8, 9 } };
+			foreach (int[] u in use)
 			{
-				CBlockPiece[,] before = new CBlockPiece[8, 10];
-				for (int r = 0; r < Board.m_iRows; r++) for (int c = 0; c < Board.m_iCols; c++) before[c, r] = Board.GetBlockPiece(c, r);
-				m_out.WriteLine("score " + Game.ScorePointLevel + " moves " + Game.LeftMoves + " bottom " + Board.ScreenRow_Bottom + " top " + Board.ScreenRow_Top);
-				m_out.WriteLine(Player.Do("send ToolSlot" + slot[i] + " OnClick"));
-				m_out.WriteLine("toolmode " + Game.IsToolMode + " " + Game.SelectedToolId + " colour " + Board.GetBlockPiece(at[i][0], at[i][1]).m_iBlockColor);
-				Tap(at[i][0], at[i][1]);
+				CToolSlot slot = Game.m_CToolBox.m_ToolSlots[u[0] - 1];
+				Assert.Equal(1, slot.HasCount);
+				List<CBlockPiece> before = new List<CBlockPiece>();
+				for (int r = 0; r < Board.m_iRows; r++) for (int c = 0; c < Board.m_iCols; c++) before.Add(Board.GetBlockPiece(c, r));
+				Player.Do("send ToolSlot" + u[0] + " OnClick");
+				Tap(u[1], u[2]);
+				Assert.Equal(0, slot.HasCount);
+				Assert.Equal(u[3], before.FindAll(b => b.m_CBlockBase == null).Count);
+				Player.RunSeconds(8f);
+				Player.Do("send LevelCompletePanel(Clone) OnReplay");
 				Player.RunSeconds(3f);
-				System.Text.StringBuilder sb = new System.Text.StringBuilder();
-				for (int r = Board.m_iRows - 1; r >= 0; r--) { for (int c = 0; c < Board.m_iCols; c++) sb.Append(before[c, r] == null ? '.' : before[c, r].m_CBlockBase == null ? 'X' : (char)('0' + before[c, r].m_iBlockColor)); sb.Append('\n'); }
-				m_out.WriteLine(sb.ToString());
-				m_out.WriteLine("count " + Game.m_CToolBox.m_ToolSlots[slot[i] - 1].HasCount + " toolmode " + Game.IsToolMode);
 			}
-			m_out.WriteLine(Player.Show());
+			Assert.Equal(0, CInventory.Instance.GetBoosterItem(CBoardManager.eItemId.eToolBomb).piece);
+		}
+
+		[Fact]
+		public void PauseTogglesSoundAndQuitReturnsToTheLobby()
+		{
+			TestGame.ToLobby();
+			PlayLevel1();
+			Player.Do("send HudPanel OnGamePauseButtonClick");
+			Assert.Contains("OptionPanel(Clone)", Screen);
+			Player.Do("send OptionPanel(Clone) OnSoundEffectButton");
+			Player.Do("send OptionPanel(Clone) OnBGMButton");
+			Assert.False(CConfigEx.Instance.SoundEffect);
+			Assert.False(CConfigEx.Instance.BGM);
+			Assert.True(Board.m_asSoundEffect.mute);
+			Assert.False(Board.m_asBGM.isPlaying);
+			Player.Do("send OptionPanel(Clone) OnQuitButton");
+			Player.RunSeconds(2f);
+			Assert.Equal("GameLobby", Player.Scene);
+			Assert.DoesNotContain("OptionPanel(Clone)", Screen);
+			Assert.True(CLobbyManager.THIS.m_asSoundEffect.mute);
+			Assert.Equal(4, CUserInfo.Instance.HeartCount);
+		}
+
+		[Fact]
+		public void ContinueFromTheHudBuysFiveMovesForDiamonds()
+		{
+			TestGame.ToLobby();
+			PlayLevel1();
+			Assert.Contains("AddMoveButton", Screen);
+			Player.Do("send HudPanel OnAddMoveButtonClick");
+			Player.Do("send BuyNowPanel(Clone) OnYesButton");
+			Player.RunSeconds(1f);
+			Assert.Equal(3 + 5, Game.LeftMoves);
+			Assert.Contains("MovesLabel \"8\"", Screen);
+			Assert.Equal(10 - 3, CUserInfo.Instance.Diamond);
+		}
+
+		[Fact]
+		public void OutOfMovesTheLevelFailsAndRetriesWithABoosterChosen()
+		{
+			TestGame.ToLobby();
+			PlayLevel1();
+			SpendAllMoves();
+			Player.Do("send NoMovePanel(Clone) OnCancel");
+			Assert.Contains("LevelFailedPanel(Clone)", Screen);
+			Player.Do("send LevelFailedPanel(Clone) OnReadyButton");
+			Player.Do("send BoosterSlot2 OnClick");
+			Player.Do("send Move_Gold OnClick");
+			Player.Do("send BuyNowPanel(Clone) OnYesButton");
+			Player.Do("send OkPanel(Clone) OnOkButton");
+			Player.Do("send BoosterSlot2 OnClick");
+			Assert.True(CInventory.Instance.HasBonusMoves);
+			Player.Do("send RetryLevelPanel(Clone) OnOk");
+			Player.RunSeconds(3f);
+			Assert.Equal("GameLevel", Player.Scene);
+			Assert.Equal(3, CUserInfo.Instance.HeartCount);
+			Assert.Equal(3 + 3, Game.LeftMoves);
+			Assert.Contains("MovesLabel \"6\"", Screen);
+			Assert.Equal(0, CInventory.Instance.GetBoosterItem(CBoardManager.eItemId.eBoosterMove).piece);
+		}
+
+		[Fact]
+		public void CompletingLevelOneRecordsItAndNextStartsLevelTwo()
+		{
+			TestGame.ToLobby();
+			PlayLevel1();
+			Tap(0, 9);
+			Player.RunSeconds(8f);
+			string screen = Screen;
+			Assert.Contains("LevelCompletePanel(Clone)", screen);
+			Assert.Contains("score \" 64\"", screen);
+			Assert.Contains("score \" 20G\"", screen);
+			Assert.Equal(1, CUserInfo.Instance.LastCompleteLevelNo);
+			Assert.Equal(1, CUserInfo.Instance.GetLevelStarCount(1));
+			Assert.Equal(1000 + 20, CUserInfo.Instance.Gold);
+			Player.Do("send LevelCompletePanel(Clone) OnContinue");
+			Player.RunSeconds(2f);
+			Assert.Equal("GameLobby", Player.Scene);
+			Assert.Contains("LevelNo \"2\"", Screen);
+			Player.Do("send OpenLevelPanel(Clone) OnOk");
+			Player.RunSeconds(3f);
+			Assert.Equal("GameLevel", Player.Scene);
+			Assert.Equal(2, CLevelManager.Instance.m_LevelData.level);
+		}
+
+		// Rules and branches the jobs rest on.
+
+		[Fact]
+		public void PauseOpensOnlyWhileTheLevelIsPlayed()
+		{
+			TestGame.ToLobby();
+			OpenLevel1();
+			Player.Do("send HudPanel OnGamePauseButtonClick");
+			Assert.DoesNotContain("OptionPanel(Clone)", Screen);
+			Player.Do("send TutorialPanel(Clone) OnOK");
+			Tap(0, 9);
+			Player.RunSeconds(8f);
+			Assert.True(Game.LevelCompleted);
+			Player.Do("send HudPanel OnGamePauseButtonClick");
+			Assert.DoesNotContain("OptionPanel(Clone)", Screen);
+		}
+
+		[Fact]
+		public void TappingTheSelectedToolAgainPutsItAwayUnspent()
+		{
+			TestGame.ToLobby();
+			PlayLevel1();
+			Player.Do("send ToolSlot1 OnClick");
+			Player.Do("send Drill1_Gold OnClick");
+			Player.Do("send OkPanel(Clone) OnOkButton");
+			Player.Do("send InstantMarketPanel(Clone) OnCancel");
+			Player.Do("send ToolSlot1 OnClick");
+			Assert.True(Game.IsToolMode);
+			Player.Do("send ToolSlot1 OnClick");
+			Assert.False(Game.IsToolMode);
+			Tap(0, 8);
+			Assert.Equal(2, Game.LeftMoves);
+			Assert.Equal(1, Game.m_CToolBox.m_ToolSlots[0].HasCount);
+			Assert.Equal(1, CInventory.Instance.GetBoosterItem(CBoardManager.eItemId.eToolDrillH).piece);
+		}
+
+		[Fact]
+		public void ContinueWithTooFewDiamondsOffersTheDiamondMarketInstead()
+		{
+			TestGame.ToLobby();
+			PlayLevel1();
+			Player.Do("send ToolSlot3 OnClick");
+			foreach (string b in new[] { "Dynamite_Diamond", "Bomb_Diamond", "Dynamite_Diamond" })
+			{
+				Player.Do("send " + b + " OnClick");
+				Player.Do("send OkPanel(Clone) OnOkButton");
+			}
+			Player.Do("send InstantMarketPanel(Clone) OnCancel");
+			Assert.Equal(1, CUserInfo.Instance.Diamond);
+			Player.Do("send HudPanel OnAddMoveButtonClick");
+			Player.Do("send BuyNowPanel(Clone) OnYesButton");
+			Assert.Contains("NotEnoughDiamondPanel(Clone)", Screen);
+			Assert.Equal(3, Game.LeftMoves);
+			Assert.Equal(1, CUserInfo.Instance.Diamond);
+			Player.Do("send NotEnoughDiamondPanel(Clone) OnMarket");
+			string screen = Screen;
+			Assert.DoesNotContain("NotEnoughDiamondPanel(Clone)", screen);
+			Assert.Contains("DiamondMarketPanel(Clone)", screen);
+		}
+
+		[Fact]
+		public void TheFailedAndRetryPanelsCancelToTheLobby()
+		{
+			TestGame.ToLobby();
+			PlayLevel1();
+			SpendAllMoves();
+			Player.Do("send NoMovePanel(Clone) OnCancel");
+			Player.Do("send LevelFailedPanel(Clone) OnCancel");
+			Player.RunSeconds(2f);
+			Assert.Equal("GameLobby", Player.Scene);
+			Assert.DoesNotContain("OpenLevelPanel(Clone)", Screen);
+
+			PlayLevel1();
+			SpendAllMoves();
+			Player.Do("send NoMovePanel(Clone) OnCancel");
+			Player.Do("send LevelFailedPanel(Clone) OnReadyButton");
+			Player.Do("send RetryLevelPanel(Clone) OnCancel");
+			Player.RunSeconds(2f);
+			Assert.Equal("GameLobby", Player.Scene);
+			Assert.Equal(3, CUserInfo.Instance.HeartCount);
+			Assert.Equal(0, CUserInfo.Instance.LastCompleteLevelNo);
+		}
+
+		[Fact]
+		public void LeavingTheCompletePanelForTheLobbyOpensNoLevelPanel()
+		{
+			TestGame.ToLobby();
+			PlayLevel1();
+			Tap(0, 9);
+			Player.RunSeconds(8f);
+			Player.Do("send LevelCompletePanel(Clone) OnCancel");
+			Player.RunSeconds(2f);
+			Assert.Equal("GameLobby", Player.Scene);
+			Assert.DoesNotContain("OpenLevelPanel(Clone)", Screen);
+			Assert.Equal(CConfigEx.eGameStauts.Lobby, CConfigEx.Instance.GameStatusNext);
 		}
 	}
 }

@@ -1,5 +1,5 @@
 // Stands in for Unity's built-in components: audio, renderers, animation, colliders, bodies, particles, camera. No rendering,
-// physics or sound: they keep their settings and do nothing else.
+// physics or sound: they keep their settings and do nothing else, but for 2D trigger boxes (Engine.StepTriggers).
 namespace UnityEngine
 {
 	public class AudioSource : Behaviour
@@ -38,9 +38,19 @@ namespace UnityEngine
 		public bool isTrigger;
 	}
 
-	public class Collider2D : Behaviour { }
+	// A 2D collider is a box about its object's position, scaled with it; the engine sends OnTriggerEnter2D when one begins to overlap another.
+	public class Collider2D : Behaviour
+	{
+		public bool isTrigger;
+		public Vector2 offset;
+		internal virtual Vector2 Size { get { return Vector2.one; } }
+	}
 
-	public class BoxCollider2D : Collider2D { }
+	public class BoxCollider2D : Collider2D
+	{
+		public Vector2 size = Vector2.one;
+		internal override Vector2 Size { get { return size; } }
+	}
 
 	public class Rigidbody2D : Component
 	{

@@ -60,7 +60,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in s_All.ToArray()) go.m_Destroyed = true;
-			s_All.Clear(); s_Coroutines.Clear(); s_Doomed.Clear();
+			s_All.Clear(); s_Coroutines.Clear(); s_Doomed.Clear(); s_Touching.Clear();
 			Time.Reset();
 			Input.Reset();
 			Application.Reset();
@@ -84,6 +84,7 @@ namespace UnityEngine
 			StepCoroutines(false);
 			foreach (Behaviour b in live) if (b.m_Started && Alive(b)) Call(b, "LateUpdate", null, false);
 			StepCoroutines(true);
+			StepTriggers();
 			foreach (KeyValuePair<Object, float> d in s_Doomed.ToArray())
 				if (d.Value <= Time.time + 1e-4f) { s_Doomed.Remove(d); DestroyNow(d.Key); }
 			Input.EndFrame();
@@ -96,6 +97,43 @@ namespace UnityEngine
 				if (go.activeInHierarchy)
 					foreach (Component c in go.m_Components) if (c is Behaviour) l.Add((Behaviour)c);
 			return l;
+		}
+
+		// 2D physics as far as triggers go: when two collider boxes begin to overlap, one a trigger and one of the two on an
+		// object with a Rigidbody2D, both objects get OnTriggerEnter2D with the other collider.
+		static HashSet<KeyValuePair<Collider2D, Collider2D>> s_Touching = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
+		static void StepTriggers()
+		{
+			List<Collider2D> all = new List<Collider2D>();
+			bool body = false;
+			foreach (GameObject go in SceneObjects())
+				if (go.activeInHierarchy)
+					foreach (Component c in go.m_Components)
+					{
+						if (c is Collider2D && ((Collider2D)c).enabled && !c.m_Destroyed) all.Add((Collider2D)c);
+						body |= c is Rigidbody2D;
+					}
+			HashSet<KeyValuePair<Collider2D, Collider2D>> now = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
+			for (int i = 0; body && i < all.Count; i++)
+				for (int j = i + 1; j < all.Count; j++)
+				{
+					Collider2D a = all[i], b = all[j];
+					if (!(a.isTrigger || b.isTrigger) || !(HasBody(a) || HasBody(b)) || !Overlap(a, b)) continue;
+					KeyValuePair<Collider2D, Collider2D> pair = new KeyValuePair<Collider2D, Collider2D>(a, b);
+					now.Add(pair);
+					if (s_Touching.Contains(pair)) continue;
+					a.gameObject.SendMessage("OnTriggerEnter2D", b, SendMessageOptions.DontRequireReceiver);
+					if (!b.IsGone) b.gameObject.SendMessage("OnTriggerEnter2D", a, SendMessageOptions.DontRequireReceiver);
+				}
+			s_Touching = now;
+		}
+		static bool HasBody(Collider2D c) { return c.gameObject.m_Components.Exists(x => x is Rigidbody2D); }
+		static bool Overlap(Collider2D a, Collider2D b)
+		{
+			Vector3 sa = a.transform.lossyScale, sb = b.transform.lossyScale;
+			Vector3 pa = a.transform.position, pb = b.transform.position;
+			float dx = Math.Abs(pa.x + a.offset.x * sa.x - pb.x - b.offset.x * sb.x), dy = Math.Abs(pa.y + a.offset.y * sa.y - pb.y - b.offset.y * sb.y);
+			return dx < (Math.Abs(a.Size.x * sa.x) + Math.Abs(b.Size.x * sb.x)) / 2 && dy < (Math.Abs(a.Size.y * sa.y) + Math.Abs(b.Size.y * sb.y)) / 2;
 		}
 
 		// Awake and OnEnable for the active components of an object that has just come into the scene or become active.
