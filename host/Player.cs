@@ -54,12 +54,6 @@ namespace Host
 				}
 			return best;
 		}
-		public static void Touch(float x, float y)
-		{
-			Input.mousePosition = new Vector3(x, y, 0);
-			s_Held = Under(Input.mousePosition);
-			if (s_Held != null) s_Held.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
-		}
 		public static void Release()
 		{
 			GameObject held = s_Held;
@@ -69,15 +63,8 @@ namespace Host
 			if (held != null && Under(Input.mousePosition) == held) held.SendMessage("SimpleClick", SendMessageOptions.DontRequireReceiver);
 		}
 
-		// A message to an active object named by path ("UI Root/Panel/OkButton") or by name or by the end of its path; "#n" after
-		// it picks the n-th such object, counting from 1 in tree order (rows of a list share a name).
-		public static bool Send(string target, string method, string arg)
-		{
-			GameObject go = Find(target);
-			if (go == null) return false;
-			go.SendMessage(method, arg, SendMessageOptions.RequireReceiver);
-			return true;
-		}
+		// An active object named by path ("UI Root/Panel/OkButton") or by name or by the end of its path; "#n" after it picks
+		// the n-th such object, counting from 1 in tree order (rows of a list share a name).
 		static GameObject Find(string target)
 		{
 			int n = 1, hash = target.LastIndexOf('#');
@@ -90,8 +77,6 @@ namespace Host
 			return null;
 		}
 		static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
-
-		public static void Key(string key) { Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), key, true)); }
 
 		// The screen: active objects as an indented tree (not those hidden from the hierarchy), with the text and sprite names
 		// their widgets carry.
@@ -109,7 +94,7 @@ namespace Host
 			{
 				string s = Prop(c, "text");
 				if (!string.IsNullOrEmpty(s)) sb.Append(" \"").Append(s.Replace("\n", "\\n")).Append('"');
-				s = Prop(c, "spriteName") ?? Prop(c, "sprite2D") ?? Prop(c, "sprite") ?? Prop(Get(c, "CurrentSprite"), "name");
+				s = Prop(c, "sprite2D") ?? Prop(c, "sprite") ?? Prop(Get(c, "CurrentSprite"), "name");
 				if (!string.IsNullOrEmpty(s)) sb.Append(" [").Append(s).Append(']');
 			}
 			sb.Append('\n');
@@ -150,8 +135,9 @@ namespace Host
 					return "";
 				case "touch":
 					// touch <x> <y>: the finger goes down at that screen point; mouse moves it, release lifts it
-					string[] txy = rest.Split(' ');
-					Touch(float.Parse(txy[0], CultureInfo.InvariantCulture), float.Parse(txy[1], CultureInfo.InvariantCulture));
+					Do("mouse " + rest);
+					s_Held = Under(Input.mousePosition);
+					if (s_Held != null) s_Held.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
 					RunSeconds(CommandSeconds);
 					return "";
 				case "release":
@@ -173,7 +159,7 @@ namespace Host
 					input.GetComponent<UIInput>().value = ot.Length > 1 ? ot[1] : "";
 					return "";
 				case "key":
-					Key(rest);
+					Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
 					RunSeconds(CommandSeconds);
 					return "";
 				case "send":
@@ -182,7 +168,9 @@ namespace Host
 					if (rest.StartsWith("\"")) { int q = rest.IndexOf('"', 1); target = rest.Substring(1, q - 1); tail = rest.Substring(q + 1).Trim(); }
 					else { string[] p = rest.Split(new[] { ' ' }, 2); target = p[0]; tail = p.Length > 1 ? p[1] : ""; }
 					string[] ma = tail.Split(new[] { ' ' }, 2);
-					if (!Send(target, ma[0], ma.Length > 1 ? ma[1] : null)) return "(no active object " + target + ")\n";
+					GameObject go = Find(target);
+					if (go == null) return "(no active object " + target + ")\n";
+					go.SendMessage(ma[0], ma.Length > 1 ? ma[1] : null, SendMessageOptions.RequireReceiver);
 					RunSeconds(CommandSeconds);
 					return "";
 				default:

@@ -76,7 +76,6 @@ public class CAssetBundleManager
 		CCostumeManager.Instance.LoadCostumeData();
 		CConfigEx.Instance.LoadConfigInfo();
 
-		IsInitialized = true;
 		IsOnAssetBundleWork = false;
 	}
 

@@ -116,13 +116,11 @@ public partial class CBoardManager : MonoBehaviour
 
 	public bool BGM
 	{
-		get { return !m_asBGM.mute; }
 		set { m_asBGM.mute = !value; }
 	}
 
 	public bool SoundEffect
 	{
-		get { return !m_asSoundEffect.mute; }
 		set { m_asSoundEffect.mute = !value; }
 	}
 
@@ -365,7 +363,6 @@ public partial class CBoardManager : MonoBehaviour
 		m_bpReqDestroyConnectedBlock.Clear();
 
 		IsOnDraggingBlock = false;
-		m_DraggingBlockStart = null;
 		ShowDragLeftTimeProgress = false;
 		m_OnDraggingBlockBase.gameObject.SetActive(false);
 		m_spCantMove.gameObject.SetActive(false);
@@ -374,7 +371,6 @@ public partial class CBoardManager : MonoBehaviour
 		ScrollRow = ScreenRow_Top;
 		m_posLevelBoard = GetLevelBoardPos(ScreenRow_Top);
 		m_LevelBoard.transform.localPosition = m_posLevelBoard;
-		m_timeLastTime = Time.realtimeSinceStartup;
 	}
 
 	/// <summary>

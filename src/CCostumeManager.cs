@@ -23,7 +23,7 @@ public class CCostumeManager
 		}
 	}
 
-	public CCostumeData m_CostumeData = new CCostumeData();
+	public CCostumeData m_CostumeData;
 	public Dictionary<int, CCostumeInfo> m_mapCostumeInfo = new Dictionary<int, CCostumeInfo>();
 
 	CCharacterCostume m_Costume;

@@ -50,8 +50,6 @@ public class CFriendManager
 	/// </summary>
 	public IEnumerator CoSetKakaoFriends(List<KakaoFriend> lstAppFriends, List<KakaoFriend> lstOthers)
 	{
-		m_bKiiError = false;
-
 		m_lstInvitableFriendInfo.Clear();
 		foreach(KakaoFriend friend in lstOthers)
 		{
@@ -122,23 +120,25 @@ public class CFriendManager
 				JsonObject joLevel = jo.GetJsonObject("LevelInfo");
 				info.lastComplete = joLevel.GetInt("lastComplete");
 				info.lastOpen = joLevel.GetInt("lastOpen");
+				JsonObject joScores = joLevel.GetJsonObject("Scores");
+				JsonArray levels = joScores.Names();
 				info.Scores.Clear();
-				JsonArray levels = joLevel.GetJsonObject("Scores").Names();
 				for(int j = 0; j < levels.Length(); j++)
 				{
-					info.Scores[int.Parse(levels.GetString(j))] = joLevel.GetJsonObject("Scores").GetJsonObject(levels.GetString(j)).GetInt("Score");
+					info.Scores[int.Parse(levels.GetString(j))] = joScores.GetJsonObject(levels.GetString(j)).GetInt("Score");
 				}
 			}
 
 			// Slots 1..3 are the ones a friend lends (slot 0 holds the gold finger).
 			if(jo.Has("SlotInfo"))
 			{
+				JsonObject joSlots = jo.GetJsonObject("SlotInfo");
 				info.slotData.Clear();
 				for(int iSlot = 1; iSlot < 4; iSlot++)
 				{
-					if(jo.GetJsonObject("SlotInfo").Has("slot" + iSlot))
+					if(joSlots.Has("slot" + iSlot))
 					{
-						info.slotData[iSlot] = JsonConvert.DeserializeObject<CFriendSlotInfo>(jo.GetJsonObject("SlotInfo").GetJsonObject("slot" + iSlot).ToString());
+						info.slotData[iSlot] = JsonConvert.DeserializeObject<CFriendSlotInfo>(joSlots.GetJsonObject("slot" + iSlot).ToString());
 					}
 				}
 			}

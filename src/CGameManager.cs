@@ -10,7 +10,6 @@ public class CGameManager : MonoBehaviour
 {
 	public static CGameManager THIS;
 
-	const string c_strLoadingScene = "GameLoading";
 	const int c_iEnergyGaugeCount = 4;
 	const int c_iEnergyPerBlock = 5;
 	const int c_iBonusGoldPerMove = 10;
@@ -144,155 +143,47 @@ public class CGameManager : MonoBehaviour
 
 	#region panels
 	/// <summary>
-	/// Each panel getter instantiates its prefab under m_UIRoot on first use and reuses that
-	/// instance afterwards.
+	/// Each panel is made under m_UIRoot from its prefab on first use and reused afterwards.
 	/// </summary>
-	T AddPanel<T>(GameObject prefab) where T : Component
+	T GetPanel<T>(ref T panel, GameObject prefab) where T : Component
 	{
-		GameObject go = NGUITools.AddChild(m_UIRoot, prefab);
-		m_lstPanels.Add(go);
-		return go.GetComponent<T>();
+		if(null == panel)
+		{
+			GameObject go = NGUITools.AddChild(m_UIRoot, prefab);
+			m_lstPanels.Add(go);
+			panel = go.GetComponent<T>();
+		}
+		return panel;
 	}
 
-	public CBuyNowPanel IBuyNowPanel
-	{
-		get { if(null == m_CBuyNowPanel) m_CBuyNowPanel = AddPanel<CBuyNowPanel>(m_BuyNowPanel); return m_CBuyNowPanel; }
-	}
-
-	public COkPanel IOkPanel
-	{
-		get { if(null == m_COkPanel) m_COkPanel = AddPanel<COkPanel>(m_OkPanel); return m_COkPanel; }
-	}
-
-	public CYesNoPanel IYesNoPanel_Heart
-	{
-		get { if(null == m_CYesNoPanel_Heart) m_CYesNoPanel_Heart = AddPanel<CYesNoPanel>(m_YesNoPanel_Heart); return m_CYesNoPanel_Heart; }
-	}
-
-	public CLoadingProgress ILoadingProgress
-	{
-		get { if(null == m_CLoadingProgress) m_CLoadingProgress = AddPanel<CLoadingProgress>(m_LoadingProgress); return m_CLoadingProgress; }
-	}
-
-	CNetworkErrorPanel INetworkErrorPanel
-	{
-		get { if(null == m_CNetworkErrorPanel) m_CNetworkErrorPanel = AddPanel<CNetworkErrorPanel>(m_NetworkErrorPanel); return m_CNetworkErrorPanel; }
-	}
-
-	public CShortMessagePanel IShortMessagePanel
-	{
-		get { if(null == m_CShortMessagePanel) m_CShortMessagePanel = AddPanel<CShortMessagePanel>(m_ShortMessagePanel); return m_CShortMessagePanel; }
-	}
-
-	public CNotEnoughDiamondPanel_Level INotEnoughDiamondPanel
-	{
-		get { if(null == m_CNotEnoughDiamondPanel) m_CNotEnoughDiamondPanel = AddPanel<CNotEnoughDiamondPanel_Level>(m_NotEnoughDiamondPanel); return m_CNotEnoughDiamondPanel; }
-	}
-
-	public CNotEnoughGoldPanel_Level INotEnoughGoldPanel
-	{
-		get { if(null == m_CNotEnoughGoldPanel) m_CNotEnoughGoldPanel = AddPanel<CNotEnoughGoldPanel_Level>(m_NotEnoughGoldPanel); return m_CNotEnoughGoldPanel; }
-	}
-
-	public CDiamondMarketPanel_Level IDiamondMarketPanel
-	{
-		get { if(null == m_CDiamondMarketPanel) m_CDiamondMarketPanel = AddPanel<CDiamondMarketPanel_Level>(m_DiamondMarketPanel); return m_CDiamondMarketPanel; }
-	}
-
-	public CGoldMarketPanel_Level IGoldMarketPanel
-	{
-		get { if(null == m_CGoldMarketPanel) m_CGoldMarketPanel = AddPanel<CGoldMarketPanel_Level>(m_GoldMarketPanel); return m_CGoldMarketPanel; }
-	}
-
-	public CBoosterMarketPanel_Level IBoosterMarketPanel
-	{
-		get { if(null == m_CBoosterMarketPanel) m_CBoosterMarketPanel = AddPanel<CBoosterMarketPanel_Level>(m_BoosterMarketPanel); return m_CBoosterMarketPanel; }
-	}
-
-	public CInstantMarketPanel IInstntMarketPanel
-	{
-		get { if(null == m_CInstantMarketPanel) m_CInstantMarketPanel = AddPanel<CInstantMarketPanel>(m_InstantMarketPanel); return m_CInstantMarketPanel; }
-	}
-
-	public CResultBuyDiamondPanel_Level IResultBuyDiamondPanel
-	{
-		get { if(null == m_CResultBuyDiamondPanel) m_CResultBuyDiamondPanel = AddPanel<CResultBuyDiamondPanel_Level>(m_ResultBuyDiamondPanel); return m_CResultBuyDiamondPanel; }
-	}
-
-	public CResultBuyGoldPanel_Level IResultBuyGoldPanel
-	{
-		get { if(null == m_CResultBuyGoldPanel) m_CResultBuyGoldPanel = AddPanel<CResultBuyGoldPanel_Level>(m_ResultBuyGoldPanel); return m_CResultBuyGoldPanel; }
-	}
-
-	public CInviteBestFriendPanel_level IInviteBestFriendPanel
-	{
-		get { if(null == m_CInviteBestFriendPanel) m_CInviteBestFriendPanel = AddPanel<CInviteBestFriendPanel_level>(m_InviteBestFriendPanel); return m_CInviteBestFriendPanel; }
-	}
-
-	public CResultFriendInvitePanel_kakao IResultFriendInvitePanel_kakao
-	{
-		get { if(null == m_CResultFriendInvitePanel_kakao) m_CResultFriendInvitePanel_kakao = AddPanel<CResultFriendInvitePanel_kakao>(m_ResultFriendInvitePanel_kakao); return m_CResultFriendInvitePanel_kakao; }
-	}
-
-	public COption_LevelPanel IOptionPanel
-	{
-		get { if(null == m_COptionPanel) m_COptionPanel = AddPanel<COption_LevelPanel>(m_OptionPanel); return m_COptionPanel; }
-	}
-
-	CQuitLevelPanel IQuitLevelPanel
-	{
-		get { if(null == m_CQuitLevelPanel) m_CQuitLevelPanel = AddPanel<CQuitLevelPanel>(m_QuitLevelPanel); return m_CQuitLevelPanel; }
-	}
-
-	public CRetryLevelPanel IRetryLevelPanel
-	{
-		get { if(null == m_CRetryLevelPanel) m_CRetryLevelPanel = AddPanel<CRetryLevelPanel>(m_RetryLevelPanel); return m_CRetryLevelPanel; }
-	}
-
-	public CNoMovePanel INoMovePanel
-	{
-		get { if(null == m_CNoMovePanel) m_CNoMovePanel = AddPanel<CNoMovePanel>(m_NoMovePanel); return m_CNoMovePanel; }
-	}
-
-	public CNoMoreMatchPanel INoMoreMatchPanel
-	{
-		get { if(null == m_CNoMoreMatchPanel) m_CNoMoreMatchPanel = AddPanel<CNoMoreMatchPanel>(m_NoMoreMatchPanel); return m_CNoMoreMatchPanel; }
-	}
-
-	public CLostItemPanel ILostItemPanel
-	{
-		get { if(null == m_CLostItemPanel) m_CLostItemPanel = AddPanel<CLostItemPanel>(m_LostItemPanel); return m_CLostItemPanel; }
-	}
-
-	CMissionPanel IMissionPanel
-	{
-		get { if(null == m_CMissionPanel) m_CMissionPanel = AddPanel<CMissionPanel>(m_MissionPanel); return m_CMissionPanel; }
-	}
-
-	CMissionSuccessPanel IMissionSuccessPanel
-	{
-		get { if(null == m_CMissionSuccessPanel) m_CMissionSuccessPanel = AddPanel<CMissionSuccessPanel>(m_MissionSuccessPanel); return m_CMissionSuccessPanel; }
-	}
-
-	CBonusTimePanel IBonusTimePanel
-	{
-		get { if(null == m_CBonusTimePanel) m_CBonusTimePanel = AddPanel<CBonusTimePanel>(m_BonusTimePanel); return m_CBonusTimePanel; }
-	}
-
-	CTutorialPanel ITutorialPanel
-	{
-		get { if(null == m_CTutorialPanel) m_CTutorialPanel = AddPanel<CTutorialPanel>(m_TutorialPanel); return m_CTutorialPanel; }
-	}
-
-	CLevelCompletePanel ILevelCompletePanel
-	{
-		get { if(null == m_CLevelCompletePanel) m_CLevelCompletePanel = AddPanel<CLevelCompletePanel>(m_LevelCompletePanel); return m_CLevelCompletePanel; }
-	}
-
-	CLevelFailedPanel ILevelFailedPanel
-	{
-		get { if(null == m_CLevelFailedPanel) m_CLevelFailedPanel = AddPanel<CLevelFailedPanel>(m_LevelFailedPanel); return m_CLevelFailedPanel; }
-	}
+	public CBuyNowPanel IBuyNowPanel { get { return GetPanel(ref m_CBuyNowPanel, m_BuyNowPanel); } }
+	public COkPanel IOkPanel { get { return GetPanel(ref m_COkPanel, m_OkPanel); } }
+	public CYesNoPanel IYesNoPanel_Heart { get { return GetPanel(ref m_CYesNoPanel_Heart, m_YesNoPanel_Heart); } }
+	public CLoadingProgress ILoadingProgress { get { return GetPanel(ref m_CLoadingProgress, m_LoadingProgress); } }
+	CNetworkErrorPanel INetworkErrorPanel { get { return GetPanel(ref m_CNetworkErrorPanel, m_NetworkErrorPanel); } }
+	public CShortMessagePanel IShortMessagePanel { get { return GetPanel(ref m_CShortMessagePanel, m_ShortMessagePanel); } }
+	public CNotEnoughDiamondPanel_Level INotEnoughDiamondPanel { get { return GetPanel(ref m_CNotEnoughDiamondPanel, m_NotEnoughDiamondPanel); } }
+	public CNotEnoughGoldPanel_Level INotEnoughGoldPanel { get { return GetPanel(ref m_CNotEnoughGoldPanel, m_NotEnoughGoldPanel); } }
+	public CDiamondMarketPanel_Level IDiamondMarketPanel { get { return GetPanel(ref m_CDiamondMarketPanel, m_DiamondMarketPanel); } }
+	public CGoldMarketPanel_Level IGoldMarketPanel { get { return GetPanel(ref m_CGoldMarketPanel, m_GoldMarketPanel); } }
+	public CBoosterMarketPanel_Level IBoosterMarketPanel { get { return GetPanel(ref m_CBoosterMarketPanel, m_BoosterMarketPanel); } }
+	public CInstantMarketPanel IInstntMarketPanel { get { return GetPanel(ref m_CInstantMarketPanel, m_InstantMarketPanel); } }
+	public CResultBuyDiamondPanel_Level IResultBuyDiamondPanel { get { return GetPanel(ref m_CResultBuyDiamondPanel, m_ResultBuyDiamondPanel); } }
+	public CResultBuyGoldPanel_Level IResultBuyGoldPanel { get { return GetPanel(ref m_CResultBuyGoldPanel, m_ResultBuyGoldPanel); } }
+	public CInviteBestFriendPanel_level IInviteBestFriendPanel { get { return GetPanel(ref m_CInviteBestFriendPanel, m_InviteBestFriendPanel); } }
+	public CResultFriendInvitePanel_kakao IResultFriendInvitePanel_kakao { get { return GetPanel(ref m_CResultFriendInvitePanel_kakao, m_ResultFriendInvitePanel_kakao); } }
+	public COption_LevelPanel IOptionPanel { get { return GetPanel(ref m_COptionPanel, m_OptionPanel); } }
+	CQuitLevelPanel IQuitLevelPanel { get { return GetPanel(ref m_CQuitLevelPanel, m_QuitLevelPanel); } }
+	public CRetryLevelPanel IRetryLevelPanel { get { return GetPanel(ref m_CRetryLevelPanel, m_RetryLevelPanel); } }
+	public CNoMovePanel INoMovePanel { get { return GetPanel(ref m_CNoMovePanel, m_NoMovePanel); } }
+	public CNoMoreMatchPanel INoMoreMatchPanel { get { return GetPanel(ref m_CNoMoreMatchPanel, m_NoMoreMatchPanel); } }
+	public CLostItemPanel ILostItemPanel { get { return GetPanel(ref m_CLostItemPanel, m_LostItemPanel); } }
+	CMissionPanel IMissionPanel { get { return GetPanel(ref m_CMissionPanel, m_MissionPanel); } }
+	CMissionSuccessPanel IMissionSuccessPanel { get { return GetPanel(ref m_CMissionSuccessPanel, m_MissionSuccessPanel); } }
+	CBonusTimePanel IBonusTimePanel { get { return GetPanel(ref m_CBonusTimePanel, m_BonusTimePanel); } }
+	CTutorialPanel ITutorialPanel { get { return GetPanel(ref m_CTutorialPanel, m_TutorialPanel); } }
+	CLevelCompletePanel ILevelCompletePanel { get { return GetPanel(ref m_CLevelCompletePanel, m_LevelCompletePanel); } }
+	CLevelFailedPanel ILevelFailedPanel { get { return GetPanel(ref m_CLevelFailedPanel, m_LevelFailedPanel); } }
 
 	/// <summary>
 	/// The panel stack lives in CPopupManager; these hand on to it.
@@ -576,12 +467,6 @@ public class CGameManager : MonoBehaviour
 		m_CToolBox = m_UIRoot.transform.FindChild("ToolBox").GetComponent<CToolBox>();
 	}
 
-	void OnDestroy()
-	{
-		if(this == THIS)
-			THIS = null;
-	}
-
 	void Start()
 	{
 		StartCoroutine(CoStartLevel());
@@ -612,8 +497,6 @@ public class CGameManager : MonoBehaviour
 		CLevelData levelData = CLevelManager.Instance.m_LevelData;
 
 		MenuMode = false;
-		m_bLevelStarted = false;
-		m_bLevelCompleted = false;
 
 		m_CHudPanel.SetMissionIcon(CLevelManager.Instance.IconName);
 		m_CHudPanel.MissionTargetCount = MissionTargetCount;
@@ -725,7 +608,7 @@ public class CGameManager : MonoBehaviour
 			yield return StartCoroutine(CCoFuncEx.CoShowNetworkErrorPanel(INetworkErrorPanel));
 			if(!INetworkErrorPanel.ReConnect)
 			{
-				LeaveLevel(CConfigEx.eGameStauts.Start);
+				QuitLevel(CConfigEx.eGameStauts.Start);
 				yield break;
 			}
 		}
@@ -737,25 +620,20 @@ public class CGameManager : MonoBehaviour
 	}
 
 	//----------------------------------------------------------------------------------
-	public void QuitLevel(CConfigEx.eGameStauts eNext, int iResult = 0)
-	{
-		LeaveLevel(eNext);
-	}
-
 	public void DoAfterLevelCompleteWork(CConfigEx.eGameStauts eNext, int iNextLevelNo = 0)
 	{
 		if(CConfigEx.eGameStauts.Lobby_NextLevel == eNext)
 		{
 			CUserInfo.Instance.LevelNo = iNextLevelNo;
 		}
-		LeaveLevel(eNext);
+		QuitLevel(eNext);
 	}
 
 	/// <summary>
 	/// The loading scene reads GameStatusNext: the lobby, or the level again through the server's
 	/// level start.
 	/// </summary>
-	void LeaveLevel(CConfigEx.eGameStauts eNext)
+	public void QuitLevel(CConfigEx.eGameStauts eNext, int iResult = 0)
 	{
 		CConfigEx.Instance.GameStatusNext = eNext;
 
@@ -764,6 +642,6 @@ public class CGameManager : MonoBehaviour
 			ReqShowPanel(m_lstPanels[i], false, true);
 		}
 
-		Application.LoadLevel(c_strLoadingScene);
+		Application.LoadLevel("GameLoading");
 	}
 }

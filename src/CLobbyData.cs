@@ -6,7 +6,6 @@ using System.Collections.Generic;
 /// </summary>
 public class CLobbyData
 {
-	public int lobbyId;
 	/// <summary>
 	/// Mini-map slots: the levels plus the start slot 0.
 	/// </summary>

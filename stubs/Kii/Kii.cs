@@ -10,28 +10,18 @@ namespace KiiCorp.Cloud.Storage
 {
 	public static class Kii
 	{
-		static bool s_Initialized;
-
 		// The app's id and key, and the address of its Kii site; the one site here is the in-process server code.
 		public static void Initialize(string appId, string appKey, string serverUrl)
 		{
-			s_Initialized = true;
-		}
-
-		internal static void CheckInitialized()
-		{
-			if (!s_Initialized) throw new InvalidOperationException("Kii.Initialize has not been called");
 		}
 
 		public static KiiServerCodeEntry ServerCodeEntry(string name)
 		{
-			CheckInitialized();
 			return new KiiServerCodeEntry(name);
 		}
 
 		public static KiiTopic Topic(string name)
 		{
-			CheckInitialized();
 			return new KiiTopic();
 		}
 	}

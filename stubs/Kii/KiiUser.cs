@@ -23,13 +23,11 @@ namespace KiiCorp.Cloud.Storage
 
 		public static void LoginWithToken(string token, KiiUserCallback callback)
 		{
-			Kii.CheckInitialized();
 			SignIn(GameServer.ServerCode.FindByToken(token), callback);
 		}
 
 		public static void LogIn(string username, string password, KiiUserCallback callback)
 		{
-			Kii.CheckInitialized();
 			SignIn(GameServer.ServerCode.FindByLogin(username, password), callback);
 		}
 

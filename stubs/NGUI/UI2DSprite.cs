@@ -4,12 +4,4 @@ using UnityEngine;
 public class UI2DSprite : UIBasicSprite
 {
 	public Sprite sprite2D { get; set; }
-
-	public override void MakePixelPerfect()
-	{
-		if (sprite2D == null)
-			return;
-		width = Mathf.RoundToInt(sprite2D.rect.width);
-		height = Mathf.RoundToInt(sprite2D.rect.height);
-	}
 }

@@ -7,8 +7,6 @@ public abstract class UIBasicSprite : UIWidget
 	{
 		Nothing,
 		Horizontally,
-		Vertically,
-		Both,
 	}
 
 	public Flip flip = Flip.Nothing;

@@ -1,15 +1,8 @@
-// Stand-in for NGUI's UIGrid: lays its active children out in cells, row by row (or column by column).
+// Stand-in for NGUI's UIGrid: lays its active children out in cells, row by row.
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement
-	{
-		Horizontal,
-		Vertical,
-	}
-
-	public Arrangement arrangement = Arrangement.Horizontal;
 	public int maxPerLine = 0;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
@@ -34,11 +27,7 @@ public class UIGrid : MonoBehaviour
 			if (!t.gameObject.activeSelf)
 				continue;
 
-			float depth = t.localPosition.z;
-			if (arrangement == Arrangement.Horizontal)
-				t.localPosition = new Vector3(cellWidth * x, -cellHeight * y, depth);
-			else
-				t.localPosition = new Vector3(cellWidth * y, -cellHeight * x, depth);
+			t.localPosition = new Vector3(cellWidth * x, -cellHeight * y, t.localPosition.z);
 
 			if (++x >= maxPerLine && maxPerLine > 0)
 			{

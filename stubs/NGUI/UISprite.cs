@@ -1,5 +1,4 @@
-// Stand-in for NGUI's UISprite: a widget showing a sprite of an atlas, known by its name.
+// Stand-in for NGUI's UISprite: a widget showing a sprite of an atlas. Nothing is drawn.
 public class UISprite : UIBasicSprite
 {
-	public string spriteName { get; set; }
 }

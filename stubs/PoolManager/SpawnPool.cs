@@ -33,19 +33,9 @@ namespace PathologicalGames
 			return inst;
 		}
 
-		public Transform Spawn(GameObject prefab, Vector3 pos, Quaternion rot, Transform parent)
-		{
-			return Spawn(prefab.transform, pos, rot, parent);
-		}
-
 		public Transform Spawn(GameObject prefab, Vector3 pos, Quaternion rot)
 		{
 			return Spawn(prefab.transform, pos, rot, null);
-		}
-
-		public Transform Spawn(GameObject prefab, Transform parent)
-		{
-			return Spawn(prefab.transform, parent);
 		}
 
 		public void Despawn(Transform inst)

@@ -3,14 +3,8 @@ using UnityEngine;
 
 public class AtlasAsset : ScriptableObject
 {
-	Spine.Atlas m_atlas;
-
 	public Spine.Atlas GetAtlas()
 	{
-		if (m_atlas == null)
-		{
-			m_atlas = new Spine.Atlas();
-		}
-		return m_atlas;
+		return new Spine.Atlas();
 	}
 }

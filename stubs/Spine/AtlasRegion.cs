@@ -1,9 +1,8 @@
-// Stand-in for Spine's AtlasRegion: a named image's place in the atlas.
+// Stand-in for Spine's AtlasRegion: an image's place in the atlas.
 namespace Spine
 {
 	public class AtlasRegion
 	{
-		public string name;
 		public float u, v, u2, v2;
 		public bool rotate;
 		public float offsetX, offsetY;

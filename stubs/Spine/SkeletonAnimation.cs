@@ -1,4 +1,4 @@
-// Stand-in for Spine's SkeletonAnimation component: a skeleton and its animation state, advanced each frame by timeScale. No rendering.
+// Stand-in for Spine's SkeletonAnimation component: a skeleton and its animation state. No rendering.
 using UnityEngine;
 
 public class SkeletonAnimation : MonoBehaviour
@@ -8,9 +8,4 @@ public class SkeletonAnimation : MonoBehaviour
 	public Spine.Skeleton skeleton = new Spine.Skeleton();
 	[System.NonSerialized]
 	public Spine.AnimationState state = new Spine.AnimationState();
-
-	void Update()
-	{
-		state.Update(Time.deltaTime * timeScale);
-	}
 }

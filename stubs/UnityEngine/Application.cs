@@ -1,4 +1,5 @@
-// Stands in for UnityEngine.Application: scene loading through the host's scene table, quit recorded, paths and version.
+// Stands in for UnityEngine.Application (scene loading through the host's scene table, quit recorded, paths and version),
+// SystemLanguage, GUIUtility's copy buffer and the Screen's size.
 using System;
 using System.IO;
 

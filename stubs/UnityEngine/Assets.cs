@@ -1,10 +1,7 @@
 // Stands in for Unity's asset types: Sprite, TextAsset, AudioClip, ScriptableObject.
 namespace UnityEngine
 {
-	public class Sprite : Object
-	{
-		public Rect rect;
-	}
+	public class Sprite : Object { }
 
 	public class TextAsset : Object
 	{
@@ -12,7 +9,6 @@ namespace UnityEngine
 		public TextAsset() : this("") { }
 		public TextAsset(string text) { m_Text = text ?? ""; }
 		public string text { get { return m_Text; } }
-		public override string ToString() { return m_Text; }
 	}
 
 	public class AudioClip : Object { }

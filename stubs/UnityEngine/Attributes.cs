@@ -1,4 +1,4 @@
-// Stands in for Unity's script attributes; the engine reads SerializeField (inspector fields) and RequireComponent.
+// Stands in for Unity's script attributes; the engine reads SerializeField and HideInInspector (inspector fields) and RequireComponent.
 using System;
 
 namespace UnityEngine

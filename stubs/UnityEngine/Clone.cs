@@ -10,11 +10,11 @@ namespace UnityEngine
 	{
 		internal static bool Serialized(FieldInfo f)
 		{
-			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
+			if (f.IsInitOnly || f.IsNotSerialized) return false;
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
 		}
 
-		internal static Object Make(Object original, Transform parent)
+		internal static Object Make(Object original)
 		{
 			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject src = original as GameObject ?? (original is Component ? ((Component)original).gameObject : null);
@@ -31,7 +31,6 @@ namespace UnityEngine
 				if (p.Key is Component && !(p.Key is Transform)) Fields((Component)p.Key, (Component)p.Value, map);
 			foreach (Object o in map.Values)
 				if (o is Component && !(o is Transform) && go.m_Scene) Engine.FillBlanks((Component)o);
-			if (parent != null) go.transform.SetParent(parent, false);
 			if (go.activeInHierarchy) Engine.Activate(go);
 			return map[original];
 		}
@@ -42,7 +41,6 @@ namespace UnityEngine
 			go.m_Scene = src.m_Scene;
 			go.m_ActiveSelf = src.m_ActiveSelf;
 			go.tag = src.tag;
-			go.layer = src.layer;
 			map[src] = go;
 			map[src.transform] = go.transform;
 			go.transform.localPosition = src.transform.localPosition;
@@ -72,8 +70,7 @@ namespace UnityEngine
 			for (Type t = src.GetType(); t != typeof(Behaviour) && t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsStatic || f.IsLiteral || f.IsNotSerialized) continue;
-					if (!Serialized(f) && t.Assembly != typeof(Object).Assembly) continue;
+					if (f.IsNotSerialized || (!Serialized(f) && t.Assembly != typeof(Object).Assembly)) continue;
 					f.SetValue(dst, Value(f.GetValue(src), map));
 				}
 		}

@@ -22,7 +22,6 @@ namespace UnityEngine
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
-		public Color color = Color.white;
 	}
 
 	public class Animation : Behaviour
@@ -30,7 +29,6 @@ namespace UnityEngine
 		bool m_Playing;
 		public bool isPlaying { get { return m_Playing; } }
 		public bool Play() { m_Playing = true; return true; }
-		public void Stop() { m_Playing = false; }
 	}
 
 	public class BoxCollider : Component
@@ -38,18 +36,15 @@ namespace UnityEngine
 		public bool isTrigger;
 	}
 
-	// A 2D collider is a box about its object's position, scaled with it; the engine sends OnTriggerEnter2D when one begins to overlap another.
 	public class Collider2D : Behaviour
 	{
 		public bool isTrigger;
-		public Vector2 offset;
-		internal virtual Vector2 Size { get { return Vector2.one; } }
 	}
 
+	// A box about its object's position, scaled with it; the engine sends OnTriggerEnter2D when one begins to overlap another.
 	public class BoxCollider2D : Collider2D
 	{
 		public Vector2 size = Vector2.one;
-		internal override Vector2 Size { get { return size; } }
 	}
 
 	public class Rigidbody2D : Component

@@ -78,7 +78,7 @@ namespace UnityEngine
 				{
 					b.m_Started = true;
 					object r = Call(b, "Start", null, false);
-					if (r is IEnumerator && b is MonoBehaviour) StartCoroutine((MonoBehaviour)b, (IEnumerator)r, null);
+					if (r is IEnumerator && b is MonoBehaviour) StartCoroutine((MonoBehaviour)b, (IEnumerator)r);
 				}
 			foreach (Behaviour b in live) if (b.m_Started && Alive(b)) Call(b, "Update", null, false);
 			StepCoroutines(false);
@@ -101,25 +101,21 @@ namespace UnityEngine
 
 		// 2D physics as far as triggers go: when two collider boxes begin to overlap, one a trigger and one of the two on an
 		// object with a Rigidbody2D, both objects get OnTriggerEnter2D with the other collider.
-		static HashSet<KeyValuePair<Collider2D, Collider2D>> s_Touching = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
+		static HashSet<KeyValuePair<BoxCollider2D, BoxCollider2D>> s_Touching = new HashSet<KeyValuePair<BoxCollider2D, BoxCollider2D>>();
 		static void StepTriggers()
 		{
-			List<Collider2D> all = new List<Collider2D>();
-			bool body = false;
+			List<BoxCollider2D> all = new List<BoxCollider2D>();
 			foreach (GameObject go in SceneObjects())
 				if (go.activeInHierarchy)
 					foreach (Component c in go.m_Components)
-					{
-						if (c is Collider2D && ((Collider2D)c).enabled && !c.m_Destroyed) all.Add((Collider2D)c);
-						body |= c is Rigidbody2D;
-					}
-			HashSet<KeyValuePair<Collider2D, Collider2D>> now = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
-			for (int i = 0; body && i < all.Count; i++)
+						if (c is BoxCollider2D && ((BoxCollider2D)c).enabled && !c.m_Destroyed) all.Add((BoxCollider2D)c);
+			HashSet<KeyValuePair<BoxCollider2D, BoxCollider2D>> now = new HashSet<KeyValuePair<BoxCollider2D, BoxCollider2D>>();
+			for (int i = 0; i < all.Count; i++)
 				for (int j = i + 1; j < all.Count; j++)
 				{
-					Collider2D a = all[i], b = all[j];
+					BoxCollider2D a = all[i], b = all[j];
 					if (!(a.isTrigger || b.isTrigger) || !(HasBody(a) || HasBody(b)) || !Overlap(a, b)) continue;
-					KeyValuePair<Collider2D, Collider2D> pair = new KeyValuePair<Collider2D, Collider2D>(a, b);
+					KeyValuePair<BoxCollider2D, BoxCollider2D> pair = new KeyValuePair<BoxCollider2D, BoxCollider2D>(a, b);
 					now.Add(pair);
 					if (s_Touching.Contains(pair)) continue;
 					a.gameObject.SendMessage("OnTriggerEnter2D", b, SendMessageOptions.DontRequireReceiver);
@@ -127,13 +123,11 @@ namespace UnityEngine
 				}
 			s_Touching = now;
 		}
-		static bool HasBody(Collider2D c) { return c.gameObject.m_Components.Exists(x => x is Rigidbody2D); }
-		static bool Overlap(Collider2D a, Collider2D b)
+		static bool HasBody(Component c) { return c.gameObject.m_Components.Exists(x => x is Rigidbody2D); }
+		static bool Overlap(BoxCollider2D a, BoxCollider2D b)
 		{
-			Vector3 sa = a.transform.lossyScale, sb = b.transform.lossyScale;
-			Vector3 pa = a.transform.position, pb = b.transform.position;
-			float dx = Math.Abs(pa.x + a.offset.x * sa.x - pb.x - b.offset.x * sb.x), dy = Math.Abs(pa.y + a.offset.y * sa.y - pb.y - b.offset.y * sb.y);
-			return dx < (Math.Abs(a.Size.x * sa.x) + Math.Abs(b.Size.x * sb.x)) / 2 && dy < (Math.Abs(a.Size.y * sa.y) + Math.Abs(b.Size.y * sb.y)) / 2;
+			Vector3 sa = a.transform.lossyScale, sb = b.transform.lossyScale, d = a.transform.position - b.transform.position;
+			return Math.Abs(d.x) < (Math.Abs(a.size.x * sa.x) + Math.Abs(b.size.x * sb.x)) / 2 && Math.Abs(d.y) < (Math.Abs(a.size.y * sa.y) + Math.Abs(b.size.y * sb.y)) / 2;
 		}
 
 		// Awake and OnEnable for the active components of an object that has just come into the scene or become active.
@@ -164,7 +158,7 @@ namespace UnityEngine
 				Behaviour b = c as Behaviour;
 				if (b == null) continue;
 				if (b.m_OnEnabled) Disable(b);
-				if (b is MonoBehaviour) StopCoroutines((MonoBehaviour)b, x => true);
+				StopCoroutines(b);
 			}
 			foreach (Transform t in go.transform.m_Children.ToArray())
 				if (t.gameObject.m_ActiveSelf) Deactivate(t.gameObject);
@@ -188,7 +182,7 @@ namespace UnityEngine
 			{
 				Behaviour b = c as Behaviour;
 				if (b != null && b.m_OnEnabled) Disable(b);
-				if (b is MonoBehaviour) StopCoroutines((MonoBehaviour)b, x => true);
+				if (b != null) StopCoroutines(b);
 				if (b != null && b.m_Awoken) Call(b, "OnDestroy", null, false);
 				c.m_Destroyed = true;
 				c.gameObject.m_Components.Remove(c);
@@ -265,7 +259,7 @@ namespace UnityEngine
 			MethodInfo m = Method(c.GetType(), name, arg != null);
 			if (m == null) return false;
 			object r = Invoke(c, m, arg);
-			if (r is IEnumerator && c is MonoBehaviour) StartCoroutine((MonoBehaviour)c, (IEnumerator)r, name);
+			if (r is IEnumerator && c is MonoBehaviour) StartCoroutine((MonoBehaviour)c, (IEnumerator)r);
 			return true;
 		}
 
@@ -314,7 +308,7 @@ namespace UnityEngine
 		}
 
 		// Coroutines: each waits on what it yielded (null: next frame; seconds; another coroutine; an operation).
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) return null;
 			if (!owner.gameObject.activeInHierarchy)
@@ -322,7 +316,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			Coroutine co = new Coroutine { m_Owner = owner, m_Routine = routine, m_Method = method };
+			Coroutine co = new Coroutine { m_Owner = owner, m_Routine = routine };
 			s_Coroutines.Add(co);
 			Step(co);
 			return co;
@@ -337,7 +331,7 @@ namespace UnityEngine
 			co.m_Wait = y;
 			co.m_Frame = Time.frameCount;
 			if (y is WaitForSeconds) co.m_Until = Time.time + ((WaitForSeconds)y).m_Seconds;
-			else if (y is IEnumerator) co.m_Wait = StartCoroutine(co.m_Owner, (IEnumerator)y, null);
+			else if (y is IEnumerator) co.m_Wait = StartCoroutine(co.m_Owner, (IEnumerator)y);
 		}
 		static void Finish(Coroutine co) { co.m_Done = true; s_Coroutines.Remove(co); }
 		static bool Ready(Coroutine co, bool endOfFrame)
@@ -357,10 +351,10 @@ namespace UnityEngine
 			foreach (Coroutine co in s_Coroutines.ToArray())
 				if (!co.m_Done && Ready(co, endOfFrame)) Step(co);
 		}
-		internal static void StopCoroutines(MonoBehaviour owner, Predicate<Coroutine> which)
+		static void StopCoroutines(Behaviour owner)
 		{
 			foreach (Coroutine co in s_Coroutines.ToArray())
-				if (co.m_Owner == (object)owner && which(co)) Finish(co);
+				if (co.m_Owner == (object)owner) Finish(co);
 		}
 	}
 }

@@ -16,5 +16,5 @@ namespace UnityEngine
 		internal static void Reset() { s_Down.Clear(); mousePosition = Vector3.zero; }
 	}
 
-	public enum KeyCode { None = 0, Escape = 27 }
+	public enum KeyCode { Escape = 27 }
 }

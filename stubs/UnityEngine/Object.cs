@@ -1,8 +1,5 @@
 // Stands in for UnityEngine.Object: the base of every engine object (name, null-when-destroyed, Instantiate, Destroy).
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -43,36 +40,31 @@ namespace UnityEngine
 			if (go != null) go.transform.root.gameObject.m_Kept = true;
 		}
 
-		public static Object Instantiate(Object original) { return Clone.Make(original, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Clone.Make(original, parent); }
+		public static Object Instantiate(Object original) { return Clone.Make(original); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			Object o = Clone.Make(original, null);
+			Object o = Clone.Make(original);
 			Transform t = o is GameObject ? ((GameObject)o).transform : o is Component ? ((Component)o).transform : null;
 			if (t != null) { t.position = position; t.rotation = rotation; }
 			return o;
 		}
-		public static T Instantiate<T>(T original) where T : Object { return (T)Clone.Make(original, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone.Make(original, parent); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Clone.Make(original); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			return (T)Instantiate((Object)original, position, rotation);
 		}
 
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object FindObjectOfType(Type type)
+		public static T FindObjectOfType<T>() where T : Component
 		{
 			foreach (GameObject go in Engine.SceneObjects())
 			{
-				if (!go.activeInHierarchy) continue;
-				if (type == typeof(GameObject)) return go;
-				Component c = go.FindComponent(type);
-				if (c != null) return c;
+				Component c = go.activeInHierarchy ? go.FindComponent(typeof(T)) : null;
+				if (c != null) return (T)c;
 			}
 			return null;
 		}
 	}
 
 	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+	public enum HideFlags { HideInHierarchy = 1, HideAndDontSave = 61 }
 }

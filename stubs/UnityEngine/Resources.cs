@@ -8,31 +8,18 @@ namespace UnityEngine
 	{
 		static string s_Dir;
 
-		// data/ of the repo: GAME_DATA, else the first data/ found walking up from the working folder or the program's folder.
+		// The data folder: GAME_DATA, else what the host sets (data/ of the repo).
 		public static string DataDir
 		{
-			get
-			{
-				if (s_Dir != null) return s_Dir;
-				s_Dir = Environment.GetEnvironmentVariable("GAME_DATA");
-				foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
-					for (DirectoryInfo d = new DirectoryInfo(start); s_Dir == null && d != null; d = d.Parent)
-						if (Directory.Exists(Path.Combine(d.FullName, "data")) && Directory.Exists(Path.Combine(d.FullName, "src"))) s_Dir = Path.Combine(d.FullName, "data");
-				return s_Dir;
-			}
+			get { return s_Dir ?? (s_Dir = Environment.GetEnvironmentVariable("GAME_DATA")); }
 			set { s_Dir = value; }
 		}
 
+		// A text asset is the file <name>.txt of the data folder.
 		internal static TextAsset ReadText(string name)
 		{
-			string dir = DataDir;
-			if (dir == null) return null;
-			foreach (string ext in new[] { "", ".json", ".txt", ".bytes" })
-			{
-				string p = Path.Combine(dir, name + ext);
-				if (File.Exists(p)) return new TextAsset(File.ReadAllText(p)) { name = Path.GetFileName(name) };
-			}
-			return null;
+			string p = DataDir == null ? null : Path.Combine(DataDir, name + ".txt");
+			return p != null && File.Exists(p) ? new TextAsset(File.ReadAllText(p)) { name = Path.GetFileName(name) } : null;
 		}
 		internal static Object Get(string path, Type type)
 		{

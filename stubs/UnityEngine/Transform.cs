@@ -1,5 +1,4 @@
 // Stands in for UnityEngine.Transform: the parent/child tree with local and world position, rotation and scale.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 

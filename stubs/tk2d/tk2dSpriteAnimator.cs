@@ -1,17 +1,13 @@
-// Stand-in for 2D Toolkit's tk2dSpriteAnimator: keeps whether its clip is playing. No frames are drawn.
+// Stand-in for 2D Toolkit's tk2dSpriteAnimator: Play and Stop do nothing; no frames are drawn.
 using UnityEngine;
 
 public class tk2dSpriteAnimator : MonoBehaviour
 {
-	public bool Playing { get; private set; }
-
 	public void Play()
 	{
-		Playing = true;
 	}
 
 	public void Stop()
 	{
-		Playing = false;
 	}
 }
