@@ -294,8 +294,9 @@ public partial class CBoardManager : MonoBehaviour
 
 	void Update()
 	{
-		// Blocks do not fall while one is held by the finger; the drop requests gravity again.
-		if(0 < m_iReqGravityWork && false == m_bIsOnGravityWork && false == IsOnDraggingBlock)
+		// Blocks do not fall while one is held by the finger or a tool is working; the drop and the tool's end request
+		// gravity again.
+		if(0 < m_iReqGravityWork && false == m_bIsOnGravityWork && false == IsOnDraggingBlock && 0 == m_iIsOnToolMode)
 			StartCoroutine(CoGravityWork());
 	}
 

@@ -126,6 +126,29 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheHorizontalDrillTakesTheBlocksOfTheRowItWasAimedAt()
+		{
+			TestGame.ToStartScreen();
+			Player.Do("scene GameLevel 3");
+			Player.RunSeconds(3f);
+			Player.Do("send TutorialPanel(Clone) OnOK");
+			Player.Do("send ToolSlot1 OnClick");
+			Player.Do("send Drill1_Gold OnClick");
+			Player.Do("send OkPanel(Clone) OnOkButton");
+			Player.Do("send InstantMarketPanel(Clone) OnCancel");
+
+			// The row that reads 3 4 2 2 3 3 4 4: the blocks above it must not fall into it while the drill crosses.
+			List<CBlockPiece> row = new List<CBlockPiece>();
+			for (int c = 0; c < Board.m_iCols; c++) row.Add(Board.GetBlockPiece(c, 7));
+			Assert.Equal(new[] { 3, 4, 2, 2, 3, 3, 4, 4 }, row.ConvertAll(b => b.m_iBlockColor).ToArray());
+			Player.Do("send ToolSlot1 OnClick");
+			Tap(2, 7);
+			Player.RunSeconds(1f);
+			Assert.All(row, b => Assert.Null(b.m_CBlockBase));
+			Assert.Equal(64, Game.ScorePointLevel);
+		}
+
+		[Fact]
 		public void PauseTogglesSoundAndQuitReturnsToTheLobby()
 		{
 			TestGame.ToLobby();
