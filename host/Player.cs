@@ -35,6 +35,7 @@ namespace Host
 				if (s_Held != null) s_Held.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
 				Engine.Frame();
 			}
+			if (Quit) Engine.Quit();
 		}
 
 		// The finger on a 2D collider, as Unity's mouse messages and tk2d's touch have it: down on the collider whose centre

@@ -17,6 +17,7 @@ namespace Host
 				Console.Write(Player.Do(line));
 				if (Player.Scene != scene) { scene = Player.Scene; Console.WriteLine("[scene " + scene + "]"); }
 			}
+			Engine.Quit();
 			if (Player.Quit) Console.WriteLine("[quit]");
 			return 0;
 		}

@@ -179,6 +179,27 @@ namespace Tests
 			Assert.True(Shown("CostumeMarketPanel(Clone)/InfoArea/ItemStatus/InUse"));
 		}
 
+		// Body 2001 costs 4000 gold; it is worn at once, and the server hears of that only when the game quits: the next run wears it.
+		[Fact]
+		public void ACostumePutOnJustBeforeQuittingIsWornInTheNextRun()
+		{
+			TestGame.ToLobby();
+			Market("OnGoldClick");
+			Buy("Gold5 OnClick");
+			Player.Do("send ResultBuyGoldPanel(Clone) OnContinueButton");
+			TryOn("OnBodyTabButton", 2001);
+			Buy("CostumeMarketPanel(Clone) OnBuyButton");
+			Player.Do("send OkPanel(Clone) OnOkButton");
+			Player.Do("key Escape");
+			Player.Do("send QuitGamePanel(Clone) OnQuitButton");
+			Assert.True(Player.Quit);
+
+			TestGame.Boot();
+			KakaoNativeExtension.Login(() => { }, (code, message) => { });
+			Assert.True(TestGame.RunUntil("UI Root/GameConnect"));
+			Assert.Equal(2001, CCostumeManager.Instance.m_CharacterCostume.Body.inUsed);
+		}
+
 		// The store sells 10 diamonds once a test has set it paid; bag 3003 (100015) then costs 15 of them and no gold.
 		[Fact]
 		public void ACostumePricedAbove100000IsPaidInDiamonds()

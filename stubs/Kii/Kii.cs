@@ -38,6 +38,7 @@ namespace KiiCorp.Cloud.Storage
 		public KiiServerCodeExecResult Execute(KiiServerCodeEntryArgument args)
 		{
 			JToken returned;
+			UnityEngine.Debug.Log("[server] " + m_Name);
 			try { returned = GameServer.ServerCode.Execute(m_Name, KiiUser.CurrentUser == null ? null : KiiUser.CurrentUser.m_User, args.m_Args); GameServer.ServerCode.Save(); }
 			catch (CloudException) { throw; }
 			catch (Exception e) { throw new CloudException(400, "{\"errorCode\":\"SERVER_CODE_ERROR\",\"message\":" + JsonConvert.ToString(e.Message) + "}"); }

@@ -14,6 +14,7 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Object, float>> s_Doomed = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
 		static int s_FillDepth;
+		static bool s_QuitSent;
 
 		internal static void Register(GameObject go) { s_All.Add(go); }
 
@@ -65,6 +66,7 @@ namespace UnityEngine
 			Input.Reset();
 			Application.Reset();
 			Random.InitState(1);
+			s_QuitSent = false;
 		}
 
 		// One frame: pending scene load, Start, Update, coroutines, LateUpdate, end of frame, destroys.
@@ -88,6 +90,13 @@ namespace UnityEngine
 			foreach (KeyValuePair<Object, float> d in s_Doomed.ToArray())
 				if (d.Value <= Time.time + 1e-4f) { s_Doomed.Remove(d); DestroyNow(d.Key); }
 			Input.EndFrame();
+		}
+		// The game closing (Application.Quit, or the player closing it): every live script gets OnApplicationQuit, once.
+		public static void Quit()
+		{
+			if (s_QuitSent) return;
+			s_QuitSent = true;
+			foreach (Behaviour b in LiveBehaviours()) if (Alive(b)) Call(b, "OnApplicationQuit", null, false);
 		}
 		static bool Alive(Behaviour b) { return !b.IsGone && b.m_Enabled && b.gameObject.activeInHierarchy; }
 		static List<Behaviour> LiveBehaviours()
