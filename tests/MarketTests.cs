@@ -194,8 +194,9 @@ namespace Tests
 			Player.Do("send QuitGamePanel(Clone) OnQuitButton");
 			Assert.True(Player.Quit);
 
+			string token = PlayerPrefs.GetString("UUID");
 			TestGame.Boot();
-			KakaoNativeExtension.Login(() => { }, (code, message) => { });
+			PlayerPrefs.SetString("UUID", token);
 			Assert.True(TestGame.RunUntil("UI Root/GameConnect"));
 			Assert.Equal(2001, CCostumeManager.Instance.m_CharacterCostume.Body.inUsed);
 		}
