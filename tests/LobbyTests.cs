@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using Host;
 using JsonOrg;
 using KiiCorp.Cloud.Storage;
@@ -256,18 +258,29 @@ namespace Tests
 			Assert.True(CConfigEx.Instance.BGM);
 		}
 
+		// The server knows the codes of the coupons file that GAME_COUPONS names: a good one gives its gift once, an unknown one
+		// nothing.
 		[Fact]
-		public void AnUnknownCouponCodeIsCheckedByTheServerAndShowsItsMessage()
+		public void ACouponGivesItsGiftOnceAndAnUnknownCodeIsNotFound()
 		{
+			string file = Path.Combine(Path.GetTempPath(), "game-tests-coupons.json");
+			File.WriteAllText(file, "{\"GOLD5000\": {\"Gold\": 5000}}");
+			Environment.SetEnvironmentVariable("GAME_COUPONS", file);
 			TestGame.ToLobby();
-			Player.Do("send MenuSlot4 OnClick");
-			Player.Do("send OptionPanel(Clone) OnCoupon");
-			Player.Do("type CouponInput NOSUCHCODE");
-			Player.Do("send CouponPanel(Clone) OnOkButton");
-			Player.RunSeconds(1f);
-			Assert.False(Shown("UI Root/CouponPanel(Clone)"));
-			Assert.Equal("쿠폰 에러", Text("UI Root/OkPanel(Clone)/TitleLabel"));
-			Assert.Equal("잘못되었거나 만료된 쿠폰입니다.", Text("UI Root/OkPanel(Clone)/MessageLabel"));
+			string[][] tries = { new[] { "GOLD5000", "선물이 지급되었습니다." }, new[] { "GOLD5000", "이미 쿠폰을 사용하셨습니다." },
+				new[] { "NOSUCHCODE", "잘못되었거나 만료된 쿠폰입니다." } };
+			foreach (string[] t in tries)
+			{
+				Player.Do("send MenuSlot4 OnClick");
+				Player.Do("send OptionPanel(Clone) OnCoupon");
+				Player.Do("type CouponInput " + t[0]);
+				Player.Do("send CouponPanel(Clone) OnOkButton");
+				Player.RunSeconds(1f);
+				Assert.False(Shown("UI Root/CouponPanel(Clone)"));
+				Assert.Equal(t[1], Text("UI Root/OkPanel(Clone)/MessageLabel"));
+				Assert.Equal("6 000", Text("UI Root/HudPanelLobby/GoldGauge/GoldLabel"));
+				Player.Do("send OkPanel(Clone) OnOkButton");
+			}
 		}
 
 		// A code of four characters or fewer is refused without asking the server; a cancelled entry does nothing.

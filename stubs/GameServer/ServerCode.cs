@@ -150,7 +150,7 @@ namespace GameServer
 				return LevelComplete(user, args, now);
 
 			case "CouponCheck":
-				return "coupon not found";	// this server has no coupons
+				return CouponCheck(user, (string)args["CouponName"], now);
 
 			case "Consume":
 				return Consume(user, (string)args["productId"], (string)args["orderId"], now);
@@ -349,6 +349,20 @@ namespace GameServer
 			JObject payload = user.Payload(now);
 			payload["resultLevelComplete"] = JsonConvert.SerializeObject(new { items = given });
 			return payload;
+		}
+
+		// A code of the coupons file that GAME_COUPONS names ({"<code>": {"Gold", "Diamond", "Heart"}}; none by default), once
+		// for each player: its gift is added to the player's own.
+		static JToken CouponCheck(ServerUser user, string code, long now)
+		{
+			string file = Environment.GetEnvironmentVariable("GAME_COUPONS");
+			JObject gift = string.IsNullOrEmpty(file) || code == null ? null : JObject.Parse(File.ReadAllText(file))[code] as JObject;
+			if (gift == null) return "coupon not found";
+			if (!user.Coupons.Add(code)) return "coupon used";
+			user.Gold += (int?)gift["Gold"] ?? 0;
+			user.Diamond += (int?)gift["Diamond"] ?? 0;
+			user.Heart += (int?)gift["Heart"] ?? 0;
+			return user.Payload(now);
 		}
 
 		// Credits a paid store order once: the diamonds are the count that ends the product id ("....<count>").

@@ -59,6 +59,7 @@ namespace GameServer
 		internal readonly Slot[] Slots = new Slot[SlotCount];
 		internal readonly JObject Costume = new JObject();
 		internal readonly HashSet<string> Invited = new HashSet<string>();
+		internal readonly HashSet<string> Coupons = new HashSet<string>();	// the coupon codes used
 
 		// A new user starts with the client's defaults of CServerSet, two open tool slots, none of each booster the config
 		// sells, and the free costume of each part.
