@@ -237,13 +237,16 @@ public class CFriendManager
 	}
 
 	/// <summary>
-	/// Turns the game messages loaded from Kakao into the inbox (CUserInfo.m_UserMessage).
+	/// Turns the game messages loaded from Kakao into the inbox (CUserInfo.m_UserMessage); those from someone who is no
+	/// longer a friend are left out.
 	/// </summary>
 	public IEnumerator CoProcessGameRequests()
 	{
 		CUserInfo.Instance.m_UserMessage.Clear();
 		foreach(KakaoMessage kakaoMessage in CKakaoManager.Instance.m_lstKakaoMessage)
 		{
+			if(false == m_mapFriendInfoEx.ContainsKey(kakaoMessage.senderId))
+				continue;
 			CMessage message = new CMessage();
 			message.messageId = kakaoMessage.messageId;
 			message.sendId = kakaoMessage.senderId;

@@ -91,6 +91,20 @@ namespace Tests
 			Assert.False(Shown("LobbyMenu/MenuSlot1/icon/back"));
 		}
 
+		// A message from someone who is not a friend (one who left the game) is left out; the friends' rows show and work.
+		[Fact]
+		public void AMessageFromSomeoneNotAFriendIsLeftOutOfTheInbox()
+		{
+			Connect(Message("m1", "200", "Ann", "send"), Message("m2", "999", "Gone", "send"), Message("m3", "201", "Bob", "req"));
+			CUserInfo.Instance.HeartCount = 4;
+			OpenInbox();
+			Player.RunSeconds(5f);
+			Assert.Equal(new[] { "Ann", "Bob" }, InboxNames());
+			Player.Do("send MessageArea(Clone) OnClickedGetButton");
+			Assert.Equal(5, CUserInfo.Instance.HeartCount);
+			Assert.Equal(new[] { "Bob" }, InboxNames());
+		}
+
 		[Fact]
 		public void WithFullHeartsAReceivedHeartWaitsInTheInbox()
 		{
