@@ -372,11 +372,11 @@ public class CBlockBase : MonoBehaviour {
 		int idx = 0;
 		// Colors not listed here keep index 0 and use the first hit effect.
 		switch(m_CBlockPiece.m_iBlockColor) {
-		case 1: 	idx = 0; 	break;
-		case 2: 	idx = 1; 	break;
-		case 3: 	idx = 2; 	break;
-		case 4: 	idx = 3; 	break;
-		case 5: 	idx = 4; 	break;
+		case (int)CBlockPiece.eBlockColor.eBlue: 	idx = 0; 	break;
+		case (int)CBlockPiece.eBlockColor.eRed: 	idx = 1; 	break;
+		case (int)CBlockPiece.eBlockColor.eMagenta: idx = 2; 	break;
+		case (int)CBlockPiece.eBlockColor.eYellow: 	idx = 3; 	break;
+		case (int)CBlockPiece.eBlockColor.eGreen: 	idx = 4; 	break;
 		}
 		
 		Vector3 pos = transform.position;
@@ -564,11 +564,11 @@ public class CBlockBase : MonoBehaviour {
 		Vector3 pos = transform.position;
 		Quaternion rot = transform.rotation;
 		switch(m_CBlockPiece.m_iBlockColor) {
-		case 1: 	idx = 0; 	break;
-		case 2: 	idx = 1; 	break;
-		case 3: 	idx = 2; 	break;
-		case 4: 	idx = 3; 	break;
-		case 5: 	idx = 4; 	break;
+		case (int)CBlockPiece.eBlockColor.eBlue: 	idx = 0; 	break;
+		case (int)CBlockPiece.eBlockColor.eRed: 	idx = 1; 	break;
+		case (int)CBlockPiece.eBlockColor.eMagenta: idx = 2; 	break;
+		case (int)CBlockPiece.eBlockColor.eYellow: 	idx = 3; 	break;
+		case (int)CBlockPiece.eBlockColor.eGreen: 	idx = 4; 	break;
 		}
 		
 		// show effect
@@ -587,12 +587,12 @@ public class CBlockBase : MonoBehaviour {
 			switch(m_CBlockPiece.m_iBlockColor) {
 			// Colorless stones show no hit effect. The return also skips the sound, unlike iron
 			// and spider blocks.
-			case 0: 	return;
-			case 1: 	PoolManager.Pools["Effect"].Spawn(CBoardManager.THIS.m_fxHit[0], pos, Quaternion.identity); 	break;
-			case 2: 	PoolManager.Pools["Effect"].Spawn(CBoardManager.THIS.m_fxHit[1], pos, Quaternion.identity); 	break;
-			case 3: 	PoolManager.Pools["Effect"].Spawn(CBoardManager.THIS.m_fxHit[2], pos, Quaternion.identity); 	break;
-			case 4: 	PoolManager.Pools["Effect"].Spawn(CBoardManager.THIS.m_fxHit[3], pos, Quaternion.identity); 	break;
-			case 5: 	PoolManager.Pools["Effect"].Spawn(CBoardManager.THIS.m_fxHit[4], pos, Quaternion.identity); 	break;
+			case (int)CBlockPiece.eBlockColor.eNone: 	return;
+			case (int)CBlockPiece.eBlockColor.eBlue: 	PoolManager.Pools["Effect"].Spawn(CBoardManager.THIS.m_fxHit[0], pos, Quaternion.identity); 	break;
+			case (int)CBlockPiece.eBlockColor.eRed: 	PoolManager.Pools["Effect"].Spawn(CBoardManager.THIS.m_fxHit[1], pos, Quaternion.identity); 	break;
+			case (int)CBlockPiece.eBlockColor.eMagenta: PoolManager.Pools["Effect"].Spawn(CBoardManager.THIS.m_fxHit[2], pos, Quaternion.identity); 	break;
+			case (int)CBlockPiece.eBlockColor.eYellow: 	PoolManager.Pools["Effect"].Spawn(CBoardManager.THIS.m_fxHit[3], pos, Quaternion.identity); 	break;
+			case (int)CBlockPiece.eBlockColor.eGreen: 	PoolManager.Pools["Effect"].Spawn(CBoardManager.THIS.m_fxHit[4], pos, Quaternion.identity); 	break;
 			}
 			break;
 			

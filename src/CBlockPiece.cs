@@ -12,6 +12,17 @@ using PathologicalGames;
 /// </summary>
 public class CBlockPiece
 {
+    // The colour numbers of m_iBlockColor.
+    public enum eBlockColor
+    {
+        eNone = 0,
+        eBlue,
+        eRed,
+        eMagenta,
+        eYellow,
+        eGreen,
+    };
+
     public enum eBlockType
     {
         eVoid = -1,

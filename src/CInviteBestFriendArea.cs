@@ -94,7 +94,7 @@ public class CInviteBestFriendArea : MonoBehaviour {
 		}
 		m_bOnclickBestFriendInvite = true;
 		
-		CLobbyManager.THIS.IResultFriendInvitePanel_kakao.SetMode((int)CResultFriendInvitePanel.ResultFriendInMode.bestfriend);
+		CLobbyManager.THIS.IResultFriendInvitePanel_kakao.SetMode(CResultFriendInvitePanel.ResultFriendInMode.bestfriend);
 		CLobbyManager.THIS.IResultFriendInvitePanel_kakao.FriendName = m_InvitableFriendInfos.name;
 		
 		yield return StartCoroutine(CCoFuncEx.CoShowResultFriendInvitePanel(CLobbyManager.THIS.IResultFriendInvitePanel_kakao));
@@ -198,7 +198,7 @@ public class CInviteBestFriendArea : MonoBehaviour {
 					}
 
                     // The invite menu slot is hidden after a best-friend reward.
-                    CLobbyManager.THIS.m_CLobbyMenu.m_MenuSlots[7].gameObject.SetActive(false);
+                    CLobbyManager.THIS.m_CLobbyMenu.m_MenuSlots[(int)CLobbyMenu.ESlotKind.invite].gameObject.SetActive(false);
 					CLobbyManager.THIS.ReqShowPanel(CLobbyManager.THIS.ICompleteInvitePanel.gameObject, true, false);
 				}
 				// The best-friend panel closes on any successful send, in either mode.

@@ -5,6 +5,9 @@ using UnityEngine;
 /// clicks to panels.
 /// </summary>
 public class CLobbyMenu : MonoBehaviour {
+	// The slots that the code names: 7 is the best-friend invite.
+	public enum ESlotKind { invite = 7 }
+
 	public CMenuSlot[] m_MenuSlots;
 	
 	Vector3 m_posShow = Vector3.zero;

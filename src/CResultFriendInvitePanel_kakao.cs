@@ -52,6 +52,11 @@ public class CResultFriendInvitePanel_kakao : MonoBehaviour
         }
     }
 
+    public void SetMode( CResultFriendInvitePanel.ResultFriendInMode mode )
+    {
+        SetMode( (int)mode );
+    }
+
     public string FriendName
     {
         set

@@ -1,36 +1,17 @@
-using System.Globalization;
 using Host;
-using UnityEngine;
 using Xunit;
+using static Tests.TestGame;
 
 namespace Tests
 {
-	// The level board, played with the finger (host lines touch / mouse / release) on levels opened as Unity's editor can.
+	// The level board, played with the finger (host lines touch / mouse / release) on levels opened as Unity's editor can,
+	// which lets any level be opened at once; LevelFlowTests go in by the lobby's door.
 	public class BoardTests
 	{
 		static CBoardManager Board { get { return CBoardManager.THIS; } }
 		static CGameManager Game { get { return CGameManager.THIS; } }
 
-		// Until the lobby's way in is joined, the level is opened as Unity's editor can, once the start screen has signed in.
-		static void OpenLevel(int iLevelNo)
-		{
-			TestGame.ToStartScreen();
-			Player.Do("scene GameLevel " + iLevelNo);
-			Player.RunSeconds(3f);
-			Player.Do("send TutorialPanel(Clone) OnOK");
-			Player.RunSeconds(1f);
-		}
-
-		static string At(Vector3 p) { return string.Format(CultureInfo.InvariantCulture, "{0} {1}", p.x, p.y); }
-		static Vector3 Cell(int iCol, int iRow) { return Board.m_LevelBoard.transform.TransformPoint(Board.GetGridPos(iCol, iRow)); }
 		static CBlockPiece Block(int iCol, int iRow) { return Board.GetBlockPiece(iCol, iRow); }
-
-		static void Tap(int iCol, int iRow)
-		{
-			Player.Do("touch " + At(Cell(iCol, iRow)));
-			Player.Do("release");
-			Player.RunSeconds(2f);
-		}
 
 		static void Drag(int iCol, int iRow, int iColTo, int iRowTo)
 		{
@@ -110,16 +91,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void MeetingTheMissionOpensTheLevelCompletePanel()
-		{
-			OpenLevel(1);
-			Tap(0, 9);
-			Player.RunSeconds(10f);
-			Assert.True(Game.LevelCompleted);
-			Assert.Contains("LevelCompletePanel", Player.Show());
-		}
-
-		[Fact]
 		public void ObstaclesActBetweenMoves()
 		{
 			OpenLevel(3);
@@ -139,22 +110,6 @@ namespace Tests
 			Player.RunSeconds(3f);
 			Assert.True(4 <= Board.m_iBlockCount_Dump);
 			Assert.Equal(4, Game.QuakeLeftCount);
-		}
-
-		[Fact]
-		public void RunningOutOfMovesOpensTheNoMovePanelThenFailure()
-		{
-			OpenLevel(1);
-			Tap(0, 8);
-			Tap(2, 8);
-			Tap(4, 8);
-			Assert.Equal(0, Game.LeftMoves);
-			Assert.Contains("NoMovePanel(Clone)", Player.Show());
-			Player.Do("send NoMovePanel(Clone) OnCancel");
-			Player.RunSeconds(1f);
-			string screen = Player.Show();
-			Assert.DoesNotContain("NoMovePanel(Clone)", screen);
-			Assert.Contains("LevelFailedPanel(Clone)", screen);
 		}
 
 		[Fact]

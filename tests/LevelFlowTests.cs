@@ -1,8 +1,7 @@
 using System.Collections.Generic;
-using System.Globalization;
 using Host;
-using UnityEngine;
 using Xunit;
+using static Tests.TestGame;
 
 namespace Tests
 {
@@ -13,35 +12,6 @@ namespace Tests
 		static CBoardManager Board { get { return CBoardManager.THIS; } }
 		static CGameManager Game { get { return CGameManager.THIS; } }
 		static string Screen { get { return Player.Show(); } }
-
-		static string At(Vector3 p) { return string.Format(CultureInfo.InvariantCulture, "{0} {1}", p.x, p.y); }
-		static Vector3 Cell(int iCol, int iRow) { return Board.m_LevelBoard.transform.TransformPoint(Board.GetGridPos(iCol, iRow)); }
-
-		static void Tap(int iCol, int iRow)
-		{
-			Player.Do("touch " + At(Cell(iCol, iRow)));
-			Player.Do("release");
-			Player.RunSeconds(2f);
-		}
-
-		// The door of level 1 opens its start panel; its ok goes through the loading scene.
-		static void OpenLevel1()
-		{
-			Player.Do("mouse -360 -40");
-			Player.Do("send Floor1 OnClick");
-			Player.RunSeconds(3f);
-			Player.Do("send OpenLevelPanel(Clone) OnOk");
-			Player.RunSeconds(3f);
-		}
-
-		// Then closes the level's tutorial, and play begins.
-		static void PlayLevel1()
-		{
-			OpenLevel1();
-			Assert.Equal("GameLevel", Player.Scene);
-			Player.Do("send TutorialPanel(Clone) OnOK");
-			Player.RunSeconds(1f);
-		}
 
 		// Level 1's three moves spent on pairs that score too little to meet its mission.
 		static void SpendAllMoves()
@@ -128,10 +98,7 @@ namespace Tests
 		[Fact]
 		public void TheHorizontalDrillTakesTheBlocksOfTheRowItWasAimedAt()
 		{
-			TestGame.ToStartScreen();
-			Player.Do("scene GameLevel 3");
-			Player.RunSeconds(3f);
-			Player.Do("send TutorialPanel(Clone) OnOK");
+			OpenLevel(3);
 			Player.Do("send ToolSlot1 OnClick");
 			Player.Do("send Drill1_Gold OnClick");
 			Player.Do("send OkPanel(Clone) OnOkButton");

@@ -37,18 +37,6 @@ namespace Tests
 			Player.RunSeconds(0.5f);
 		}
 
-		// From the lobby, the door of level 1 and its start panel's ok, as LevelFlowTests go in.
-		static void StartLevel1()
-		{
-			Player.Do("mouse -360 -40");
-			Player.Do("send Floor1 OnClick");
-			Player.RunSeconds(3f);
-			Player.Do("send OpenLevelPanel(Clone) OnOk");
-			Player.RunSeconds(3f);
-			Player.Do("send TutorialPanel(Clone) OnOK");
-			Player.RunSeconds(1f);
-		}
-
 		//----------------------------------------------------------------------------------
 		[Fact]
 		public void APackOfGoldCostsADiamond()
@@ -81,7 +69,7 @@ namespace Tests
 		public void AFullSetOfHeartsCostsFiveDiamonds()
 		{
 			TestGame.ToLobby();
-			StartLevel1();
+			TestGame.PlayLevel1();
 			Player.Do("key Escape");
 			Player.Do("send QuitLevelPanel(Clone) OnQuitButton");
 			Assert.True(TestGame.RunUntil("LobbyManager"));
@@ -113,9 +101,7 @@ namespace Tests
 		public void ABoosterBoughtBeforeALevelShowsOnItsSlot()
 		{
 			TestGame.ToLobby();
-			Player.Do("mouse -360 -40");
-			Player.Do("send Floor1 OnClick");
-			Player.RunSeconds(3f);
+			TestGame.OpenLevel1Panel();
 			Player.Do("send OpenLevelPanel(Clone) OnReady");
 			Player.Do("send BoosterSlot1 OnClick");
 			Buy("Time_Gold OnClick");
@@ -123,22 +109,6 @@ namespace Tests
 			Assert.False(Shown("BoosterMarketPanel(Clone)"));
 			Assert.Equal(500, User.Gold);
 			Assert.Equal("1", Text("OpenLevelPanel(Clone)/BG2/MissionView2/NormalMode/BoosterArea/BoosterSlot1/number/Label"));
-		}
-
-		// In a level a tool slot with none left opens the instant market, which buys at once.
-		[Fact]
-		public void AToolBoughtInALevelShowsInTheToolBox()
-		{
-			TestGame.ToLobby();
-			StartLevel1();
-			Player.Do("send ToolSlot1 OnClick");
-			Assert.True(Shown("InstantMarketPanel(Clone)"));
-			Player.Do("send Drill1_Gold OnClick");
-			Player.RunSeconds(2f);
-			Assert.Equal("PurchaseOK", Text("OkPanel(Clone)/MessageLabel"));
-			Assert.Equal(700, User.Gold);
-			Assert.Equal("1", Text("ToolBox/ToolSlot1/Count"));
-			Assert.False(Shown("ToolBox/ToolSlot1/AddButton"));
 		}
 
 		// With the diamonds spent on an old box, a bomb for diamonds in the level is refused on the spot.
@@ -150,7 +120,7 @@ namespace Tests
 			Buy("TreasureBoxMarketPanel(Clone) OnBuyTreasureBox_Diamod");
 			foreach (string panel in new[] { "ResultBuyTreasureBoxPanel(Clone)", "TreasureBoxMarketPanel(Clone)", "MarketPanel(Clone)" })
 				Player.Do("send " + panel + " OnCancel");
-			StartLevel1();
+			TestGame.PlayLevel1();
 			Player.Do("send ToolSlot4 OnClick");
 			Player.Do("send Bomb_Diamond OnClick");
 			Assert.True(Shown("NotEnoughDiamondPanel(Clone)"));

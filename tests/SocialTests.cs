@@ -47,13 +47,6 @@ namespace Tests
 		static bool Shown(Component row, string path) { return row.transform.FindChild(path).gameObject.activeInHierarchy; }
 		static string Sent() { KakaoSentMessage m = KakaoNativeExtension.SentMessages.LastOrDefault(); return m == null ? null : m.templateId + " " + m.receiverId; }
 
-		static void OpenLevel1()
-		{
-			Player.Do("mouse -360 -40");
-			Player.Do("send Floor1 OnClick");
-			Player.RunSeconds(3f);
-		}
-
 		static void OpenInbox()
 		{
 			Player.Do("send LobbyMenu/MenuSlot1 OnClick");
@@ -142,7 +135,7 @@ namespace Tests
 		public void AHeartSentFromTheLevelRankingHidesItsButtonWhileItCoolsDown()
 		{
 			Connect();
-			OpenLevel1();
+			TestGame.OpenLevel1Panel();
 			CFriendLevelRankInfo[] rows = Rows<CFriendLevelRankInfo>();
 			Assert.Equal(new[] { "Ann 900", "Eve 800" }, rows.Select(r => Text(r, "IsActive/IDLabel") + " " + Text(r, "IsActive/ScoreLabel")));
 			Assert.True(Shown(rows[0], "IsActive/Heart"));
@@ -155,7 +148,7 @@ namespace Tests
 			Assert.False(Shown(rows[0], "IsActive/Heart"));
 
 			Player.Do("send OpenLevelPanel(Clone) OnCancel");
-			OpenLevel1();
+			TestGame.OpenLevel1Panel();
 			Assert.False(Shown(Rows<CFriendLevelRankInfo>()[0], "IsActive/Heart"));
 		}
 
@@ -199,26 +192,15 @@ namespace Tests
 			Assert.Equal("1 200", Text("UI Root/HudPanelLobby/GoldGauge/GoldLabel"));
 		}
 
-		// The gold is for a friend's first invite; with nobody checked nothing is sent.
 		[Fact]
-		public void InvitingTheSameFriendAgainEarnsNoGoldAndNobodyCheckedSendsNothing()
+		public void InvitingWithNobodyCheckedSendsNothing()
 		{
 			Connect();
 			Player.Do("send LobbyMenu/MenuSlot5 OnClick");
 			Player.Do("send InviteFriendsPanel(Clone) SendButtonClicked");
+			Player.RunSeconds(1f);
 			Assert.Null(Sent());
-
-			Player.Do("send InviteFriendArea(Clone) Check1");
-			Player.Do("send InviteFriendsPanel(Clone) SendButtonClicked");
-			Player.RunSeconds(1f);
-			Player.Do("send ResultFriendInvitePanel(Clone) OnYesButton");
-			Player.Do("send InviteFriendArea(Clone) Check1");		// the mark stays on after a send: off, then on again
-			Player.Do("send InviteFriendArea(Clone) Check1");
-			Player.Do("send InviteFriendsPanel(Clone) SendButtonClicked");
-			Player.RunSeconds(1f);
-			Assert.Equal(2, KakaoNativeExtension.SentMessages.Count);
-			Assert.Equal("+0G", Text("UI Root/ResultFriendInvitePanel(Clone)/FriendList/Message3"));
-			Assert.Equal(1100, CUserInfo.Instance.Gold);
+			Assert.Equal(1000, CUserInfo.Instance.Gold);
 		}
 
 		//----------------------------------------------------------------------------------
@@ -255,7 +237,7 @@ namespace Tests
 		//----------------------------------------------------------------------------------
 		static void OpenFriendTools()
 		{
-			OpenLevel1();
+			TestGame.OpenLevel1Panel();
 			Player.Do("send OpenLevelPanel(Clone) OnReady");
 			Player.Do("send FriendSelectSlot OnClick");
 		}

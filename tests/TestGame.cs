@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using Host;
@@ -66,6 +67,52 @@ namespace Tests
 			Player.Do("send GameStartManager DoKakaoButton");
 			Assert.True(RunUntil("LobbyManager"), "no lobby");
 			Player.RunSeconds(1f);
+		}
+
+		// A level opened as Unity's editor can, once the start screen has signed in, with its tutorial closed.
+		public static void OpenLevel(int iLevelNo)
+		{
+			ToStartScreen();
+			Player.Do("scene GameLevel " + iLevelNo);
+			Player.RunSeconds(3f);
+			Player.Do("send TutorialPanel(Clone) OnOK");
+			Player.RunSeconds(1f);
+		}
+
+		// From the lobby, the door of level 1 opens its start panel.
+		public static void OpenLevel1Panel()
+		{
+			Player.Do("mouse -360 -40");
+			Player.Do("send Floor1 OnClick");
+			Player.RunSeconds(3f);
+		}
+
+		// Then its ok goes through the loading scene.
+		public static void OpenLevel1()
+		{
+			OpenLevel1Panel();
+			Player.Do("send OpenLevelPanel(Clone) OnOk");
+			Player.RunSeconds(3f);
+		}
+
+		// Then closes the level's tutorial, and play begins.
+		public static void PlayLevel1()
+		{
+			OpenLevel1();
+			Assert.Equal("GameLevel", Player.Scene);
+			Player.Do("send TutorialPanel(Clone) OnOK");
+			Player.RunSeconds(1f);
+		}
+
+		// A board cell's place on the screen, as the host's touch line takes it, and a tap there.
+		public static string At(Vector3 p) { return string.Format(CultureInfo.InvariantCulture, "{0} {1}", p.x, p.y); }
+		public static Vector3 Cell(int iCol, int iRow) { return CBoardManager.THIS.m_LevelBoard.transform.TransformPoint(CBoardManager.THIS.GetGridPos(iCol, iRow)); }
+
+		public static void Tap(int iCol, int iRow)
+		{
+			Player.Do("touch " + At(Cell(iCol, iRow)));
+			Player.Do("release");
+			Player.RunSeconds(2f);
 		}
 	}
 }
