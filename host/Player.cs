@@ -93,7 +93,7 @@ namespace Host
 			sb.Append(' ', depth * 2).Append(t.name);
 			foreach (Component c in t.GetComponents<Component>())
 			{
-				string s = Prop(c, "text");
+				string s = Prop(c, "text") ?? Prop(c, "value");
 				if (!string.IsNullOrEmpty(s)) sb.Append(" \"").Append(s.Replace("\n", "\\n")).Append('"');
 				s = Prop(c, "sprite2D") ?? Prop(c, "sprite") ?? Prop(Get(c, "CurrentSprite"), "name");
 				if (!string.IsNullOrEmpty(s)) sb.Append(" [").Append(s).Append(']');
