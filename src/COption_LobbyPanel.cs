@@ -334,6 +334,7 @@ public class COption_LobbyPanel : MonoBehaviour
                 if (e == null)
                 {
                     Debug.Log("CoLeaveGameButton : KiiCorp.Cloud.Storage.KiiUser.CurrentUser.Delete : OK");
+                    CServerKiiLogin.Instance.IsLogined = false;
                     Application.LoadLevel(0);
                 }
                 else

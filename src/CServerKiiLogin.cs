@@ -96,6 +96,7 @@ public class CServerKiiLogin : MonoBehaviour
             if (false == CServerConnect.IsKiiConnected())
             {
                 Debug.Log("[ERR] CServerKiiLogin : CoLogin : !CServerConnect.IsKiiConnected()");
+                IsOnLoginAccess = false;
                 yield break;
             }
         }
@@ -113,6 +114,7 @@ public class CServerKiiLogin : MonoBehaviour
         }
         else
         {
+            time = 0;
             yield return StartCoroutine(GuestLogin());
         }
 
@@ -120,6 +122,8 @@ public class CServerKiiLogin : MonoBehaviour
         {
             yield return new WaitForSeconds(0.1f);
         }
+
+        IsOnLoginAccess = false;
 
     } //CoLogin end
 
@@ -216,6 +220,9 @@ public class CServerKiiLogin : MonoBehaviour
             }
             yield return new WaitForSeconds(0.25f);
         }
+
+        if (false == CKakaoManager.Instance.m_bOnLocalUserComplete)
+            yield break;
 
         KiiUser.LogIn(KakaoLocalUser.Instance.userId, KakaoLocalUser.Instance.userId,
             (KiiUser user, Exception e) =>

@@ -226,7 +226,15 @@ public class CServerManager : MonoBehaviour  {
             yield break;
         }
 
-        // On success the payload is read directly from returnedValue, with no content check.
+        // A refusal comes back as a plain text instead of the user info.
+        string strResult = serverResult.joResult.GetString("returnedValue");
+        if (false == strResult.Contains("UserInfo"))
+        {
+            ItemUpgradeError = strResult;
+            OnItemUpgrade = false;
+            yield break;
+        }
+
         serverResult.joResult = serverResult.joResult.GetJsonObject("returnedValue");
         CUserInfo.Instance.UpdateUserInfo(serverResult.joResult);
 
@@ -1362,8 +1370,8 @@ public class CServerManager : MonoBehaviour  {
     {
         CoHeartMessageResult = false;
         CoHeartMessageTryCount = 0;
-        // Retries every 3 s. The loop ends on a "success" reply, or when no result was stored for
-        // the call. The try count only grows, so the retry branch is always taken otherwise.
+        // Retries every 3 s, at most 3 times. The loop ends on a "success" reply, when no result
+        // was stored for the call, or when the retries are used up.
         while (true)
         {
             Debug.Log(string.Format("CoHeartMessage : Id={0}, Mode={1}, TryCount={2}", strFriendName, strMode, CoHeartMessageTryCount));
@@ -1371,6 +1379,7 @@ public class CServerManager : MonoBehaviour  {
             JsonObject joUpdate = new JsonObject();
             joUpdate.Put("FriendUserName", strFriendName);
             joUpdate.Put("SendContents", "Heart" + strMode);
+            AppendServerUpdateData(ref joUpdate);
 
             int iServerCallId = GetNextServerCallId();
 
@@ -1399,8 +1408,7 @@ public class CServerManager : MonoBehaviour  {
                 {
                     string strResult = serverResult.joResult.GetString("returnedValue");
 
-                    // Pending data is cleared on any reply read here, although nothing was
-                    // appended to this request.
+                    // Pending data went with this request; it is cleared on any reply read here.
                     ClearServerUpdateData();
 
                     if (true == strResult.Contains("success"))
@@ -1414,7 +1422,7 @@ public class CServerManager : MonoBehaviour  {
 
             if (false == CoHeartMessageResult)
             {
-                if (0 <= CoHeartMessageTryCount)
+                if (3 > CoHeartMessageTryCount)
                 {
                     Debug.Log("CoHeartMessage : Retry=" + CoHeartMessageTryCount);
                     CoHeartMessageTryCount++;

@@ -359,6 +359,7 @@ public class CUserInfo
                             // locally.
                             CInventory.Instance.m_UserItemData.InventorySize = 15;
                             CInventory.Instance.m_UserItemData.Data.Clear();
+                            CInventory.Instance.m_UserItemData.BoosterData.Clear();
                             CInventory.Instance.m_UserItemData.mapBoosterData.Clear();
 
                             for (int iIndex = 0; iIndex < joArg.GetJsonObject("ItemInfo").Length(); iIndex++)
@@ -767,10 +768,12 @@ public class CUserInfo
 					if( lElapseTime > c_lHeartRechargeTerm )
 					{
 						// Example: 65 minutes elapsed gives 2 hearts, with 5 minutes left over.
-						// The count can exceed 5, since nothing clamps it here.
+						// The count stops at 5.
 						long lChargeRate = lElapseTime / c_lHeartRechargeTerm;
 						long lIncludeTime = lElapseTime % c_lHeartRechargeTerm;
 						HeartCount += (int)lChargeRate;
+						if( 5 < HeartCount )
+							HeartCount = 5;
 
 						if( 5 > HeartCount )
 						{

@@ -187,8 +187,9 @@ namespace Tests
 			Assert.False(OpenUpgrade(2));
 			Assert.NotNull(Find("UI Root/UpgradePanel(Clone)/Impossible"));
 			Assert.NotNull(Find("UI Root/UpgradePanel(Clone)/Gold/Button"));
-			// Asked all the same, the server refuses and the panel says so.
+			// Asked all the same, the server refuses (a plain text for the profile) and the panel says so.
 			Upgrade();
+			Assert.False(CServerManager.Instance.OnItemUpgrade);
 			Assert.Equal(Localization.Get("FailedtoUpgradeNotEnoughGoldDiamond"), Text("UI Root/OkPanel(Clone)/MessageLabel"));
 			Player.Do("send OkPanel(Clone) OnOkButton");
 

@@ -48,7 +48,7 @@ namespace Tests
 		}
 
 		// Three hearts and 35 minutes since the last change: one heart comes back and the wait for the next is what is
-		// left of its 30 minutes, counting on from there.
+		// left of its 30 minutes, counting on from there. After 100 minutes the hearts stop at five.
 		[Fact]
 		public void AHeartRefilledByTheClockLeavesTheRestOfThePeriodOnTheHud()
 		{
@@ -58,6 +58,12 @@ namespace Tests
 			Player.RunSeconds(3f);
 			Assert.Equal("4", Text("UI Root/HudPanelLobby/HeartSystem/HeartPoint"));
 			Assert.Matches("^2[45]:[0-5][0-9]$", Text("UI Root/HudPanelLobby/HeartSystem/HeartWaitingTime"));
+
+			CUserInfo.Instance.HeartCount = 3;
+			CUserInfo.Instance.HeartFinalChangeTime = CUserInfo.getTime() - 100 * 60 * 1000;
+			Player.RunSeconds(3f);
+			Assert.Equal(5, CUserInfo.Instance.HeartCount);
+			Assert.Equal("Full", Text("UI Root/HudPanelLobby/HeartSystem/HeartWaitingTime"));
 		}
 
 		//----------------------------------------------------------------------------------

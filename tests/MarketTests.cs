@@ -109,6 +109,8 @@ namespace Tests
 			Assert.False(Shown("BoosterMarketPanel(Clone)"));
 			Assert.Equal(500, User.Gold);
 			Assert.Equal("1", Text("OpenLevelPanel(Clone)/BG2/MissionView2/NormalMode/BoosterArea/BoosterSlot1/number/Label"));
+			// The bag's boosters as the server's last answer gave them, each once.
+			Assert.Equal(1, Assert.Single(CInventory.Instance.m_UserItemData.BoosterData, b => b.itemName == "Time").piece);
 		}
 
 		// With the diamonds spent on an old box, a bomb for diamonds in the level is refused on the spot.

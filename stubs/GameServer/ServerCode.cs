@@ -55,7 +55,7 @@ namespace GameServer
 		static readonly HashSet<string> s_DropPending = new HashSet<string>
 		{
 			"GoldPurchase", "InstantPurchase", "TreasureBoxPurchase", "CostumePurchase", "HeartPurchase", "OpenSlot",
-			"DoUpdate", "LevelStart20150826", "LevelComplete", "CouponCheck",
+			"DoUpdate", "LevelStart20150826", "LevelComplete", "CouponCheck", "RankHeartSendButtonClicked",
 		};
 
 		static long Now() { return (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds; }
@@ -132,10 +132,7 @@ namespace GameServer
 				return OpenSlot(user, (int)args["iType"], (int)args["slotNum"], now);
 
 			case "ItemUpgrade20150826":
-				// The client reads this reply as a profile with no check: a refusal comes back as an error.
-				JToken upgraded = ItemUpgrade(user, JsonConvert.DeserializeObject<ServerUser.Item>((string)args["item"]), now);
-				if (upgraded.Type == JTokenType.String) throw new CloudException(400, "{\"errorCode\":\"UPGRADE_REFUSED\",\"message\":\"" + upgraded + "\"}");
-				return upgraded;
+				return ItemUpgrade(user, JsonConvert.DeserializeObject<ServerUser.Item>((string)args["item"]), now);
 
 			case "RetryLevel":
 				return user.Spend(0, ServerTables.Config("Retry_Level_Price")) ?? "success";
