@@ -84,6 +84,8 @@ public class CMessageAreaPanel : MonoBehaviour
             m_FriendPic.height = 78;
             m_FriendPic.width = 76;
         }
+
+        CalcTime();
     }
 
 

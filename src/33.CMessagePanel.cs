@@ -141,12 +141,17 @@ public class CMessagePanel : MonoBehaviour
             }
         }
 
-        for(int i = 0; i < CUserInfo.Instance.m_UserMessage.Count; ++i)
+        // Rows are bound from a copy: a row drops the message of someone who is no longer a friend
+        // from the list, and the messages after it must not shift under the loop.
+        List<CMessage> lstMessage = new List<CMessage>(CUserInfo.Instance.m_UserMessage);
+        for(int i = 0; i < lstMessage.Count; ++i)
         {
             // This check is always true inside the loop, so the else branch is never reached.
-            if(i < CUserInfo.Instance.m_UserMessage.Count)
+            if(i < lstMessage.Count)
             {
-                m_lstMessageAreaPanel[i].SetMessage(CUserInfo.Instance.m_UserMessage[i], i);
+                // A row hidden while there were fewer messages is shown again when it is reused.
+                m_lstMessageAreaPanel[i].gameObject.SetActive(true);
+                m_lstMessageAreaPanel[i].SetMessage(lstMessage[i], i);
             }
             else
             {

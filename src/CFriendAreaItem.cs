@@ -79,6 +79,7 @@ public class CFriendAreaItem : MonoBehaviour
             m_lbIndexNumber.text = iNum.ToString();
 
             // Ranks 1 to 3 get special sprites.
+            m_spIndexNumber.enabled = true;
             if (iNum == 1)
             {
                 m_spIndexNumber.sprite2D = m_gm.spFont_Friend_First;
@@ -93,8 +94,7 @@ public class CFriendAreaItem : MonoBehaviour
             }
             else
             {
-                // The sprite is disabled for ranks above 3 and never re-enabled here, so a reused
-                // row keeps it hidden.
+                // The sprite is disabled for ranks above 3; a reused row enables it again above.
                 m_spIndexNumber.enabled = false;
             }
 

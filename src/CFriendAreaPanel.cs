@@ -104,22 +104,23 @@ public class CFriendAreaPanel : MonoBehaviour
 		m_Friend.height		= 42;
 		m_Friend.width		= 42;
 		
+		// The countdowns of an earlier refresh stop; each slot starts its own again below.
+		StopAllCoroutines();
 		CFriendSlotInfo infosend;
 		for(int i = 0; i < 3; ++i)
 		{
-			// Slot keys are 1-based. A missing key hides that slot's grade and cooldown, but the
-			// icon keeps whatever state it had before.
+			// Slot keys are 1-based. A missing key hides that slot's icon, grade and cooldown.
 			if(m_FriendInfoEx.slotData.TryGetValue(i+1, out infosend))
 			{
 				m_ToolSlotIcon[i].gameObject.SetActive(true);
 				RefreshToolIcon(m_ToolSlotIcon[i], infosend.ItemCode, infosend.ItemRank, m_ToolSlotGrade[i] );
 				CLobbyManager.THIS.SetItemGradeBG(m_ToolSlotGrade[i], m_ToolSlotGradeLabel[i], infosend.ItemRank);
-				// A new countdown coroutine starts on every refresh. Earlier ones are not stopped,
-				// so repeated refreshes can leave several running on the same label.
+				// A new countdown coroutine starts on every refresh, after the earlier ones stopped.
 				StartCoroutine(CoCoolTime(m_ToolSlotCoolTime[i].transform, (i + 1)));
 			}
 			else
 			{
+				m_ToolSlotIcon[i].gameObject.SetActive(false);
 				m_ToolSlotGrade[i].gameObject.SetActive(false);
 				m_ToolSlotCoolTime[i].SetActive(false);
 			}

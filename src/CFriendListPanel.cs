@@ -63,8 +63,7 @@ public class CFriendListPanel : MonoBehaviour
 				m_NoFriendListArea.gameObject.SetActive(false);
 			}
 
-			// Rows are created only once, sized to the map count at that time. Friends added later
-			// get no new rows until m_bInitPanel is cleared.
+			// Rows are created for the map count; friends added later get rows on the next refresh.
 			InitPanel(false);
 
 			RefreshFriendAreaPanel();
@@ -77,8 +76,8 @@ public class CFriendListPanel : MonoBehaviour
 
 			m_NoFriendListArea.gameObject.SetActive(false);
 
-			// Dynamic rows are destroyed in guest mode, but m_bInitPanel stays true, so they are
-			// not recreated on a later connected refresh.
+			// Dynamic rows are destroyed in guest mode and m_bInitPanel is cleared, so a later
+			// connected refresh creates them again.
 			ResetPanel();
 			ShowNPCAreaPanel_Guest();
 		}
@@ -119,18 +118,20 @@ public class CFriendListPanel : MonoBehaviour
 			
 			m_lstFriendAreaPanel.Clear();
 		}
+		m_bInitPanel = false;
 	}
 	
 	private void InitPanel(bool bForce = false)
 	{
-		if( true == m_bInitPanel )
+		if( true == m_bInitPanel && m_lstFriendAreaPanel.Count >= CFriendManager.m_mapFriendInfoEx.Count )
 			return;
 
 		m_bInitPanel = true;
 
 		Debug.Log("InitPanel : Count=" + CFriendManager.m_mapFriendInfoEx.Count);
 
-		for (int i=0; i<CFriendManager.m_mapFriendInfoEx.Count; ++i)
+		// Rows already made are kept; only the missing ones are added.
+		for (int i=m_lstFriendAreaPanel.Count; i<CFriendManager.m_mapFriendInfoEx.Count; ++i)
 		{
 			GameObject goTemp = NGUITools.AddChild(m_Grid.gameObject, m_FriendArea);
 			
@@ -155,8 +156,8 @@ public class CFriendListPanel : MonoBehaviour
 			if( 0 == m_lstFriendAreaPanel.Count )
 				return;
 			
-			// Rows are filled in ranking order. This indexes the row list by rank position, so
-			// m_lstFriendsRank must not be longer than the rows created from the map count.
+			// Rows are filled in ranking order. This indexes the row list by rank position; the rank
+			// list is made from the map, and InitPanel keeps a row for each map entry.
 			for (int i=0; i < CFriendManager.m_lstFriendsRank.Count; ++i)
 			{
 				CFriendInfoEx	info;

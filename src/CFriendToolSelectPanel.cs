@@ -95,19 +95,20 @@ public class CFriendToolSelectPanel : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Rows are built only once, sized to the friend count at that moment; later changes to the
-	/// count add no rows.
+	/// Rows are built for the friend count; when the count has grown, rows are added for the new
+	/// friends and those already built are kept.
 	/// </summary>
 	private void InitPanel(bool bForce = false)
 	{
-		if (m_bInitPanel == true)
+		if (m_bInitPanel == true && m_FriendToolAreaPanels.Length >= CFriendManager.m_mapFriendInfoEx.Count)
 			return;
 		m_bInitPanel = true;
 
 		Debug.Log("InitPanel : Count=" + CFriendManager.m_mapFriendInfoEx.Count);	
-		m_FriendToolAreaPanels		= new CFriendToolAreaPanel[CFriendManager.m_mapFriendInfoEx.Count];
+		int iBuilt = (null == m_FriendToolAreaPanels) ? 0 : m_FriendToolAreaPanels.Length;
+		System.Array.Resize(ref m_FriendToolAreaPanels, CFriendManager.m_mapFriendInfoEx.Count);
 		{
-			for (int i = 0; i < CFriendManager.m_mapFriendInfoEx.Count; i++)
+			for (int i = iBuilt; i < CFriendManager.m_mapFriendInfoEx.Count; i++)
 			{
 				GameObject friend = NGUITools.AddChild(m_Grid.gameObject, m_FriendToolArea) as GameObject;
 				CFriendToolAreaPanel friendToolAreaPanel = friend.GetComponent<CFriendToolAreaPanel>();
@@ -128,8 +129,8 @@ public class CFriendToolSelectPanel : MonoBehaviour
 			m_NoFriendListArea.gameObject.SetActive(false);
 			
 			CFriendInfoEx subFInfoEx;
-			// Rows follow rank order; index i into the panel array assumes the rank list is no
-			// longer than the map was when the rows were built.
+			// Rows follow rank order; the rank list is made from the map, and InitPanel keeps a
+			// row for each map entry.
 			for (int i = 0; i < CFriendManager.m_lstFriendsRank.Count; i++)
 			{
 				if (CFriendManager.m_mapFriendInfoEx.TryGetValue(CFriendManager.m_lstFriendsRank[i].id, out subFInfoEx))

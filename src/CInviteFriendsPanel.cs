@@ -196,12 +196,12 @@ public class CInviteFriendsPanel : MonoBehaviour {
 			    CLobbyManager.THIS.ShowLoadingProgress(true);
 			
 			    JsonOrg.JsonObject rawArg = new JsonOrg.JsonObject();
-			    rawArg.Put("list", Newtonsoft.Json.JsonConvert.SerializeObject(inviteIds));
+			    rawArg.Put("list", Newtonsoft.Json.JsonConvert.SerializeObject(sendIds));
 			    CServerCall.Instance.Call("FriendInvite", rawArg);
 			
 			    int it = 0;
-			    // Waits up to 300 * 0.1 s = 30 seconds for a reply; on timeout it exits and
-			    // MenuMode stays true.
+			    // Waits up to 300 * 0.1 s = 30 seconds for a reply; on timeout it gives the menu back
+			    // and exits, leaving the friends checked.
 			    while(it < 300 && CServerCall.Instance.m_ServerConnected == false)
 			    {
 				    yield return new WaitForSeconds(0.1f);
@@ -212,6 +212,7 @@ public class CInviteFriendsPanel : MonoBehaviour {
 			
 			    if(!CServerCall.Instance.m_ServerConnected)
 			    {
+				    CLobbyManager.THIS.MenuMode = false;
 				    yield break;
 			    }
 			
@@ -237,7 +238,13 @@ public class CInviteFriendsPanel : MonoBehaviour {
                 yield return StartCoroutine(CCoFuncEx.CoShowResultFriendInvitePanel(CLobbyManager.THIS.IResultFriendInvitePanel));
             }
 
+            // The sent friends' check marks go off with their ids.
+            for(int i = 0; i < m_Grid.transform.childCount; i++)
+            {
+                m_FriendAreaPanel[i].AllClicked(false);
+            }
             inviteIds.Clear();
+            Check();
 		
 		    // Runs after the ids are cleared, so the check can pass only when the friend list is
 		    // empty.

@@ -109,16 +109,18 @@ public class CRequestHeartPanel : MonoBehaviour
 
     private void InitPanel( bool bForce = false )
     {
-        // Builds the list once per lifetime. Later calls, including from Refresh, do not pick up
-        // friends added afterwards, and the bForce parameter is not read.
-        if ( m_bInitPanel ) return;
+        // Builds the list, and again when friends were added since: rows already built are kept,
+        // rows are added for the new ones and every row is set anew. The bForce parameter is not
+        // read.
+        if ( m_bInitPanel && m_FriendAreaPanel.Length >= CFriendManager.m_mapFriendInfoEx.Count ) return;
         m_bInitPanel = true;
 
         int iCount = CFriendManager.m_mapFriendInfoEx.Count;
+        int iBuilt = ( null == m_FriendAreaPanel ) ? 0 : m_FriendAreaPanel.Length;
 
-        m_FriendAreaPanel = new CRequestHeartArea[iCount];
+        System.Array.Resize( ref m_FriendAreaPanel, iCount );
 
-        for ( int i = 0; i < iCount; i++ )
+        for ( int i = iBuilt; i < iCount; i++ )
         {
             GameObject FriendCreate = NGUITools.AddChild( m_ScrollView.gameObject, m_RequestHeartArea );
             CRequestHeartArea FriendScript = FriendCreate.GetComponent<CRequestHeartArea>();

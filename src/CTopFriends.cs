@@ -13,7 +13,7 @@ public class CTopFriends : MonoBehaviour {
 
     string m_strFriendID;
     int m_iScore;
-    int m_iStarCount;
+    int m_iStarCount = 2;
     string m_strFriendPictureName;
 
     public string FriendID
@@ -90,7 +90,7 @@ public class CTopFriends : MonoBehaviour {
         m_spStarScore1_Off = transform.FindChild("ScoreStar1").FindChild("Off").GetComponent<UI2DSprite>();
         m_spStarScore2_Off = transform.FindChild("ScoreStar2").FindChild("Off").GetComponent<UI2DSprite>();
         m_spStarScore3_Off = transform.FindChild("ScoreStar3").FindChild("Off").GetComponent<UI2DSprite>();
-        // Every enable resets the display to two stars until the caller sets the real count.
-        StarCount = 2;
+        // Every enable shows the stored count again; a row whose count was never set shows two stars.
+        StarCount = m_iStarCount;
     }
 }

@@ -43,8 +43,10 @@ public class CTreasureSendFriendArea : MonoBehaviour {
 
 	void OnEnable()
 	{
-		// Every enable shows the row as unchecked.
+		// Every enable shows the row as unchecked, and lets it send again: a send that was still
+		// pending when the row was hidden stopped before clearing the flag.
 		OnCheckButton();
+		m_bOnRequestButton = false;
 	}
 
 	public void OnCheckButton()

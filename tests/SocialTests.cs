@@ -98,6 +98,24 @@ namespace Tests
 			Assert.Equal(new[] { "Bob" }, InboxNames());
 		}
 
+		// A row hidden when the inbox grew shorter shows again when new messages come.
+		[Fact]
+		public void ARowHiddenWhenTheInboxShrankShowsAgainForANewMessage()
+		{
+			Connect(Message("m1", "200", "Ann", "send"), Message("m2", "201", "Bob", "req"));
+			CUserInfo.Instance.HeartCount = 4;
+			OpenInbox();
+			Player.Do("send MessageArea(Clone) OnClickedGetButton");
+			Assert.Equal(new[] { "Bob" }, InboxNames());
+			Player.Do("send MessagePanel(Clone) OnCancel");
+
+			// Ann sends another heart.
+			File.WriteAllText(SocialFile, File.ReadAllText(SocialFile).Replace("\"m1\"", "\"m3\""));
+			KakaoNativeExtension.Login(() => { }, (code, message) => { });
+			OpenInbox();
+			Assert.Equal(new[] { "Ann", "Bob" }, InboxNames());
+		}
+
 		[Fact]
 		public void WithFullHeartsAReceivedHeartWaitsInTheInbox()
 		{
@@ -190,6 +208,24 @@ namespace Tests
 			Assert.Equal("+200G", Text("UI Root/ResultFriendInvitePanel(Clone)/FriendList/Message3"));
 			Assert.Equal(1200, CUserInfo.Instance.Gold);
 			Assert.Equal("1 200", Text("UI Root/HudPanelLobby/GoldGauge/GoldLabel"));
+		}
+
+		// The friends sent to are unchecked after the send, so a friend checked next is in the next send.
+		[Fact]
+		public void AfterASendItsFriendsAreUncheckedAndTheNextCheckedGoInTheNextSend()
+		{
+			Connect();
+			Player.Do("send LobbyMenu/MenuSlot5 OnClick");
+			Player.Do("send InviteFriendArea(Clone) Check1");
+			Player.Do("send InviteFriendsPanel(Clone) SendButtonClicked");
+			Player.RunSeconds(1f);
+			Player.Do("send ResultFriendInvitePanel(Clone) OnYesButton");
+			Assert.False(Shown("UI Root/InviteFriendsPanel(Clone)/ScrollView/Grid/InviteFriendArea(Clone)/InviteFriend/CheckButton/Check"));
+
+			Player.Do("send InviteFriendArea(Clone) Check1");
+			Player.Do("send InviteFriendsPanel(Clone) SendButtonClicked");
+			Player.RunSeconds(1f);
+			Assert.Equal(new[] { "Invite 300", "Invite 300" }, KakaoNativeExtension.SentMessages.Select(m => m.templateId + " " + m.receiverId));
 		}
 
 		[Fact]

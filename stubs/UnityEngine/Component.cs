@@ -48,5 +48,6 @@ namespace UnityEngine
 			object r = Engine.Call(this, methodName, null, true);
 			return r is IEnumerator ? Engine.StartCoroutine(this, (IEnumerator)r) : null;
 		}
+		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 	}
 }

@@ -360,7 +360,7 @@ namespace UnityEngine
 			foreach (Coroutine co in s_Coroutines.ToArray())
 				if (!co.m_Done && Ready(co, endOfFrame)) Step(co);
 		}
-		static void StopCoroutines(Behaviour owner)
+		internal static void StopCoroutines(Behaviour owner)
 		{
 			foreach (Coroutine co in s_Coroutines.ToArray())
 				if (co.m_Owner == (object)owner) Finish(co);
