@@ -74,6 +74,7 @@ public class CAdvManager : MonoBehaviour {
     {
     case 0:
     case 1:
+      iRewardType = 1;
       if (CUserInfo.Instance.HeartCount > 4)
       {
         // heart is full

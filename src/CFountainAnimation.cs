@@ -12,7 +12,7 @@ public class CFountainAnimation : MonoBehaviour
 	public bool Concealed
 	{
 		// Hides the fountain child while concealed; before Awake finds the child, only the flag is
-		// stored.
+		// stored, and Awake applies it.
 		set
 		{
 			m_bConcealed = value;
@@ -25,6 +25,7 @@ public class CFountainAnimation : MonoBehaviour
 	void Awake()
 	{
 		m_Fountain = transform.FindChild("FountainAnimation");
+		Concealed = m_bConcealed;
 	}
 
 	void OnClick()

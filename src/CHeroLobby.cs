@@ -102,6 +102,7 @@ public class CHeroLobby : MonoBehaviour
     private Transform m_HeroSpeak = null;
     private UI2DSprite m_HeroSpeakBG = null;
     private UILabel m_HeroSpeakLabel = null;
+    private Coroutine m_coHideSpeak = null;
 
     private bool OnGameWork = false;
 
@@ -288,8 +289,8 @@ public class CHeroLobby : MonoBehaviour
 
     IEnumerator CoUpdate()
     {
-        // Polls every 0.2 s. Each timer grows by only one frame's deltaTime per poll, so the real
-        // delays are about 0.2/deltaTime times longer than the 3 s and 10 s thresholds.
+        // Polls every frame, so each timer grows by the frame's deltaTime and the 3 s and 10 s
+        // thresholds are real seconds of idling.
         while ( Application.isPlaying )
         {
             if ( m_CurrentState == CHeroLobby.eHeroState.eIdle )
@@ -306,9 +307,9 @@ public class CHeroLobby : MonoBehaviour
                 if ( m_SurpriseTime <= m_SurpriseEndTime )
                 {
                     m_SurpriseEndTime = 0.0f;
-                    // Random.Range(int, int) excludes the upper bound, returning 0 to 4, so case 5
-                    // is never reached.
-                    int iCode = UnityEngine.Random.Range(0, 5);
+                    // Random.Range(int, int) excludes the upper bound, returning 0 to 5, so case 5
+                    // comes about one time in six.
+                    int iCode = UnityEngine.Random.Range(0, 6);
                     switch ( iCode )
                     {
                         case 5:
@@ -318,7 +319,7 @@ public class CHeroLobby : MonoBehaviour
                 }
             }
 
-            yield return new WaitForSeconds(0.2f);
+            yield return null;
         }
     }
 
@@ -815,6 +816,12 @@ public class CHeroLobby : MonoBehaviour
 
     public void Speak(string str, float fWait = Mathf.Infinity)
     {
+        // A timed hide from an earlier Speak must not hide this bubble.
+        if (null != m_coHideSpeak)
+        {
+            StopCoroutine(m_coHideSpeak);
+        }
+
         if (0 == str.Length)
         {
             m_HeroSpeak.gameObject.SetActive(false);
@@ -856,8 +863,8 @@ public class CHeroLobby : MonoBehaviour
                 m_HeroSpeakLabel.transform.localPosition = vNewPos;
             }
 
-            // Infinite wait keeps the bubble until another Speak call. IsWaiting is never cleared
-            // by the timed hide.
+            // Infinite wait keeps the bubble until another Speak call. The timed hide clears
+            // IsWaiting.
             if (float.IsInfinity(fWait))
             {
                 IsWaiting = true;
@@ -865,7 +872,7 @@ public class CHeroLobby : MonoBehaviour
             else
             {
                 IsWaiting = true;
-                StartCoroutine(CoHideSpeak(fWait));
+                m_coHideSpeak = StartCoroutine(CoHideSpeak(fWait));
             }
         }
     }
@@ -878,5 +885,6 @@ public class CHeroLobby : MonoBehaviour
         }
 
         m_HeroSpeak.gameObject.SetActive(false);
+        IsWaiting = false;
     }
 }

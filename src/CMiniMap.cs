@@ -135,8 +135,7 @@ public class CMiniMap : MonoBehaviour
 
             }
 		
-			// It is called again on every open, and each call adds new friend markers without
-			// removing the earlier ones.
+			// It is called again on every open, after the earlier markers are removed.
 			UpdateFriendsInfo();
 
         }
@@ -157,6 +156,10 @@ public class CMiniMap : MonoBehaviour
 			m_BG.gameObject.SetActive(true);
 
 			SetPosition(CUserInfo.Instance.LastCompleteLevelNo);
+			// The friends' and the player's markers of an earlier open are removed before they are
+			// drawn again.
+			foreach(CMiniMapFriend old in m_ScrollView.GetComponentsInChildren<CMiniMapFriend>())
+				Destroy(old.gameObject);
 			UpdateFriendsInfo();
 			UpdateMyInfo();
 

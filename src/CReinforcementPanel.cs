@@ -75,8 +75,8 @@ public class CReinforcementPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Switches between the filled slot state (brown cost, button component disabled) and the empty
-    /// slot state (red cost, reason label shown, button component enabled).
+    /// Switches between the filled slot state (brown cost, button component enabled) and the empty
+    /// slot state (red cost, reason label shown, button component disabled).
     /// </summary>
     public void BuildUpOn( bool bOn )
     {
@@ -86,7 +86,7 @@ public class CReinforcementPanel : MonoBehaviour
             m_spToolSlotEmpty.gameObject.SetActive( false );
             m_lbBecauseNotBildupLabel.gameObject.SetActive( false );
             m_lbItemgGoldCost.color = new Color32( 94, 63, 22, 255 );
-            m_btnBuildUp.enabled = false;
+            m_btnBuildUp.enabled = true;
         }
         else
         {
@@ -94,7 +94,7 @@ public class CReinforcementPanel : MonoBehaviour
             m_spToolSlotEmpty.gameObject.SetActive( true );
             m_lbBecauseNotBildupLabel.gameObject.SetActive( true );
             m_lbItemgGoldCost.color = new Color32( 215, 55, 55, 255 );
-            m_btnBuildUp.enabled = true;
+            m_btnBuildUp.enabled = false;
         }
     }
 

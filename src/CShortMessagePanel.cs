@@ -50,6 +50,8 @@ public class CShortMessagePanel : MonoBehaviour
 	public void	ShowMessage(string strMessage, float fTime = 3f)
 	{
 		Message = strMessage;
+		// An earlier message still on screen must not slide this one out early.
+		StopAllCoroutines();
 		StartCoroutine(CoShowMessage(fTime));
 	}
 		

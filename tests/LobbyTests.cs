@@ -185,6 +185,23 @@ namespace Tests
 			Assert.True(Shown("UI Root/LobbyBoard/Floor3/TreasureBox3"));
 		}
 
+		// With a heart spent on a level, a pot whose roll is 0 or 1 gives a heart instead of gold, recorded for the next save.
+		[Fact]
+		public void APotBrokenWhileHeartsAreMissingCanGiveAHeart()
+		{
+			TestGame.ToLobby();
+			TestGame.OpenLevel1();
+			Player.Do("key Escape");
+			Player.Do("send QuitLevelPanel(Clone) OnQuitButton");
+			Player.RunSeconds(2f);
+			Assert.Equal(4, CUserInfo.Instance.HeartCount);
+			UnityEngine.Random.InitState(14);	// the pot's roll is 0
+			Player.Do("send Pot1 OnClick");
+			Player.RunSeconds(3f);
+			Assert.Equal(new[] { "Heart" }, CAdvManager.m_RewardList);
+			Assert.Equal(1000, CUserInfo.Instance.Gold);
+		}
+
 		//----------------------------------------------------------------------------------
 		[Fact]
 		public void TheMiniMapShowsProgressAndMovesTheTowerToTheChosenLevel()
@@ -198,6 +215,10 @@ namespace Tests
 			Player.Do("send MiniMapWP(Clone) OnClick");
 			Assert.False(Shown("UI Root/MiniMap/ScrollView"));
 			Assert.Equal(-680f, Lobby.m_LobbyBoard.transform.localPosition.y);	// floor 3, where level 10 is
+
+			// Opened again, it shows the player's marker once.
+			Player.Do("send MiniMap OnOpenMiniMap");
+			Assert.Single(GameObject.Find("UI Root/MiniMap/ScrollView").GetComponentsInChildren<CMiniMapFriend>());
 		}
 
 		// A tap on the map's tower picks the level at that height; one above the tower's last levels gives the last one.

@@ -48,6 +48,7 @@ namespace UnityEngine
 			object r = Engine.Call(this, methodName, null, true);
 			return r is IEnumerator ? Engine.StartCoroutine(this, (IEnumerator)r) : null;
 		}
+		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(routine); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 	}
 }

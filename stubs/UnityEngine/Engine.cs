@@ -360,6 +360,7 @@ namespace UnityEngine
 			foreach (Coroutine co in s_Coroutines.ToArray())
 				if (!co.m_Done && Ready(co, endOfFrame)) Step(co);
 		}
+		internal static void StopCoroutine(Coroutine co) { if (co != null) Finish(co); }
 		internal static void StopCoroutines(Behaviour owner)
 		{
 			foreach (Coroutine co in s_Coroutines.ToArray())
