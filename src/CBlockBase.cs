@@ -241,6 +241,11 @@ public class CBlockBase : MonoBehaviour {
 		LeanTween.scale (gameObject, new Vector3(0.115f, 0.115f, 0.115f), 0.175f).setEase(LeanTweenType.linear);
 		yield return new WaitForSeconds(0.175f);
 		
+		// A block that survives the hit (ice, a level left) comes back to its size.
+		if(null != this) {
+			transform.localScale = new Vector3(1f, 1f, 1f);
+		}
+		
 		m_bOnFlinch = false;
 	}
 
@@ -276,13 +281,15 @@ public class CBlockBase : MonoBehaviour {
 
 	private void StartDraggingBlock(Vector3 pos) {
 		// A drag is refused for blocks that can't move, frozen or polluted blocks, or when no
-		// moves are left. A refused drag plays the failure sound and a shake, and uses no move.
+		// moves are left. A refused drag plays the failure sound and a shake once for the press,
+		// and uses no move.
 		if(m_CBlockPiece.IsMoveable == false
 		   || 0 < m_CBlockPiece.m_iFrozenLevel
 		   || 0 < m_CBlockPiece.m_iPollutionLevel
 		   || 0 >= CGameManager.THIS.LeftMoves) {
 			CBoardManager.THIS.PlaySound_CantGoldFinger();
 			StartCoroutine(CoReqFlinchX());
+			m_bIsOnDraggingStopped = true;
 			return;
 		}
 		// Each successful drag start costs one move. The move is spent when the drag begins,

@@ -1007,6 +1007,7 @@ public class CBlockPiece
             return;
 
         m_iFrozenLevel = 1;
+        m_strFrozenSpriteName = "Block_Frozen_1";
 
         if (null == m_FrozenLevel)
         {
@@ -1180,8 +1181,9 @@ public class CBlockPiece
             }
 
             // This counter is raised before any delay, so the board knows an item is in flight.
-            // Each grant branch lowers it again, never below 0.
-            if (HasBlockItem)
+            // Each grant branch lowers it again, never below 0. A cell that survives the hit
+            // grants nothing yet, so it is not raised.
+            if (HasBlockItem && 0 == m_iBlockLevel)
             {
                 switch (m_eItemId)
                 {

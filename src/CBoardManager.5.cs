@@ -351,8 +351,8 @@ public partial class CBoardManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// The tween object is created on first use and reused afterwards. Its sprite is set only at
-	/// creation, so a later selection of a different tool keeps the first tool's sprite.
+	/// The tween object is created on first use and reused afterwards. Its sprite is set on each
+	/// selection, so it shows the tool selected now.
 	/// </summary>
 	public void ShowSelectedToolTween(bool bShow, eItemId eItemId)
 	{
@@ -364,22 +364,22 @@ public partial class CBoardManager : MonoBehaviour
 			if(null == m_SelectedToolTween)
 			{
 				m_SelectedToolTween = Instantiate(m_fxToolTween, Vector3.zero, Quaternion.identity) as GameObject;
-				
-				switch(m_SelectedToolId)
-				{
-				case eItemId.eToolDrillH:
-					m_SelectedToolTween.GetComponent<tk2dSprite>().SetSprite("BlockItem_DrillH_1");
-					break;
-				case eItemId.eToolDrillV:
-					m_SelectedToolTween.GetComponent<tk2dSprite>().SetSprite("BlockItem_DrillV_1");
-					break;
-				case eItemId.eToolDynamite:
-					m_SelectedToolTween.GetComponent<tk2dSprite>().SetSprite("BlockItem_Dynamite_1");
-					break;
-				case eItemId.eToolBomb:
-					m_SelectedToolTween.GetComponent<tk2dSprite>().SetSprite("BlockItem_Bomb_1");
-					break;
-				}
+			}
+			
+			switch(m_SelectedToolId)
+			{
+			case eItemId.eToolDrillH:
+				m_SelectedToolTween.GetComponent<tk2dSprite>().SetSprite("BlockItem_DrillH_1");
+				break;
+			case eItemId.eToolDrillV:
+				m_SelectedToolTween.GetComponent<tk2dSprite>().SetSprite("BlockItem_DrillV_1");
+				break;
+			case eItemId.eToolDynamite:
+				m_SelectedToolTween.GetComponent<tk2dSprite>().SetSprite("BlockItem_Dynamite_1");
+				break;
+			case eItemId.eToolBomb:
+				m_SelectedToolTween.GetComponent<tk2dSprite>().SetSprite("BlockItem_Bomb_1");
+				break;
 			}
 			
 			// Always placed at column 4, four rows above the bottom visible row.

@@ -31,13 +31,13 @@ public class CBonusCoinMoveTween : MonoBehaviour
 		newScale = newScale * 0.6f;
 		LeanTween.scale(this.gameObject, newScale, 0.3f);
 
-		// iX is -1, 0 or 1. It multiplies the whole x coordinate of the middle path points, so
-		// with 0 those points sit at x = 0.
+		// iX is -1, 0 or 1. It picks the side of the small x offset of the middle path points, so
+		// with 0 those points sit straight below the coin.
 		int iX = UnityEngine.Random.Range(-1, 2);
 		LeanTween.move(this.gameObject,
 		               new Vector3[]{ curPos, 
-						new Vector3((curPos.x - 0.15f) * iX, curPos.y - 0.2f, curPos.z),
-						new Vector3((curPos.x - 0.20f) * iX, curPos.y - 0.1f, curPos.z),
+						new Vector3(curPos.x - 0.15f * iX, curPos.y - 0.2f, curPos.z),
+						new Vector3(curPos.x - 0.20f * iX, curPos.y - 0.1f, curPos.z),
 						new Vector3(m_posTarget.x, m_posTarget.y, curPos.z) },
 		               0.33f)
 						.setEase(LeanTweenType.animationCurve)

@@ -19,10 +19,11 @@ public class CEffectMessage : MonoBehaviour {
 
 	/// <summary>
 	/// Rises 50 units over 0.5 s, fades for 0.2 s, then hides. The object must be re-enabled and
-	/// repositioned for reuse.
+	/// repositioned for reuse; the fade starts again from its beginning on each show.
 	/// </summary>
 	IEnumerator CoTweenMessage()
 	{		
+		transform.GetComponent<TweenAlpha>().ResetToBeginning();
 		LeanTween.moveLocalY( gameObject,  50 , 0.5f );		
 		
 		yield return new WaitForSeconds ( 0.5f );

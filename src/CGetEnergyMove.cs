@@ -13,6 +13,7 @@ public class CGetEnergyMove : MonoBehaviour
         // Random.Range with int arguments excludes the upper bound, so iPlus is -1, 0 or 1 and the
         // pop drifts left, straight up or right.
         float iPlus = Random.Range(-1, 2);
+        float fGravity = this.transform.GetComponent<Rigidbody2D>().gravityScale;
         this.transform.GetComponent<Rigidbody2D>().velocity = new Vector2(0.25f * iPlus, 0.85f);
 
         yield return new WaitForSeconds(0.2f);
@@ -34,8 +35,9 @@ public class CGetEnergyMove : MonoBehaviour
         yield return StartCoroutine(CGameManager.THIS.CoGetEnergy_End(posTarget));
 
         // Energy is added only after the end effect coroutine finishes, then the object goes back
-        // to the "Effect" pool.
+        // to the "Effect" pool with its gravity, so the next pop falls again.
         CGameManager.THIS.AddEnergy(iColor, iEnergyValue);
+        this.transform.GetComponent<Rigidbody2D>().gravityScale = fGravity;
 
         PathologicalGames.PoolManager.Pools["Effect"].Despawn(this.transform);
     }

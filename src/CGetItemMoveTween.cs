@@ -40,9 +40,8 @@ public class CGetItemMoveTween : MonoBehaviour {
             LeanTween.move(gameObject, new Vector3[] { curPos, new Vector3(curPos.x - 0.15f, curPos.y + 0.2f, curPos.z), new Vector3(curPos.x - 0.2f, curPos.y + 0.1f, curPos.z), new Vector3(m_posTarget.x, m_posTarget.y, curPos.z) }, 0.6f).setEase(LeanTweenType.animationCurve);
         }
 
-        // The wait is 0.4 s in both branches, so with bUP_POsition false the object is destroyed
-        // before its 0.6 s move ends.
-        yield return new WaitForSeconds(0.4f);
+        // The wait matches the move, so the object is destroyed as it reaches the target.
+        yield return new WaitForSeconds(bUP_POsition ? 0.4f : 0.6f);
         // This object is destroyed rather than despawned, while the end effect is spawned from the
         // "Effect" pool at the target with z fixed to 1.
         Destroy(gameObject);

@@ -163,6 +163,38 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ARefusedDragShakesTheBlockOnceAPress()
+		{
+			OpenLevel(3);
+			CBlockPiece box = Block(5, 5);
+			Assert.False(box.IsMoveable);
+			Player.Do("touch " + At(Cell(5, 5)));
+			Player.Do("mouse " + At(Cell(5, 6)));
+			Player.RunSeconds(0.5f);
+			for (int i = 0; i < 15; i++)
+			{
+				Player.RunSeconds(0.1f);
+				Assert.Equal(1f, box.m_CBlockBase.transform.localScale.x);
+			}
+			Player.Do("release");
+			Assert.Equal(25, Game.LeftMoves);
+		}
+
+		[Fact]
+		public void ABlockThatSurvivesItsGroupsHitComesBackAndHoldsNothingUp()
+		{
+			OpenLevel(3);
+			CBlockPiece treasure = Block(1, 9);
+			treasure.m_iBlockLevel = 2;	// a treasure on a block of level two, as the level data may give
+			Game.LeftMoves = 1;
+			Tap(0, 9);
+			Assert.Same(treasure, Block(1, 9));
+			Assert.Equal(1, treasure.m_iBlockLevel);
+			Assert.Equal(1f, treasure.m_CBlockBase.transform.localScale.x);
+			Assert.Contains("NoMovePanel(Clone)", Player.Show());
+		}
+
+		[Fact]
 		public void ADragStopsByItselfWhenItsTimeRunsOut()
 		{
 			OpenLevel(1);

@@ -19,6 +19,13 @@ public abstract class UITweener : MonoBehaviour
 		Play(false);
 	}
 
+	// Back to the start of the way it plays, and that value shown.
+	public void ResetToBeginning()
+	{
+		m_fFactor = m_fDirection < 0f ? 1f : 0f;
+		OnUpdate(m_fFactor);
+	}
+
 	void Play(bool forward)
 	{
 		m_fDirection = forward ? 1f : -1f;
