@@ -66,6 +66,7 @@ public class CEnergyGauge : MonoBehaviour
 			{
 				m_EnergyLabel.gameObject.SetActive(true);
 				transform.FindChild("Lock").gameObject.SetActive(false);
+				GetComponent<UI2DSprite>().alpha = 1f;
 			}
 		}
 	}
@@ -130,6 +131,14 @@ public class CEnergyGauge : MonoBehaviour
 				m_Gauge.fillAmount = fValue;
 				yield return null;
 			}
+		}
+
+		// A value set while this ran: go on to it from where the fill stands.
+		if(IsInsertEnergyPoint)
+		{
+			m_fPrevGaugeValue = fValue;
+			StartCoroutine(CoUpdateGauge());
+			yield break;
 		}
 		
 		m_fPrevGaugeValue = m_fCurrentGaugeValue;

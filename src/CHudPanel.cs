@@ -101,9 +101,8 @@ public class CHudPanel : MonoBehaviour {
 		get { return m_iGoldPoint;}
 		set { 
 			m_iGoldPoint = value; 
-			// Format "# ##0" puts a space between thousands: 12345 shows as "12 345", and 0 still
-			// shows as "0".
-			m_lbGoldPoint.text = m_iGoldPoint.ToString("# ##0");
+			// A space between thousands: 12345 shows as "12 345", and 0 still shows as "0".
+			m_lbGoldPoint.text = m_iGoldPoint.ToString("#,##0", new System.Globalization.NumberFormatInfo { NumberGroupSeparator = " " });
 		}
 	}
 
@@ -161,6 +160,7 @@ public class CHudPanel : MonoBehaviour {
 	private bool m_bScoreTarget1;
 	private bool m_bScoreTarget2;
 	private bool m_bScoreTarget3;
+	private bool m_bUpdateScorePoint;
 
 	public void UpdateScorePoint() {
 		if (0 < ScorePoint) {
@@ -189,9 +189,9 @@ public class CHudPanel : MonoBehaviour {
 				StartCoroutine(CoShowScoreTarget(m_spScorePointTarget3.transform.position, 3));
 			}
 
-			// Each score change starts a new gauge coroutine. An earlier one may still be running
-			// and writing fillAmount at the same time.
-			StartCoroutine(CoUpdateScorePoint());
+			// A score change starts the gauge coroutine unless it is still running; a running one
+			// reads the new value and goes on up to it.
+			if (!m_bUpdateScorePoint) StartCoroutine(CoUpdateScorePoint());
             if(m_iMissionType == 1)
             {
                 Vector3 MissionAni = new Vector3(0.25f, 0.25f, 0.0f);
@@ -220,13 +220,15 @@ public class CHudPanel : MonoBehaviour {
 			m_spScorePointGauge.fillAmount = m_fScorePointGaugeValue;
 		} else {
 			float fValue = m_fScorePointGaugeValuePrev;
-			m_fScorePointGaugeValuePrev = m_fScorePointGaugeValue;
+			m_bUpdateScorePoint = true;
 			while (fValue < m_fScorePointGaugeValue) {
 				fValue += 0.01f;
 				m_spScorePointGauge.fillAmount = fValue;
 				yield return null;
 			}
+			m_fScorePointGaugeValuePrev = m_fScorePointGaugeValue;
 			m_spScorePointGauge.fillAmount = m_fScorePointGaugeValue;
+			m_bUpdateScorePoint = false;
 		}
 	}
 
@@ -560,7 +562,7 @@ public class CHudPanel : MonoBehaviour {
 
         // Aligns the pause button's left edge so its right edge sits 2 units inside the right
         // screen edge. This assumes the widget pivot is on its left.
-        widget_localP_x = (((adjust_for_aspect_ratio) / 2) - (widget_width) + 2);
+        widget_localP_x = (((adjust_for_aspect_ratio) / 2) - (widget_width) - 2);
         widget.SetRect(widget_localP_x, widget_localP_y, widget_width, widget_height);
         
     }

@@ -78,7 +78,9 @@ public class CLevelManager : MonoBehaviour {
         m_iLevelNo = 0;
         MissionTargetCount = 0;
         MissionName = "x";
+        IconName = string.Empty;
         ItemTargetCount = 0;
+        m_LevelData = null;
 
         m_mapMissions.Clear();
         m_mapGridInfo.Clear();
@@ -126,8 +128,8 @@ public class CLevelManager : MonoBehaviour {
             TextAsset textAsset = CAssetBundleManager.GetTextAsset(levelname);
             if (null != textAsset) {
                 try {
-                    m_LevelData = JsonConvert.DeserializeObject<CLevelData>(textAsset.text);
-                    Instance.m_mapLevelData.Add(iLevelNo, m_LevelData);
+                    CLevelData levelData = JsonConvert.DeserializeObject<CLevelData>(textAsset.text);
+                    Instance.m_mapLevelData.Add(iLevelNo, levelData);
                     return true;
                 } catch {
                 }
@@ -139,7 +141,7 @@ public class CLevelManager : MonoBehaviour {
     public bool LoadLevel(int iLobbyId, int iLevelNo)
     {
         //Upgrade시 첫번째 스테이지 접속 처리를 위해
-        if (CUserInfo.Instance.LastCompleteLevelNo >= iLevelNo)
+        if (CUserInfo.Instance.LastCompleteLevelNo >= (0 == iLevelNo ? 101 : iLevelNo))
         {
             // Marks levels at or below the last completed level as replays.
             IsCompletedLevel = true; 
