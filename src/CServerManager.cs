@@ -1370,8 +1370,8 @@ public class CServerManager : MonoBehaviour  {
     {
         CoHeartMessageResult = false;
         CoHeartMessageTryCount = 0;
-        // Retries every 3 s, at most 3 times. The loop ends on a "success" reply, when no result
-        // was stored for the call, or when the retries are used up.
+        // Retries once, after 3 s. The loop ends on a "success" reply, when no result was stored
+        // for the call, or when the retry is used up.
         while (true)
         {
             Debug.Log(string.Format("CoHeartMessage : Id={0}, Mode={1}, TryCount={2}", strFriendName, strMode, CoHeartMessageTryCount));
@@ -1422,7 +1422,7 @@ public class CServerManager : MonoBehaviour  {
 
             if (false == CoHeartMessageResult)
             {
-                if (3 > CoHeartMessageTryCount)
+                if (0 >= CoHeartMessageTryCount)
                 {
                     Debug.Log("CoHeartMessage : Retry=" + CoHeartMessageTryCount);
                     CoHeartMessageTryCount++;
