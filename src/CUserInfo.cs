@@ -32,7 +32,7 @@ public class CUserInfo
     /// </summary>
     long c_lHeartRechargeTerm = 1800000;                                // 30 min.
 
-    float m_timeRefesh = 0f;
+    float m_timeRefresh = 0f;
 
     private static DateTime JanFirst1970 = new DateTime(1970, 1, 1);
     public static long getTime()
@@ -92,7 +92,7 @@ public class CUserInfo
 
     string m_UserId;
 
-    string m_KakaoD;
+    string m_KakaoID;
 
     public string UserId
     {
@@ -102,8 +102,8 @@ public class CUserInfo
 
     public string KakaoID
     {
-        get { return m_KakaoD; }
-        set { m_KakaoD = value; }
+        get { return m_KakaoID; }
+        set { m_KakaoID = value; }
     }
 
     string m_LoginName;
@@ -118,7 +118,7 @@ public class CUserInfo
     public CUserRankData m_UserRankData;
     public Dictionary<int, CRankInfo> m_mapRankInfo;
 
-    int m_iUserItemDataId = 1;           // 0:에러 1 : orignal data , 2:edit data
+    int m_iUserItemDataId = 1;           // 0:에러 1 : original data , 2:edit data
     string m_strUserItemData;
 
     public int UserItemDataId
@@ -166,7 +166,7 @@ public class CUserInfo
 
     public eLoginMode m_eLoginMode = eLoginMode.Guest;
     public int m_iBonusGold = 0;
-    public int m_iBonusiDiamond = 0;
+    public int m_iBonusDiamond = 0;
     public bool m_bHasBonusCostume = false;
 
     Sprite m_picture;
@@ -233,7 +233,7 @@ public class CUserInfo
 
 					static CUserInfo m_instance = null;
 
-        			static KiiSubscriptionCallback xm = (KiiSubscribable target, Exception e) => {
+        			static KiiSubscriptionCallback pushSubscribeCallback = (KiiSubscribable target, Exception e) => {
         				if (e == null) {
 
                             UnityEngine.Debug.Log("ApplicationScopeJoin Succes");
@@ -475,7 +475,7 @@ public class CUserInfo
         					}
         					if( pushResultJsonObject.Has( "Diamond" ) )
         					{
-        						m_iBonusiDiamond = pushResultJsonObject.GetInt("Diamond");
+        						m_iBonusDiamond = pushResultJsonObject.GetInt("Diamond");
         					}
         					if( pushResultJsonObject.Has( "Costume" ) )
         					{
@@ -486,14 +486,14 @@ public class CUserInfo
 
         			public bool Refresh(bool bForce = false)
         			{
-                        float timeElapse = Time.realtimeSinceStartup - m_timeRefesh;
+                        float timeElapse = Time.realtimeSinceStartup - m_timeRefresh;
 
                         // Throttles refreshes to one per 10 seconds of real time. The first call
-                        // (m_timeRefesh == 0) and bForce always pass.
-                        if (!bForce && m_timeRefesh != 0 && (10.0f > timeElapse))
+                        // (m_timeRefresh == 0) and bForce always pass.
+                        if (!bForce && m_timeRefresh != 0 && (10.0f > timeElapse))
                             return false;
 
-        				m_timeRefesh = Time.realtimeSinceStartup;
+        				m_timeRefresh = Time.realtimeSinceStartup;
 
         				return true;
         			}
@@ -527,7 +527,7 @@ public class CUserInfo
         				KiiTopic topic = Kii.Topic (topicName);
         				KiiUser currentUser = KiiUser.CurrentUser;
         				KiiPushSubscription pushSub = currentUser.PushSubscription;
-        				pushSub.Subscribe (topic, xm);
+        				pushSub.Subscribe (topic, pushSubscribeCallback);
         			}
 
         			public Sprite Picture
