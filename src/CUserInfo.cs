@@ -458,16 +458,14 @@ public class CUserInfo
 
         				if( joArg.Has( "NPCInfo" ) )
         				{
-        					JsonObject NpcJsonObject = new JsonObject();
-        					NpcJsonObject = joArg.GetJsonObject("NPCInfo");
+        					JsonObject NpcJsonObject = joArg.GetJsonObject("NPCInfo");
         					
         					bool bChangeFriendsInfo = CFriendManager.ProcessReceivedFriendsInfo( NpcJsonObject );
         				}
 
         				if( joArg.Has( "pushResult" ) )
         				{
-        					JsonObject pushResultJsonObject = new JsonObject();
-        					pushResultJsonObject = joArg.GetJsonObject("pushResult");
+        					JsonObject pushResultJsonObject = joArg.GetJsonObject("pushResult");
         					
         					if( pushResultJsonObject.Has( "Gold" ) )
         					{
