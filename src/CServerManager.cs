@@ -466,9 +466,7 @@ public class CServerManager : MonoBehaviour  {
         if (64 <= ++iServerResult_Index)
             iServerResult_Index = 0;
 
-        CServerResult serverResult = m_ServerResult[iServerResult_Index];
-
-        return serverResult;
+        return m_ServerResult[iServerResult_Index];
     }
 
     
@@ -512,7 +510,7 @@ public class CServerManager : MonoBehaviour  {
     /// </summary>
     IEnumerator CoServerCall(int iCallId, string ServerFunc, JsonObject rawArg)
     {
-        Debug.Log("CoServerCall : ServerFunc=" + ServerFunc.ToString());
+        Debug.Log("CoServerCall : ServerFunc=" + ServerFunc);
 
         if (null == KiiUser.CurrentUser)
         {
@@ -749,15 +747,15 @@ public class CServerManager : MonoBehaviour  {
 
     public bool PurchaseBoosterResult = false;
     public string PurchaseBoosterError = string.Empty;
-    public IEnumerator CoPurchaseBooster(string iPurchaseName, string iCommodity)
+    public IEnumerator CoPurchaseBooster(string strPurchaseName, string strCommodity)
     {
         PurchaseBoosterResult = false;
 
         string serverFunc = "InstantPurchase";
 
         JsonObject joArg = new JsonObject();
-        joArg.Put("PurchaseName", iPurchaseName);
-        joArg.Put("Commodity", iCommodity);
+        joArg.Put("PurchaseName", strPurchaseName);
+        joArg.Put("Commodity", strCommodity);
 
         {
             AppendServerUpdateData(ref joArg);
@@ -1495,10 +1493,10 @@ public class CServerManager : MonoBehaviour  {
 
         if (true == AppendServerUpdateData(ref joUpdate))
         {
-            var ServerSave = Kii.ServerCodeEntry ("ServerSave");
+            var entry = Kii.ServerCodeEntry ("ServerSave");
             try {
                 var serverArgs = KiiServerCodeEntryArgument.NewArgument (joUpdate);
-                var retObj = ServerSave.Execute (serverArgs);
+                var retObj = entry.Execute (serverArgs);
 
                 //성공
                 var retVal = retObj.ReturnedValue;
