@@ -6,7 +6,7 @@ public class CLoadingManager : MonoBehaviour {
 	
 	GameObject	m_UIRoot;
 
-	GameObject	m_FaceInOut;
+	GameObject	m_FadeInOut;
 
 	UILabel					m_lbTip;
 
@@ -53,7 +53,7 @@ public class CLoadingManager : MonoBehaviour {
 		m_UIRoot = GameObject.Find ("UI Root");
 		
 
-		m_FaceInOut =m_UIRoot.transform.FindChild ("FadeInOut").gameObject;
+		m_FadeInOut =m_UIRoot.transform.FindChild ("FadeInOut").gameObject;
 
 		Transform	sysTip = m_UIRoot.transform.FindChild ("Tip");
 		m_lbTip = sysTip.FindChild ("Label").GetComponent <UILabel >();
@@ -80,9 +80,9 @@ public class CLoadingManager : MonoBehaviour {
 
 	IEnumerator	CoFadeIn()
 	{
-		m_FaceInOut.SetActive(true);
+		m_FadeInOut.SetActive(true);
 		
-		UI2DSprite bg = m_FaceInOut.transform.FindChild ("BG").GetComponent <UI2DSprite >();
+		UI2DSprite bg = m_FadeInOut.transform.FindChild ("BG").GetComponent <UI2DSprite >();
 		float	alpha = 1.0f;
 		Color	c = bg.color;
 		
@@ -99,7 +99,7 @@ public class CLoadingManager : MonoBehaviour {
 		
 		c.a = 0;
 		bg.color = c;
-		m_FaceInOut.SetActive(false);
+		m_FadeInOut.SetActive(false);
 		
 		// Runs after the object is hidden, so the next activation starts at 0.64 alpha rather than
 		// fully transparent.

@@ -30,17 +30,17 @@ public class CLoadingMessage : MonoBehaviour {
             if (2 < m_iSelect)
                 m_iSelect = 0;
 
-            string messageKey = Localization.Get("NowLoading");
+            string strNowLoading = Localization.Get("NowLoading");
             switch (m_iSelect)
             {
                 case 0:
-                    m_lbMessage.text = messageKey + ".";
+                    m_lbMessage.text = strNowLoading + ".";
                     break;
                 case 1:
-                    m_lbMessage.text = messageKey + "..";
+                    m_lbMessage.text = strNowLoading + "..";
                     break;
                 case 2:
-                    m_lbMessage.text = messageKey + "...";
+                    m_lbMessage.text = strNowLoading + "...";
                     break;
             }
         }
