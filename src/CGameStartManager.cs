@@ -128,10 +128,8 @@ public class CGameStartManager : MonoBehaviour
 		
 		// Scales the background to the screen's aspect at a virtual height of 1024, e.g. 1920x1080
 		// gives 1920 * 1024 / 1080 = 1820.4, so a width of 1820.
-		float p = NGUITools.screenSize.x * (1024.0f / NGUITools.screenSize.y);
-		int i = Mathf.RoundToInt(p);
-		int j = i;
-		w.width = j;
+		float fWidth = NGUITools.screenSize.x * (1024.0f / NGUITools.screenSize.y);
+		w.width = Mathf.RoundToInt(fWidth);
 	}
 
 	//----------------------------------------------------------------------------------

@@ -235,6 +235,6 @@ public class CServerKiiLogin : MonoBehaviour
                     IsLogined = true;
                 }
             });
-    } //LoginCoroutine end
+    } //KiiLoginKakaoID end
 
 }

@@ -47,7 +47,6 @@ public class CSplashManager : MonoBehaviour {
 		
 		AsyncOperation async = Application.LoadLevelAsync (SceneName);
 		
-		float	alpha = 0f;
 		Color	c = m_FadeInOut.color;
 		
 		while (! async.isDone)
