@@ -98,7 +98,6 @@ public class CGameStartManager : MonoBehaviour
 		m_AudioSource = GetComponent<AudioSource>();
 
 		CConfigEx.Instance.LoadConfig();
-		CConfigEx.Instance.LoadConfig();
 
 		switch(Application.systemLanguage)
 		{
@@ -339,10 +338,6 @@ public class CGameStartManager : MonoBehaviour
 		m_LoadingBar.SetActive(false);
 		m_LoadingMessage.SetActive(false);
 		CUserInfo.Instance.Initialized = true;
-		
-		m_DataLoadingBar.SetActive(false);
-		m_LoadingBar.SetActive(false);
-		m_LoadingMessage.SetActive(false);
 		
 		// LoginMode was set to Guest just above, so the connect button is shown and the player
 		// starts the game from it.
