@@ -7,20 +7,20 @@ using UnityEngine;
 public class CSettingClearQuestionPanel : MonoBehaviour 
 {
     private CLobbyManager m_lm;
-    private string m_strBuyItem;
+    private string m_strSetItem;
     private UILabel m_lbSetItem;
 
     public string SetItem
     {
         get
         {
-            return m_strBuyItem;
+            return m_strSetItem;
         }
         set
         {
-            m_strBuyItem = value;
+            m_strSetItem = value;
             // A value of "Cap" shows as "( Cap )".
-            m_lbSetItem.text = "( " + m_strBuyItem + " )";
+            m_lbSetItem.text = "( " + m_strSetItem + " )";
         }
     }
     void Awake()
