@@ -103,11 +103,9 @@ public class CFriendLevelRankInfo : MonoBehaviour
 
 		if(m_FriendRank.id != KiiUser.CurrentUser.Username)
 		{
-			long heartT1 = m_FriendInfoEx.heartT1;
-
 			// The heart is hidden while messages are blocked or while slotMin is at most 24*60 =
 			// 1440 minutes, that is, one day.
-			long	slotMin	= CServerManager.Instance.GetSlotCoolMin(long.Parse(heartT1.ToString()));
+			long	slotMin	= CServerManager.Instance.GetSlotCoolMin(m_FriendInfoEx.heartT1);
             
 			if( m_FriendInfoEx.messageBlocked || slotMin <= 24*60 )
 			{

@@ -110,7 +110,7 @@ public class CFriendToolSelectPanel : MonoBehaviour
 		{
 			for (int i = iBuilt; i < CFriendManager.m_mapFriendInfoEx.Count; i++)
 			{
-				GameObject friend = NGUITools.AddChild(m_Grid.gameObject, m_FriendToolArea) as GameObject;
+				GameObject friend = NGUITools.AddChild(m_Grid.gameObject, m_FriendToolArea);
 				CFriendToolAreaPanel friendToolAreaPanel = friend.GetComponent<CFriendToolAreaPanel>();
 				
 				m_FriendToolAreaPanels[i] = friendToolAreaPanel;

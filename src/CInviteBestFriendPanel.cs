@@ -164,7 +164,7 @@ public class CInviteBestFriendPanel : MonoBehaviour {
 		{
 			for(int i=0; i< m_BestFriendAreaPanel.Length; ++i)
 			{
-				m_BestFriendAreaPanel[i].m_iSetMode = (int)SetMode;
+				m_BestFriendAreaPanel[i].m_iSetMode = SetMode;
 			}
 
 			return;
@@ -204,7 +204,7 @@ public class CInviteBestFriendPanel : MonoBehaviour {
 	{
 		for(int i = 0; i< m_BestFriendAreaPanel.Length; ++i)
 		{
-			m_BestFriendAreaPanel[i].m_iSetMode = (int)SetMode;
+			m_BestFriendAreaPanel[i].m_iSetMode = SetMode;
 
 			if( i < CFriendManager.m_lstInvitableFriendInfo.Count)
 			{

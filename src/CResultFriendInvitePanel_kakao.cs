@@ -61,12 +61,9 @@ public class CResultFriendInvitePanel_kakao : MonoBehaviour
     {
         set
         {
-            string s = value;
             // Formatting replaces the template, so a second assignment has no {0} left and keeps
             // the first name. Braces inside a name are not escaped.
-            string str = string.Format( m_Message.text, s );
-
-            m_Message.text = str;
+            m_Message.text = string.Format( m_Message.text, value );
         }
     }
 
