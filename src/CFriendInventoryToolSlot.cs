@@ -22,7 +22,7 @@ public class CFriendInventoryToolSlot : MonoBehaviour
 	/// <summary>
 	/// This stays false until CoCoolTime runs, so a slot with no slot info can never be clicked.
 	/// </summary>
-	bool					m_bAvaliable;
+	bool					m_bAvailable;
 
 	void Awake()
 	{
@@ -85,7 +85,7 @@ public class CFriendInventoryToolSlot : MonoBehaviour
 		if( 720 > min )
 		{
 			m_ToolCoolTime.gameObject.SetActive(true);
-			m_bAvaliable = false;
+			m_bAvailable = false;
 			
 			while( gameObject.activeSelf && 43200000L > span)
 			{
@@ -104,12 +104,12 @@ public class CFriendInventoryToolSlot : MonoBehaviour
 				
 				yield return new WaitForSeconds(1.0f);
 			}
-			m_bAvaliable = true;
+			m_bAvailable = true;
 			m_ToolCoolTime.gameObject.SetActive(false);
 		}
 		else
 		{
-			m_bAvaliable = true;
+			m_bAvailable = true;
 			m_ToolCoolTime.gameObject.SetActive(false);
 		}
 	}
@@ -139,7 +139,7 @@ public class CFriendInventoryToolSlot : MonoBehaviour
 
 	public void OnToolClick()
 	{
-		if(!m_bAvaliable)
+		if(!m_bAvailable)
 			return;
 
 		// A slot must be open and hold a non-zero item code and rank before it can be selected.

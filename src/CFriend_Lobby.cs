@@ -60,9 +60,9 @@ public class CFriend_Lobby : MonoBehaviour {
 				m_Picture.depth			= 99;
 				m_Picture.Update();
 			}
-			m_Head.sprite	= GetCostumeSrite(m_Infoex.costumeHead);
-			m_Body.sprite	= GetCostumeSrite(m_Infoex.costumeBody);
-			m_Bag.sprite	= GetCostumeSrite(m_Infoex.costumeBag);
+			m_Head.sprite	= GetCostumeSprite(m_Infoex.costumeHead);
+			m_Body.sprite	= GetCostumeSprite(m_Infoex.costumeBody);
+			m_Bag.sprite	= GetCostumeSprite(m_Infoex.costumeBag);
 
 			ShowSendHeart(false);
 		}
@@ -95,7 +95,7 @@ public class CFriend_Lobby : MonoBehaviour {
 	/// "body_5_s". A missing sprite falls back to that slot's "_0_s" piece; any code outside
 	/// 1000-3999 returns null.
 	/// </summary>
-	Sprite GetCostumeSrite(int iCode) {
+	Sprite GetCostumeSprite(int iCode) {
 		Sprite	sprite = null;
 		string	str;
 		if (1000 <= iCode && 2000 > iCode) {

@@ -8,7 +8,7 @@ public class CRankUpPanel : MonoBehaviour
 {
     private UILabel m_lbUserRank;
     private UILabel m_lbDiamondRewardValue;
-    private UILabel m_lbHeartdRewardValue;
+    private UILabel m_lbHeartRewardValue;
     private int m_iHeartReward;
     private int m_iDiamondReward;
 
@@ -33,7 +33,7 @@ public class CRankUpPanel : MonoBehaviour
         set
         {
             m_iHeartReward = value;
-            m_lbHeartdRewardValue.text = "+ " + m_iHeartReward.ToString();
+            m_lbHeartRewardValue.text = "+ " + m_iHeartReward.ToString();
         }
     }
 
@@ -47,7 +47,7 @@ public class CRankUpPanel : MonoBehaviour
     void Awake()
     {
         m_lbUserRank = transform.FindChild("RankLabel").GetComponent<UILabel>();
-        m_lbHeartdRewardValue = transform.FindChild("Heart").FindChild("RewardValueLabel").GetComponent<UILabel>();
+        m_lbHeartRewardValue = transform.FindChild("Heart").FindChild("RewardValueLabel").GetComponent<UILabel>();
         m_lbDiamondRewardValue = transform.FindChild("Diamond").FindChild("RewardValueLabel").GetComponent<UILabel>();
     }
 

@@ -11,7 +11,7 @@ public class CResultFriendInvitePanel : MonoBehaviour
     private GameObject m_FriendList;
     private GameObject m_FriendSelect;
 
-    private UILabel m_FriendInvitGold;
+    private UILabel m_FriendInviteGold;
     private UILabel m_FriendName;
 
     private bool m_bOnShow;
@@ -22,7 +22,7 @@ public class CResultFriendInvitePanel : MonoBehaviour
         m_FriendList = transform.FindChild("FriendList").gameObject;
         m_FriendSelect = transform.FindChild("FriendSelect").gameObject;
         m_FriendName = m_FriendSelect.transform.FindChild("FriendName").GetComponent<UILabel>();
-        m_FriendInvitGold = m_FriendList.transform.FindChild("Message3").GetComponent<UILabel>();
+        m_FriendInviteGold = m_FriendList.transform.FindChild("Message3").GetComponent<UILabel>();
     }
 
     public string InviteGold
@@ -30,7 +30,7 @@ public class CResultFriendInvitePanel : MonoBehaviour
         set
         {
             // Written as "+", the amount, then "G"; for example, "500" gives "+500G".
-            m_FriendInvitGold.text = "+" + value + "G";
+            m_FriendInviteGold.text = "+" + value + "G";
         }
     }
 
