@@ -8,7 +8,7 @@ using UnityEngine;
 public class CMessageAreaPanel : MonoBehaviour
 {
     CMessage m_Message;
-    int num;
+    int m_iIndex;
     UILabel m_NameLabel;
     UI2DSprite m_FriendPic;
     UILabel m_ContentsLabel;
@@ -30,10 +30,10 @@ public class CMessageAreaPanel : MonoBehaviour
         m_bOnClickedGetButton = false;
     }
 
-    public void SetMessage(CMessage message, int number)
+    public void SetMessage(CMessage message, int iIndex)
     {
         m_Message = message;
-        num = number;
+        m_iIndex = iIndex;
 
         RefreshMessage();
     }
@@ -90,32 +90,32 @@ public class CMessageAreaPanel : MonoBehaviour
 
 
     /// <summary>
-    /// Despite its name, diffDays holds minutes: sendTime and getTime are divided by 1000 then 60,
+    /// The message's age is counted in minutes: sendTime and getTime are divided by 1000 then 60,
     /// so both are treated as milliseconds.
     /// </summary>
     void CalcTime()
     {
         Debug.Log(m_Message.sendTime);
-        long diffDays = (CUserInfo.getTime() - m_Message.sendTime) / 1000 / 60;
+        long diffMinutes = (CUserInfo.getTime() - m_Message.sendTime) / 1000 / 60;
 
         // Bands: under 10 minutes shows "just now", 10 to 59 minutes, 60 to 1439 in whole hours,
         // 1440 and up in whole days. Example: 3000 minutes gives 3000/60/24 = 2 days.
-        if (10 > diffDays)
+        if (10 > diffMinutes)
         {
             m_TimeLabel.text = Localization.Get("Justnow");
         }
-        else if (10 <= diffDays && 60 > diffDays)
+        else if (10 <= diffMinutes && 60 > diffMinutes)
         {
-            m_TimeLabel.text = diffDays + Localization.Get("minutesago");
+            m_TimeLabel.text = diffMinutes + Localization.Get("minutesago");
         }
-        else if (60 <= diffDays && 1440 > diffDays)
+        else if (60 <= diffMinutes && 1440 > diffMinutes)
         {
-            long time = diffDays / 60;
+            long time = diffMinutes / 60;
             m_TimeLabel.text = time + Localization.Get("hoursago");
         }
-        else if (1440 <= diffDays)
+        else if (1440 <= diffMinutes)
         {
-            long time = diffDays / 60 / 24;
+            long time = diffMinutes / 60 / 24;
             m_TimeLabel.text = time + Localization.Get("daysago");
         }
     }
