@@ -106,15 +106,15 @@ public class CFriendAreaPanel : MonoBehaviour
 		
 		// The countdowns of an earlier refresh stop; each slot starts its own again below.
 		StopAllCoroutines();
-		CFriendSlotInfo infosend;
+		CFriendSlotInfo slotInfo;
 		for(int i = 0; i < 3; ++i)
 		{
 			// Slot keys are 1-based. A missing key hides that slot's icon, grade and cooldown.
-			if(m_FriendInfoEx.slotData.TryGetValue(i+1, out infosend))
+			if(m_FriendInfoEx.slotData.TryGetValue(i+1, out slotInfo))
 			{
 				m_ToolSlotIcon[i].gameObject.SetActive(true);
-				RefreshToolIcon(m_ToolSlotIcon[i], infosend.ItemCode, infosend.ItemRank, m_ToolSlotGrade[i] );
-				CLobbyManager.THIS.SetItemGradeBG(m_ToolSlotGrade[i], m_ToolSlotGradeLabel[i], infosend.ItemRank);
+				RefreshToolIcon(m_ToolSlotIcon[i], slotInfo.ItemCode, slotInfo.ItemRank, m_ToolSlotGrade[i] );
+				CLobbyManager.THIS.SetItemGradeBG(m_ToolSlotGrade[i], m_ToolSlotGradeLabel[i], slotInfo.ItemRank);
 				// A new countdown coroutine starts on every refresh, after the earlier ones stopped.
 				StartCoroutine(CoCoolTime(m_ToolSlotCoolTime[i].transform, (i + 1)));
 			}

@@ -218,7 +218,7 @@ public class CInviteBestFriendArea : MonoBehaviour {
 		m_bOnclickBestFriendInvite = false;
 	}
 
-	private bool EndsWithSaurus(CInvitableFriendInfo s){
+	private bool IsSameFriend(CInvitableFriendInfo s){
 		if(s.id == m_InvitableFriendInfos.id){
 			return true;
 		}

@@ -127,7 +127,7 @@ public class CInviteBestFriendArea_level : MonoBehaviour {
 
 				// Records the send time on the shared friend list entry with the same id, so the
 				// cooldown applies on the next refresh. Find returns null if no entry matches.
-				CFriendManager.m_lstInvitableFriendInfo.Find(EndsWithSaurus).sendAt = CUserInfo.getTime(); 
+				CFriendManager.m_lstInvitableFriendInfo.Find(IsSameFriend).sendAt = CUserInfo.getTime(); 
 
 				CGameManager.THIS.ReqShowPanel(CGameManager.THIS.INoMovePanel.gameObject, false, false);
 				CGameManager.THIS.ReqShowPanel(CGameManager.THIS.IInviteBestFriendPanel.gameObject, false, false);
@@ -147,7 +147,7 @@ public class CInviteBestFriendArea_level : MonoBehaviour {
 	/// <summary>
 	/// Match predicate for List.Find: selects the entry whose id equals the current friend's id.
 	/// </summary>
-	private bool EndsWithSaurus(CInvitableFriendInfo s) {
+	private bool IsSameFriend(CInvitableFriendInfo s) {
 		if (s.id == m_InvitableFriendInfos.id) {
 			return true;
 		} else {
