@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 public class CInviteBestFriendArea : MonoBehaviour {
 
-	CInvitableFriendInfo m_InvitableFriendInfos;
+	CInvitableFriendInfo m_InvitableFriendInfo;
 
 	UI2DSprite m_FriendFriendPic;
 	UILabel m_FriendNameLabel;
@@ -38,43 +38,43 @@ public class CInviteBestFriendArea : MonoBehaviour {
 		
 	}
 
-	public void FriendInfoSet(CInvitableFriendInfo InvitableFriendInfos)
+	public void FriendInfoSet(CInvitableFriendInfo InvitableFriendInfo)
 	{
-		m_InvitableFriendInfos = InvitableFriendInfos;
+		m_InvitableFriendInfo = InvitableFriendInfo;
 		RefreshFriendInfo();
 	}
 
 	public void RefreshFriendInfo()
 	{
 		// A row with no friend data hides itself rather than showing empty fields.
-		if(m_InvitableFriendInfos == null)
+		if(m_InvitableFriendInfo == null)
 		{
 			gameObject.SetActive(false);
 			return;
 		}
 		
-		m_FriendNameLabel.text = m_InvitableFriendInfos.name;
+		m_FriendNameLabel.text = m_InvitableFriendInfo.name;
 
 		// sendAt is padded with "000" before parsing, e.g. 1500000000 becomes 1500000000000; the
 		// greyed button shows while the result is within 12 * 60 * 60 = 43200.
-		if(CServerManager.Instance.GetSlotCoolMin(long.Parse(m_InvitableFriendInfos.sendAt.ToString() + "000")) <= (12 * 60 * 60))
+		if(CServerManager.Instance.GetSlotCoolMin(long.Parse(m_InvitableFriendInfo.sendAt.ToString() + "000")) <= (12 * 60 * 60))
 		{
 			m_InviteButtonFalse.SetActive(true);
 			m_InviteButton.SetActive(false);
 		}
 
 		// Unsupported devices lose the invite button, but the greyed button is not turned on here.
-		if(m_InvitableFriendInfos.supportedDevice == false)
+		if(m_InvitableFriendInfo.supportedDevice == false)
 		{
 			m_InviteButton.SetActive(false);
 		}
 		
 		// Without a picture the default sprite and its size stay as they are.
-		if(null == m_InvitableFriendInfos.picture)
+		if(null == m_InvitableFriendInfo.picture)
 		{
 			return;
 		}
-		m_FriendFriendPic.sprite2D = m_InvitableFriendInfos.picture;
+		m_FriendFriendPic.sprite2D = m_InvitableFriendInfo.picture;
 		m_FriendFriendPic.height = 41;
 		m_FriendFriendPic.width = 41;
 	}
@@ -95,7 +95,7 @@ public class CInviteBestFriendArea : MonoBehaviour {
 		m_bOnclickBestFriendInvite = true;
 		
 		CLobbyManager.THIS.IResultFriendInvitePanel_kakao.SetMode(CResultFriendInvitePanel.ResultFriendInMode.bestfriend);
-		CLobbyManager.THIS.IResultFriendInvitePanel_kakao.FriendName = m_InvitableFriendInfos.name;
+		CLobbyManager.THIS.IResultFriendInvitePanel_kakao.FriendName = m_InvitableFriendInfo.name;
 		
 		yield return StartCoroutine(CCoFuncEx.CoShowResultFriendInvitePanel(CLobbyManager.THIS.IResultFriendInvitePanel_kakao));
 		
@@ -103,7 +103,7 @@ public class CInviteBestFriendArea : MonoBehaviour {
 		if(CLobbyManager.THIS.IResultFriendInvitePanel_kakao.Result == true)
 		{
 
-			yield return StartCoroutine(CKakaoManager.Instance.KakaoInviteMessage(CKakaoManager.Invite, m_InvitableFriendInfos.id, KakaoLocalUser.Instance.nickName));
+			yield return StartCoroutine(CKakaoManager.Instance.KakaoInviteMessage(CKakaoManager.Invite, m_InvitableFriendInfo.id, KakaoLocalUser.Instance.nickName));
 			
 			bool bSendOK = false;
 			
@@ -154,7 +154,7 @@ public class CInviteBestFriendArea : MonoBehaviour {
 				m_InviteButton.SetActive(false);
 				// Stamps sendAt with the current time so the row stays greyed on the next refresh;
 				// Find returns null if the id has left the list, which would throw here.
-				CFriendManager.m_lstInvitableFriendInfo.Find(s => s.id == m_InvitableFriendInfos.id).sendAt = CUserInfo.getTime();
+				CFriendManager.m_lstInvitableFriendInfo.Find(s => s.id == m_InvitableFriendInfo.id).sendAt = CUserInfo.getTime();
 				
 				if(m_iSetMode != (int)(CResultFriendInvitePanel.ResultFriendInMode.bestfriend))
 				{
@@ -219,7 +219,7 @@ public class CInviteBestFriendArea : MonoBehaviour {
 	}
 
 	private bool IsSameFriend(CInvitableFriendInfo s){
-		if(s.id == m_InvitableFriendInfos.id){
+		if(s.id == m_InvitableFriendInfo.id){
 			return true;
 		}
 		else{

@@ -6,7 +6,7 @@ using System.Collections;
 /// </summary>
 public class CInviteBestFriendArea_level : MonoBehaviour {
 
-	private CInvitableFriendInfo m_InvitableFriendInfos = null;
+	private CInvitableFriendInfo m_InvitableFriendInfo = null;
 	private UI2DSprite m_FriendFriendPic;
 	private UILabel m_FriendNameLabel;
 
@@ -22,38 +22,38 @@ public class CInviteBestFriendArea_level : MonoBehaviour {
 		m_bOnOnclickBestFriendInvite = false;
 	}
 
-	public void FriendInfoSet(CInvitableFriendInfo InvitableFriendInfos) {
-		m_InvitableFriendInfos = InvitableFriendInfos;
+	public void FriendInfoSet(CInvitableFriendInfo InvitableFriendInfo) {
+		m_InvitableFriendInfo = InvitableFriendInfo;
 		RefreshFriendInfo ();
 	}
 
 	public void RefreshFriendInfo () {
 		// With no friend assigned, the whole area is hidden.
-		if (m_InvitableFriendInfos == null) {
+		if (m_InvitableFriendInfo == null) {
 			gameObject.SetActive(false);
 			return;
 		}
 
-		m_FriendNameLabel.text = m_InvitableFriendInfos.name;
+		m_FriendNameLabel.text = m_InvitableFriendInfo.name;
 
 		// Without a picture, the cooldown and device checks below are skipped, so both buttons
 		// keep their current state.
-		if (null == m_InvitableFriendInfos.picture) {
+		if (null == m_InvitableFriendInfo.picture) {
 			return;
 		}
 
-		m_FriendFriendPic.sprite2D = m_InvitableFriendInfos.picture;
+		m_FriendFriendPic.sprite2D = m_InvitableFriendInfo.picture;
 		m_FriendFriendPic.height = 41;
 		m_FriendFriendPic.width = 41;
 
 		// sendAt gets "000" appended, seconds to milliseconds, before the cool-time lookup. A
 		// value of at most 12 hours (12*60*60 = 43200) shows the disabled invite button.
-		if (CServerManager.Instance.GetSlotCoolMin(long.Parse(m_InvitableFriendInfos.sendAt.ToString()+"000")) <= 12*60*60) {
+		if (CServerManager.Instance.GetSlotCoolMin(long.Parse(m_InvitableFriendInfo.sendAt.ToString()+"000")) <= 12*60*60) {
 			m_InviteButtonFalse.SetActive(true);
 			m_InviteButton.SetActive(false);
 		}
 
-		if (!m_InvitableFriendInfos.supportedDevice) {
+		if (!m_InvitableFriendInfo.supportedDevice) {
 			m_InviteButton.SetActive (false);
 		}
 
@@ -72,7 +72,7 @@ public class CInviteBestFriendArea_level : MonoBehaviour {
 			yield break;
 		m_bOnOnclickBestFriendInvite = true;
 		CGameManager.THIS.IResultFriendInvitePanel_kakao.SetMode(1);
-		CGameManager.THIS.IResultFriendInvitePanel_kakao.FriendName = m_InvitableFriendInfos.name;
+		CGameManager.THIS.IResultFriendInvitePanel_kakao.FriendName = m_InvitableFriendInfo.name;
 		CGameManager.THIS.MenuMode			= true;
 		yield return StartCoroutine(CCoFuncEx.CoShowResultFriendInvitePanel( CGameManager.THIS.IResultFriendInvitePanel_kakao ));
 		CGameManager.THIS.RefreshShowPanel();
@@ -82,7 +82,7 @@ public class CInviteBestFriendArea_level : MonoBehaviour {
 			string strMessage = string.Empty;
 			bool bSendOK = false;
 
-			yield return StartCoroutine (CKakaoManager.Instance.KakaoInviteMessage(CKakaoManager.Invite, m_InvitableFriendInfos.id, KakaoLocalUser.Instance.nickName));
+			yield return StartCoroutine (CKakaoManager.Instance.KakaoInviteMessage(CKakaoManager.Invite, m_InvitableFriendInfo.id, KakaoLocalUser.Instance.nickName));
 			if (CKakaoManager.Instance.
 			    m_bSendLinkGameMessagComplete) {
 				bSendOK = true;
@@ -148,7 +148,7 @@ public class CInviteBestFriendArea_level : MonoBehaviour {
 	/// Match predicate for List.Find: selects the entry whose id equals the current friend's id.
 	/// </summary>
 	private bool IsSameFriend(CInvitableFriendInfo s) {
-		if (s.id == m_InvitableFriendInfos.id) {
+		if (s.id == m_InvitableFriendInfo.id) {
 			return true;
 		} else {
 			return false;

@@ -9,7 +9,7 @@ public class CRequestHeartArea : MonoBehaviour
 {
     private CLobbyManager m_lm;
 
-    private CFriendInfoEx m_FriendInfoExs;
+    private CFriendInfoEx m_FriendInfoEx;
     private UI2DSprite m_FriendPic;
     private UILabel m_FriendNameLabel;
     private GameObject m_RequestButton;
@@ -30,9 +30,9 @@ public class CRequestHeartArea : MonoBehaviour
         // deactivation cannot leave the button locked.
         m_bOnRequestButton = false;
     }
-    public void FriendInfoSet( CFriendInfoEx FriendInfoExs )
+    public void FriendInfoSet( CFriendInfoEx FriendInfoEx )
     {
-        m_FriendInfoExs = FriendInfoExs;
+        m_FriendInfoEx = FriendInfoEx;
         RefreshFriendInfo();
     }
 
@@ -42,7 +42,7 @@ public class CRequestHeartArea : MonoBehaviour
     /// </summary>
     public void RefreshFriendInfo( bool bAll = true )
     {
-        if ( m_FriendInfoExs == null || m_FriendInfoExs.id == null )
+        if ( m_FriendInfoEx == null || m_FriendInfoEx.id == null )
         {
             this.gameObject.SetActive( false );
             return;
@@ -50,11 +50,11 @@ public class CRequestHeartArea : MonoBehaviour
 
         if ( bAll )
         {
-            m_FriendNameLabel.text = m_FriendInfoExs.name;
+            m_FriendNameLabel.text = m_FriendInfoEx.name;
 
-            if ( null != m_FriendInfoExs.picture )
+            if ( null != m_FriendInfoEx.picture )
             {
-                m_FriendPic.sprite2D = m_FriendInfoExs.picture;
+                m_FriendPic.sprite2D = m_FriendInfoEx.picture;
                 // Friend pictures are forced to 41x41 pixels; the placeholder keeps the sprite's
                 // own size.
                 m_FriendPic.height = 41;
@@ -66,7 +66,7 @@ public class CRequestHeartArea : MonoBehaviour
             }
         }
         // 요청하기 버튼
-        if ( m_FriendInfoExs.messageBlocked || ( CServerManager.Instance.GetSlotCoolMin( m_FriendInfoExs.heartT1 ) <= 60 ) )
+        if ( m_FriendInfoEx.messageBlocked || ( CServerManager.Instance.GetSlotCoolMin( m_FriendInfoEx.heartT1 ) <= 60 ) )
         {
             // The request is blocked if the friend refuses messages or the cooldown value from the
             // last request (heartT1) is 60 or less.
@@ -97,7 +97,7 @@ public class CRequestHeartArea : MonoBehaviour
 
         // 친구에게 하트 요청을 하겠습니까?
         CLobbyManager.THIS.IYesNoPanel_Heart.Title = "하트 요청";
-        CLobbyManager.THIS.IYesNoPanel_Heart.Message = m_FriendInfoExs.name + " 님에게\n하트를 요청합니다.\n카카오톡 메시지가 전송됩니다.";
+        CLobbyManager.THIS.IYesNoPanel_Heart.Message = m_FriendInfoEx.name + " 님에게\n하트를 요청합니다.\n카카오톡 메시지가 전송됩니다.";
         CLobbyManager.THIS.MenuMode = true;
 
         // yes / no
@@ -116,7 +116,7 @@ public class CRequestHeartArea : MonoBehaviour
         m_RequestButtonFalse.SetActive( true );
 
         // 카카오 메세지 보내기 ( client 에서 콜함. )
-        yield return StartCoroutine( CKakaoManager.Instance.KakaoSendMessage( CKakaoManager.RequestHeart, m_FriendInfoExs.id, KakaoLocalUser.Instance.nickName, "req", 0 ) );
+        yield return StartCoroutine( CKakaoManager.Instance.KakaoSendMessage( CKakaoManager.RequestHeart, m_FriendInfoEx.id, KakaoLocalUser.Instance.nickName, "req", 0 ) );
 
         bool bSendOK = false;
         string strTitle = string.Empty;
@@ -164,7 +164,7 @@ public class CRequestHeartArea : MonoBehaviour
         {
 
             // 하트 요청 횟수 갱신
-            CFriendManager.m_mapFriendInfoEx[ m_FriendInfoExs.id ].heartT1 = CUserInfo.getTime();
+            CFriendManager.m_mapFriendInfoEx[ m_FriendInfoEx.id ].heartT1 = CUserInfo.getTime();
 
             // 광고 모드 저장
             CAdvManager.m_RewardList.Add( "HeartReq" );

@@ -12,7 +12,7 @@ public class CTreasureSendFriendArea : MonoBehaviour {
 	
     GameObject m_Friend;
 	UI2DSprite m_FriendFriendPic;
-	CFriendInfoEx m_FriendInfoExs;
+	CFriendInfoEx m_FriendInfoEx;
 
 	GameObject m_Check;
 	GameObject m_UnCheck;
@@ -75,9 +75,9 @@ public class CTreasureSendFriendArea : MonoBehaviour {
 		}
 	}
 	
-	public void FriendInfoSet(CFriendInfoEx FriendInfoExs)
+	public void FriendInfoSet(CFriendInfoEx FriendInfoEx)
 	{
-		m_FriendInfoExs = FriendInfoExs;
+		m_FriendInfoEx = FriendInfoEx;
 		
 		RefreshFriendInfo();
 	}
@@ -87,16 +87,16 @@ public class CTreasureSendFriendArea : MonoBehaviour {
 	/// </summary>
 	public void RefreshFriendInfo()
 	{
-		if(null==m_FriendInfoExs || null == m_FriendInfoExs.id)
+		if(null==m_FriendInfoEx || null == m_FriendInfoEx.id)
 		{
 			this.gameObject.SetActive(false);
 			return;
 		}
 		
-		m_FriendNameLabel.text = m_FriendInfoExs.name;
-		if(null!=m_FriendInfoExs.picture)
+		m_FriendNameLabel.text = m_FriendInfoEx.name;
+		if(null!=m_FriendInfoEx.picture)
 		{
-			m_FriendFriendPic.sprite2D = m_FriendInfoExs.picture;
+			m_FriendFriendPic.sprite2D = m_FriendInfoEx.picture;
 			// Friend pictures are forced to 41x41; the placeholder keeps its own size.
 			m_FriendFriendPic.height = 41;
 			m_FriendFriendPic.width = 41;
@@ -118,7 +118,7 @@ public class CTreasureSendFriendArea : MonoBehaviour {
 			yield break;
 		
 		m_bOnRequestButton = true;
-        yield return StartCoroutine(CKakaoManager.Instance.KakaoSendMessage(CKakaoManager.TreasureSend, m_FriendInfoExs.id, KakaoLocalUser.Instance.nickName, "Treasure"));
+        yield return StartCoroutine(CKakaoManager.Instance.KakaoSendMessage(CKakaoManager.TreasureSend, m_FriendInfoEx.id, KakaoLocalUser.Instance.nickName, "Treasure"));
         bool bSendOK = false;
         if (CKakaoManager.Instance.m_bSendLinkGameMessagComplete)
         {
