@@ -140,7 +140,7 @@ public class CMessageAreaPanel : MonoBehaviour
     IEnumerator CoHeartCountMax()
     {
         // 하트 보유량이 충분합니다 Ok
-        CLobbyManager.THIS.IOkPanel.Title = Localization.Get("HeartMaxTitle"); ;
+        CLobbyManager.THIS.IOkPanel.Title = Localization.Get("HeartMaxTitle");
         CLobbyManager.THIS.IOkPanel.Message = Localization.Get("HeartMaxMessage");
         CLobbyManager.THIS.MenuMode = true;
         yield return StartCoroutine(CCoFuncEx.CoShowOkPanel(CLobbyManager.THIS.IOkPanel));
