@@ -3,7 +3,7 @@ using UnityEngine;
 public class CLevelUpPanel : MonoBehaviour {
 
 	UILabel m_lbDiaRewardValue;
-	UILabel m_lbHeartdRewardValue;
+	UILabel m_lbHeartRewardValue;
 	UILabel m_lbFriendRewardValue;
 
 	int m_iDiaReward;
@@ -28,7 +28,7 @@ public class CLevelUpPanel : MonoBehaviour {
 			m_iHeartReward = value;
 			// Heart and friend rewards raise a maximum, hence the "Max" prefix, while diamonds are
 			// a plain amount.
-			m_lbHeartdRewardValue.text = "Max + " + m_iHeartReward.ToString();
+			m_lbHeartRewardValue.text = "Max + " + m_iHeartReward.ToString();
 		}
 	}
 
@@ -44,7 +44,7 @@ public class CLevelUpPanel : MonoBehaviour {
 
 	void Awake() {
 		m_lbDiaRewardValue = transform.FindChild("Diamond").FindChild("RewardValueLabel").GetComponent<UILabel>();
-		m_lbHeartdRewardValue = transform.FindChild("Heart").FindChild("RewardValueLabel").GetComponent<UILabel>();
+		m_lbHeartRewardValue = transform.FindChild("Heart").FindChild("RewardValueLabel").GetComponent<UILabel>();
 		m_lbFriendRewardValue = transform.FindChild("Friend").FindChild("RewardValueLabel").GetComponent<UILabel>();
 	}
 	void OnEnable() {

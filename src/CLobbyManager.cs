@@ -516,10 +516,10 @@ public class CLobbyManager : MonoBehaviour
 	// Mini-map
 	public void OnClickMiniMap(Vector3 posMiniMap)
 	{
-		OnMoveToLevelPostion(m_CMiniMap.GetLevelNoByPos(posMiniMap));
+		OnMoveToLevelPosition(m_CMiniMap.GetLevelNoByPos(posMiniMap));
 	}
 
-	public void OnMoveToLevelPostion(int iLevelNo)
+	public void OnMoveToLevelPosition(int iLevelNo)
 	{
 		m_CMiniMap.CloseMiniMap();
 		ShowFloor(GetLevelDoor(iLevelNo).m_CLobbyFloor);
@@ -576,7 +576,7 @@ public class CLobbyManager : MonoBehaviour
 	public void PlaySound_PotBroken() { m_asSoundEffect.PlayOneShot(m_acPotBroken); }
 	public void PlaySound_TakeCoin() { m_asSoundEffect.PlayOneShot(m_acTakeCoin); }
 	public void PlaySound_TakeHeart() { m_asSoundEffect.PlayOneShot(m_acTakeHeart); }
-	public void Playsound_CoinBundle() { m_asSoundEffect.PlayOneShot(m_acCoinBundle); }
+	public void PlaySound_CoinBundle() { m_asSoundEffect.PlayOneShot(m_acCoinBundle); }
 	public void PlaySound_TreasureBoxFind() { m_asSoundEffect.PlayOneShot(m_acTreasureBoxFind); }
 	public void PlaySound_ShakeTreasureBox() { m_asSoundEffect.PlayOneShot(m_acShakeTreasureBox); }
 	public void PlaySound_TreasureBoxOpen() { m_asSoundEffect.PlayOneShot(m_acTreasureBoxOpen); }

@@ -177,7 +177,7 @@ public class CLobbyPot : MonoBehaviour
 		}
 		else if(2 == iType)
 		{
-			CLobbyManager.THIS.Playsound_CoinBundle();
+			CLobbyManager.THIS.PlaySound_CoinBundle();
 		}
 
 		yield return new WaitForSeconds(0.6f);

@@ -39,7 +39,7 @@ public class CMiniMapWayPoint : MonoBehaviour
         
         void OnClick()
         {
-			CLobbyManager.THIS.OnMoveToLevelPostion(m_iWayPointLevel);
+			CLobbyManager.THIS.OnMoveToLevelPosition(m_iWayPointLevel);
 		}
     #endregion
 }
