@@ -95,8 +95,7 @@ public class CMiniMapTower : MonoBehaviour
 			}
 			else
 			{
-				float fLevel = m_tblFillPath[iLevel];
-				m_spRoad.fillAmount = fLevel;
+				m_spRoad.fillAmount = m_tblFillPath[iLevel];
 
 				// These four slots show an extra mask sprite over the road.
 				switch(iLevel)

@@ -217,7 +217,7 @@ public class COpenLevelPanel : MonoBehaviour
         // Guards against double taps, though the whole body runs without yielding.
         if (bOnclicked) yield break;
         bOnclicked = true;
-        CLobbyManager.THIS.ICompleteHeartSendPanel.Message = string.Format(Localization.Get("Youhavesentaheartto"), parameter.GetString("Name")); ;
+        CLobbyManager.THIS.ICompleteHeartSendPanel.Message = string.Format(Localization.Get("Youhavesentaheartto"), parameter.GetString("Name"));
         CLobbyManager.THIS.ReqShowPanel(CLobbyManager.THIS.ICompleteHeartSendPanel.gameObject, true, false);
         modeObj.SetActive(false);
         bOnclicked = false;
@@ -225,7 +225,6 @@ public class COpenLevelPanel : MonoBehaviour
 
     public void ShowBoosterMessage(CBoardManager.eItemId BoosterId)
     {
-        string strTooltip = CInventory.Instance.BoosterTxt(BoosterId);
-        m_BoosterText.text = strTooltip;
+        m_BoosterText.text = CInventory.Instance.BoosterTxt(BoosterId);
     }
 }

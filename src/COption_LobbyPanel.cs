@@ -76,9 +76,7 @@ public class COption_LobbyPanel : MonoBehaviour
     {
         set
         {
-            string cChangeNotation = value;
-
-            m_lbVersion.text = "게임버전 : " + cChangeNotation;
+            m_lbVersion.text = "게임버전 : " + value;
         }
     }
 
