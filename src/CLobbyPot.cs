@@ -75,7 +75,7 @@ public class CLobbyPot : MonoBehaviour
 		vecTarget.y = m_CLobbyFloor.transform.localPosition.y + m_CLobbyFloor.m_fOffsetY;
 
 		CLobbyManager.THIS.m_CHeroPointer.MoveTo(vecTarget);
-		// The third argument 2 is passed as it stands to MoveTo.
+		// Act 2: on arrival the hero touches the selected pot (CLobbyManager.ReqOnTouch).
 		CLobbyManager.THIS.m_CHero.MoveTo(m_CLobbyFloor, vecTarget, 2);
 	}
 
