@@ -10,14 +10,14 @@ public class CReinforcementPanel : MonoBehaviour
     private UILabel m_lbItemLevel;
     private UILabel m_lbItemPower;
     private UILabel m_lbItemExpertSkill;
-    private UILabel m_lbItemgGoldCost;
+    private UILabel m_lbItemGoldCost;
     private UI2DSprite m_spItem;
 
     private UI2DSprite m_spToolSlot;
     private UI2DSprite m_spToolSlotEmpty;
 
     private UIButton m_btnBuildUp;
-    private UILabel m_lbBecauseNotBildupLabel;
+    private UILabel m_lbBecauseNotBuildUpLabel;
 
     /// <summary>
     /// Assigning an item refreshes the name, level, power and icon at once. A null item throws
@@ -56,9 +56,9 @@ public class CReinforcementPanel : MonoBehaviour
         m_lbItemLevel = transform.FindChild( "ItemTextArea" ).FindChild( "LevelLabel" ).GetComponent<UILabel>();
         m_lbItemPower = transform.FindChild( "ItemTextArea" ).FindChild( "PowerLabel" ).GetComponent<UILabel>();
         m_lbItemExpertSkill = transform.FindChild( "ItemTextArea" ).FindChild( "ExpertSkillLabel" ).GetComponent<UILabel>();
-        m_lbItemgGoldCost = transform.FindChild( "ItemTextArea" ).FindChild( "GoldCostLabel" ).GetComponent<UILabel>();
+        m_lbItemGoldCost = transform.FindChild( "ItemTextArea" ).FindChild( "GoldCostLabel" ).GetComponent<UILabel>();
         m_spItem = transform.FindChild( "ToolSlot" ).FindChild( "Tool" ).GetComponent<UI2DSprite>();
-        m_lbBecauseNotBildupLabel = transform.FindChild( "BecauseNotBuildUpLabel" ).GetComponent<UILabel>();
+        m_lbBecauseNotBuildUpLabel = transform.FindChild( "BecauseNotBuildUpLabel" ).GetComponent<UILabel>();
         m_spToolSlot = transform.FindChild( "ToolSlot" ).GetComponent<UI2DSprite>();
         m_spToolSlotEmpty = transform.FindChild( "ToolSlotEmpty" ).GetComponent<UI2DSprite>();
         m_btnBuildUp = transform.FindChild( "BuildUpButton" ).GetComponent<UIButton>();
@@ -84,16 +84,16 @@ public class CReinforcementPanel : MonoBehaviour
         {
             m_spToolSlot.gameObject.SetActive( true );
             m_spToolSlotEmpty.gameObject.SetActive( false );
-            m_lbBecauseNotBildupLabel.gameObject.SetActive( false );
-            m_lbItemgGoldCost.color = new Color32( 94, 63, 22, 255 );
+            m_lbBecauseNotBuildUpLabel.gameObject.SetActive( false );
+            m_lbItemGoldCost.color = new Color32( 94, 63, 22, 255 );
             m_btnBuildUp.enabled = true;
         }
         else
         {
             m_spToolSlot.gameObject.SetActive( false );
             m_spToolSlotEmpty.gameObject.SetActive( true );
-            m_lbBecauseNotBildupLabel.gameObject.SetActive( true );
-            m_lbItemgGoldCost.color = new Color32( 215, 55, 55, 255 );
+            m_lbBecauseNotBuildUpLabel.gameObject.SetActive( true );
+            m_lbItemGoldCost.color = new Color32( 215, 55, 55, 255 );
             m_btnBuildUp.enabled = false;
         }
     }

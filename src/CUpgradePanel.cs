@@ -43,12 +43,12 @@ public class CUpgradePanel : MonoBehaviour {
 	GameObject m_objAfterBuildup_BackShine;
 	
 	UI2DSprite[] m_ToolIcon;
-	CItemInfo m_UgradeItem;
+	CItemInfo m_UpgradeItem;
 	
 	bool m_Possible;
 	public bool TutorialMode;
 	
-	Transform m_PuchaseGoldButton;
+	Transform m_PurchaseGoldButton;
 	
 	CItemInfo m_SelectedItemInfo;
 	/// <summary>
@@ -77,17 +77,17 @@ public class CUpgradePanel : MonoBehaviour {
 			m_spCurToolIcon.sprite2D = CAssetBundleManager.GetSprite( m_SelectedItemInfo.iconName );
 			
 			// 2. After BuildUpTool
-			m_UgradeItem = CInventory.Instance.GetItemInfo( m_SelectedItemInfo.itemId, m_SelectedItemInfo.itemRank + 1 );
+			m_UpgradeItem = CInventory.Instance.GetItemInfo( m_SelectedItemInfo.itemId, m_SelectedItemInfo.itemRank + 1 );
 			// With no next rank the upgrade side labels keep their previous values; only the
 			// button state changes.
-			if( m_UgradeItem == null )
+			if( m_UpgradeItem == null )
 			{
 				IsPossible( false );
 				return;
 			}
 			
-			m_lbUPGoldCashLabel1.text = m_UgradeItem.upgradeGold.ToString( "# ##0" );
-			m_lbUPGoldCashLabel2.text = m_UgradeItem.upgradeGold.ToString( "# ##0" );
+			m_lbUPGoldCashLabel1.text = m_UpgradeItem.upgradeGold.ToString( "# ##0" );
+			m_lbUPGoldCashLabel2.text = m_UpgradeItem.upgradeGold.ToString( "# ##0" );
 			
 			CItemInfo itemInfo;
 			int iNeedCount = 0;
@@ -98,16 +98,16 @@ public class CUpgradePanel : MonoBehaviour {
 				switch ( i )
 				{
 				case 0:
-					iUpgradeItem = m_UgradeItem.upgradeItem1;
+					iUpgradeItem = m_UpgradeItem.upgradeItem1;
 					break;
 				case 1:
-					iUpgradeItem = m_UgradeItem.upgradeItem2;
+					iUpgradeItem = m_UpgradeItem.upgradeItem2;
 					break;
 				case 2:
-					iUpgradeItem = m_UgradeItem.upgradeItem3;
+					iUpgradeItem = m_UpgradeItem.upgradeItem3;
 					break;
 				case 3:
-					iUpgradeItem = m_UgradeItem.upgradeItem4;
+					iUpgradeItem = m_UpgradeItem.upgradeItem4;
 					break;
 				}
 				
@@ -158,23 +158,23 @@ public class CUpgradePanel : MonoBehaviour {
 
 			// Upgrade is allowed only if gold covers the cost and every required material was
 			// found.
-			if( m_UgradeItem.upgradeGold <= CUserInfo.Instance.Gold && iNeedCount == iOwnCount )
+			if( m_UpgradeItem.upgradeGold <= CUserInfo.Instance.Gold && iNeedCount == iOwnCount )
 				IsPossible( true );
 			else 
 				IsPossible( false );
 
-			CLobbyManager.THIS.SetItemGradeBG( m_spUPGradeBG, m_lbUPLevel2, m_UgradeItem.itemRank );
+			CLobbyManager.THIS.SetItemGradeBG( m_spUPGradeBG, m_lbUPLevel2, m_UpgradeItem.itemRank );
 			
 			
-			m_lbUPName.text = Localization.Get( string.Format( "item{0}_n", m_UgradeItem.itemId ) );
+			m_lbUPName.text = Localization.Get( string.Format( "item{0}_n", m_UpgradeItem.itemId ) );
 			
-			m_lbUPLevel.text = "Lv" + m_UgradeItem.itemRank.ToString();
+			m_lbUPLevel.text = "Lv" + m_UpgradeItem.itemRank.ToString();
 			
-			m_lbUPEnergy.text = m_UgradeItem.itemEnergy.ToString();
+			m_lbUPEnergy.text = m_UpgradeItem.itemEnergy.ToString();
 			
-			m_lbUPExpertSkill.text = Localization.Get( string.Format( "item{0}_{1}_i", m_UgradeItem.itemId, m_UgradeItem.itemRank ) );
+			m_lbUPExpertSkill.text = Localization.Get( string.Format( "item{0}_{1}_i", m_UpgradeItem.itemId, m_UpgradeItem.itemRank ) );
 			
-			m_spUPToolIcon.sprite2D = CAssetBundleManager.GetSprite( m_UgradeItem.iconName );
+			m_spUPToolIcon.sprite2D = CAssetBundleManager.GetSprite( m_UpgradeItem.iconName );
 		}
 	}
 	
@@ -205,7 +205,7 @@ public class CUpgradePanel : MonoBehaviour {
 		m_ToolIcon[2] = transform.FindChild("ToolSlot2").FindChild("ToolIcon").GetComponent<UI2DSprite>();
 		m_ToolIcon[3] = transform.FindChild("ToolSlot3").FindChild("ToolIcon").GetComponent<UI2DSprite>();
 		
-		m_PuchaseGoldButton = transform.FindChild("Gold").FindChild("Button");
+		m_PurchaseGoldButton = transform.FindChild("Gold").FindChild("Button");
 		
 		m_spPossible = transform.FindChild("Possible").GetComponent<UISprite>();
 		m_spImpossible = transform.FindChild("Impossible").GetComponent<UISprite>();
@@ -359,7 +359,7 @@ public class CUpgradePanel : MonoBehaviour {
 			m_objEffect_end.SetActive (true);
 			m_SuccessMessage.gameObject.SetActive (true);
 			// Redraws the effect's grade badge with the new rank before the icon swap.
-			CLobbyManager.THIS.SetItemGradeBG (m_spUpgradeGrade, m_lbUpgradeGrade, m_UgradeItem.itemRank);
+			CLobbyManager.THIS.SetItemGradeBG (m_spUpgradeGrade, m_lbUpgradeGrade, m_UpgradeItem.itemRank);
 			
 			m_spUpgradeTool.sprite2D = m_spUPToolIcon.sprite2D;
 
@@ -416,7 +416,7 @@ public class CUpgradePanel : MonoBehaviour {
 	{
 		m_Possible = bPossible;
 		m_UpgradeButton.gameObject.SetActive( bPossible );
-		m_PuchaseGoldButton.gameObject.SetActive( !bPossible );
+		m_PurchaseGoldButton.gameObject.SetActive( !bPossible );
 		
 		m_spPossible.gameObject.SetActive( bPossible );
 		m_spImpossible.gameObject.SetActive( !bPossible );
