@@ -9,13 +9,13 @@ public class CResultBuyDiamondPanel : MonoBehaviour
 
     private CLobbyManager m_lm;
     private Transform m_SuccessView;
-    private Transform m_FaildView;
+    private Transform m_FailedView;
     private Transform m_DiaLabel;
     private void Awake()
     {
         m_lm = GameObject.Find("LobbyManager").GetComponent<CLobbyManager>();
         m_SuccessView = transform.FindChild("TitleLabel_Success").transform;
-        m_FaildView = transform.FindChild("TitleLabel_Faild").transform;
+        m_FailedView = transform.FindChild("TitleLabel_Faild").transform;
         m_DiaLabel = transform.FindChild("DiaLabel");
     }
 
@@ -43,12 +43,12 @@ public class CResultBuyDiamondPanel : MonoBehaviour
             if (value)
             {
                 m_SuccessView.gameObject.SetActive(true);
-                m_FaildView.gameObject.SetActive(false);
+                m_FailedView.gameObject.SetActive(false);
             }
             else
             {
                 m_SuccessView.gameObject.SetActive(false);
-                m_FaildView.gameObject.SetActive(true);
+                m_FailedView.gameObject.SetActive(true);
             }
         }
     }

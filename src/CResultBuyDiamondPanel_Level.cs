@@ -9,7 +9,7 @@ public class CResultBuyDiamondPanel_Level : MonoBehaviour
     CGameManager m_gm;
 
     Transform m_SuccessView;
-    Transform m_FaildView;
+    Transform m_FailedView;
     Transform m_DiaLabel;
 
 
@@ -19,7 +19,7 @@ public class CResultBuyDiamondPanel_Level : MonoBehaviour
         m_gm = GameObject.Find("GameManager").GetComponent<CGameManager>();
 
         m_SuccessView = transform.FindChild("TitleLabel_Success").transform;
-        m_FaildView = transform.FindChild("TitleLabel_Faild").transform;
+        m_FailedView = transform.FindChild("TitleLabel_Faild").transform;
         m_DiaLabel = transform.FindChild("DiaLabel");
     }
 
@@ -42,10 +42,10 @@ public class CResultBuyDiamondPanel_Level : MonoBehaviour
 		{
 			if (value) {
 				m_SuccessView.gameObject.SetActive(true);
-				m_FaildView.gameObject.SetActive(false);
+				m_FailedView.gameObject.SetActive(false);
 			} else {
 				m_SuccessView.gameObject.SetActive(false);
-				m_FaildView.gameObject.SetActive(true);
+				m_FailedView.gameObject.SetActive(true);
 			}
 		} 
 	}

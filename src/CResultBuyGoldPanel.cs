@@ -8,14 +8,14 @@ public class CResultBuyGoldPanel : MonoBehaviour
 {
     private CLobbyManager m_lm;
     private Transform m_SuccessView;
-    private Transform m_FaildView;
+    private Transform m_FailedView;
     private UILabel m_ButtonText;
     private bool m_PanelOption = false;
     private void Awake()
     {
         m_lm = GameObject.Find("LobbyManager").GetComponent<CLobbyManager>();
         m_SuccessView = transform.FindChild("TitleLabel_Success").transform;
-        m_FaildView = transform.FindChild("TitleLabel_Faild").transform;
+        m_FailedView = transform.FindChild("TitleLabel_Faild").transform;
         m_ButtonText = transform.FindChild("ContinueButton").FindChild("Label").GetComponent<UILabel>();
     }
     
@@ -59,13 +59,13 @@ public class CResultBuyGoldPanel : MonoBehaviour
                 // label on failure.
                 m_ButtonText.text = Localization.Get("OK");
                 m_SuccessView.gameObject.SetActive(true);
-                m_FaildView.gameObject.SetActive(false);
+                m_FailedView.gameObject.SetActive(false);
             }
             else
             {
                 m_ButtonText.text = Localization.Get( "DiamondShop" );
                 m_SuccessView.gameObject.SetActive(false);
-                m_FaildView.gameObject.SetActive(true);
+                m_FailedView.gameObject.SetActive(true);
             }
         }
     }

@@ -10,7 +10,7 @@ public class CResultBuyGoldPanel_Level : MonoBehaviour
 
 
     Transform m_SuccessView;
-    Transform m_FaildView;
+    Transform m_FailedView;
 
     UILabel m_ButtonText;
 
@@ -21,7 +21,7 @@ public class CResultBuyGoldPanel_Level : MonoBehaviour
         m_gm = GameObject.Find("GameManager").GetComponent<CGameManager>();
         
         m_SuccessView = transform.FindChild("TitleLabel_Success").transform;
-        m_FaildView = transform.FindChild("TitleLabel_Faild").transform;
+        m_FailedView = transform.FindChild("TitleLabel_Faild").transform;
         m_ButtonText = transform.FindChild("ContinueButton").FindChild("Label").GetComponent<UILabel>();
     }
 
@@ -54,12 +54,12 @@ public class CResultBuyGoldPanel_Level : MonoBehaviour
 			if (value) {
 				m_ButtonText.text = Localization.Get("OK");
 				m_SuccessView.gameObject.SetActive(true);
-				m_FaildView.gameObject.SetActive(false);
+				m_FailedView.gameObject.SetActive(false);
 			} else {
 				// Failure relabels the button because it now opens the gem shop.
 				m_ButtonText.text = Localization.Get("DiamondShop");
 				m_SuccessView.gameObject.SetActive(false);
-				m_FaildView.gameObject.SetActive(true);
+				m_FailedView.gameObject.SetActive(true);
 			}
 		}
     }
