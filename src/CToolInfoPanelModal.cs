@@ -63,11 +63,11 @@ public class CToolInfoPanelModal : MonoBehaviour {
 
             // uItem is fetched but not used.
             CUserItem uItem = CInventory.Instance.GetUserItem(m_iSelectedItemIndex);
-            CItemInfo iItem = CInventory.Instance.GetItemInfo(m_iSelectedItemIndex);
+            CItemInfo itemInfo = CInventory.Instance.GetItemInfo(m_iSelectedItemIndex);
 
-            if (iItem != null)
+            if (itemInfo != null)
             {
-                SelectedItemInfo = iItem;
+                SelectedItemInfo = itemInfo;
             }
         }
     }

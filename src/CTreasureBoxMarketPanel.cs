@@ -23,17 +23,17 @@ public class CTreasureBoxMarketPanel : MonoBehaviour {
 	{
 		set
 		{	
-			UILabel iLabel = transform.FindChild("TreasureBoxPanel").FindChild("button").FindChild("Label").GetComponent<UILabel>();
+			UILabel lbPrice = transform.FindChild("TreasureBoxPanel").FindChild("button").FindChild("Label").GetComponent<UILabel>();
 			// Custom format with a space as the group separator: 12500 shows as "12 500".
-			iLabel.text = value.ToString("# ##0");
+			lbPrice.text = value.ToString("# ##0");
 		}
 	}
 	private int OldTreasureBoxPrice
 	{
 		set
 		{	
-			UILabel iLabel = transform.FindChild("OldTreasureBoxPanel").FindChild("button").FindChild("Label").GetComponent<UILabel>();
-			iLabel.text = value.ToString("# ##0");
+			UILabel lbPrice = transform.FindChild("OldTreasureBoxPanel").FindChild("button").FindChild("Label").GetComponent<UILabel>();
+			lbPrice.text = value.ToString("# ##0");
 		}
 	}
 	

@@ -82,7 +82,7 @@ public class CUpgradePanel : MonoBehaviour {
 			// button state changes.
 			if( m_UpgradeItem == null )
 			{
-				IsPossible( false );
+				SetPossible( false );
 				return;
 			}
 			
@@ -159,9 +159,9 @@ public class CUpgradePanel : MonoBehaviour {
 			// Upgrade is allowed only if gold covers the cost and every required material was
 			// found.
 			if( m_UpgradeItem.upgradeGold <= CUserInfo.Instance.Gold && iNeedCount == iOwnCount )
-				IsPossible( true );
+				SetPossible( true );
 			else 
-				IsPossible( false );
+				SetPossible( false );
 
 			CLobbyManager.THIS.SetItemGradeBG( m_spUPGradeBG, m_lbUPLevel2, m_UpgradeItem.itemRank );
 			
@@ -412,7 +412,7 @@ public class CUpgradePanel : MonoBehaviour {
 	/// Switches between the upgrade button and the buy-gold button, and between the possible and
 	/// impossible cost sprites.
 	/// </summary>
-	public void IsPossible(bool bPossible)
+	public void SetPossible(bool bPossible)
 	{
 		m_Possible = bPossible;
 		m_UpgradeButton.gameObject.SetActive( bPossible );
