@@ -119,8 +119,7 @@ public class CCostumeSlot : MonoBehaviour
 			{
 				m_PriceGold.gameObject.SetActive(true);
 				m_PriceDiamond.gameObject.SetActive(false);
-				int iPrice = value;
-				m_PriceGoldLabel.text = iPrice.ToString("# ##0");
+				m_PriceGoldLabel.text = value.ToString("# ##0");
 			}
 		}
 	}

@@ -138,10 +138,9 @@ public class COpenTreasurePanel : MonoBehaviour
         LeanTween.rotateZ(m_Light.gameObject, 360f, 10f);
 
 
-        Vector3 pos = transform.position;
         // Spawned from the "Effect" pool at the panel's position; this method keeps no handle to
         // it and never despawns it.
-        Transform objfx = PathologicalGames.PoolManager.Pools["Effect"].Spawn(m_fxOpenTreasureBox, pos, Quaternion.identity);
+        PathologicalGames.PoolManager.Pools["Effect"].Spawn(m_fxOpenTreasureBox, transform.position, Quaternion.identity);
 
         m_ToolIcon.gameObject.SetActive(true);
 

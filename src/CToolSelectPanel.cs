@@ -26,7 +26,7 @@ public class CToolSelectPanel : MonoBehaviour {
         
         int idx = 0;
         for (int i = 0; i < CInventory.Instance.m_UserItemData.InventorySize; i++) {      
-	        GameObject invenline = (GameObject)NGUITools.AddChild(m_Grid, CLobbyManager.THIS.m_InvenLine);
+	        GameObject invenline = NGUITools.AddChild(m_Grid, CLobbyManager.THIS.m_InvenLine);
 	        
 	        m_InvenLines[i] = invenline.GetComponent<CInvenLine>();
 	            

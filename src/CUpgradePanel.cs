@@ -128,8 +128,8 @@ public class CUpgradePanel : MonoBehaviour {
 				
 				// Material ids pack item id and rank as id*100 + rank, e.g. 1203 is item 12 at
 				// rank 3.
-				int checkItemID = (int)(iUpgradeItem/100);
-				int checkItemRank = (int)(iUpgradeItem%100);
+				int checkItemID = iUpgradeItem/100;
+				int checkItemRank = iUpgradeItem%100;
 				
 				bool isHave = false;
 				
