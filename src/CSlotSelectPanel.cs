@@ -48,7 +48,7 @@ public class CSlotSelectPanel : MonoBehaviour {
         CItemInfo itemInfo = CInventory.Instance.GetItemInfo(CInventory.Instance.SelectedItemIndex);
         // Item 1000 is bound to slot 0 both ways: any other item in slot 0 is refused here, and
         // the next check refuses item 1000 in any other slot.
-        if (itemInfo.itemId != 1000 && CInventory.Instance.SelectedSlotIndex == 0)
+        if (itemInfo.itemId != (int)CBoardManager.eItemId.eToolGoldFinger && CInventory.Instance.SelectedSlotIndex == 0)
         {
             CLobbyManager.THIS.IOkPanel.Title = Localization.Get("EquipFailed");
             CLobbyManager.THIS.IOkPanel.Message = Localization.Get("FirstSlotGoldFinger");
@@ -58,7 +58,7 @@ public class CSlotSelectPanel : MonoBehaviour {
             yield break;
         }
 
-        if (itemInfo.itemId == 1000 && CInventory.Instance.SelectedSlotIndex != 0)
+        if (itemInfo.itemId == (int)CBoardManager.eItemId.eToolGoldFinger && CInventory.Instance.SelectedSlotIndex != 0)
         {
             CLobbyManager.THIS.IOkPanel.Title = Localization.Get("EquipFailed");
             CLobbyManager.THIS.IOkPanel.Message = Localization.Get("FirstSlotGoldFinger");

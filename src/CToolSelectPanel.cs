@@ -81,7 +81,7 @@ public class CToolSelectPanel : MonoBehaviour {
 
         // Same slot 0 rule as the slot panel: item 1000 only in slot 0, and slot 0 only for item
         // 1000.
-        if (itemInfo.itemId != 1000 && CInventory.Instance.SelectedSlotIndex == 0)
+        if (itemInfo.itemId != (int)CBoardManager.eItemId.eToolGoldFinger && CInventory.Instance.SelectedSlotIndex == 0)
         {
             CLobbyManager.THIS.IOkPanel.Title = Localization.Get("EquipFailed");
             CLobbyManager.THIS.IOkPanel.Message = Localization.Get("GoldFinger1stSlot");
@@ -91,7 +91,7 @@ public class CToolSelectPanel : MonoBehaviour {
             yield break;
         }
 
-        if (itemInfo.itemId == 1000 && CInventory.Instance.SelectedSlotIndex != 0)
+        if (itemInfo.itemId == (int)CBoardManager.eItemId.eToolGoldFinger && CInventory.Instance.SelectedSlotIndex != 0)
         {
             CLobbyManager.THIS.IOkPanel.Title = Localization.Get("EquipFailed");
             CLobbyManager.THIS.IOkPanel.Message = Localization.Get("GoldFinger1stSlot");
