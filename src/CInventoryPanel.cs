@@ -61,8 +61,8 @@ public class CInventoryPanel : MonoBehaviour
 			this.gameObject.SetActive(true);
 		}
 		
-		// Inventory data is reloaded before the grid is built or filled, so both read current
-		// data.
+		// The in-use marks are set from the tool slots before the grid is built or filled, so both
+		// read current data.
 		CInventory.Instance.Refresh(false);
 		
 		Initialize();

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public struct sItemAction
 {
-    public CBoardManager.eItemId ItemId;     //  ItemtId
+    public CBoardManager.eItemId ItemId;     //  Id of Item
     
     public int iItemRank;
     public int iCol;        //  Column of Item
