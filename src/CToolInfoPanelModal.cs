@@ -61,8 +61,6 @@ public class CToolInfoPanelModal : MonoBehaviour {
             m_iSelectedItemIndex = value;
             Debug.Log("CToolInfoPanel : m_iSelectedItemIndex=" + m_iSelectedItemIndex);
 
-            // uItem is fetched but not used.
-            CUserItem uItem = CInventory.Instance.GetUserItem(m_iSelectedItemIndex);
             CItemInfo itemInfo = CInventory.Instance.GetItemInfo(m_iSelectedItemIndex);
 
             if (itemInfo != null)
