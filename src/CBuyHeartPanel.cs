@@ -15,7 +15,9 @@ public class CBuyHeartPanel : MonoBehaviour {
 		m_DiaPurchaseButton = transform.FindChild("DiaPurchaseButton").gameObject;
 		m_RecvHeartFriendButton = transform.FindChild("RecvHeartFriendButton").gameObject;
 		m_InviteFriendButton = transform.FindChild("InviteFriendButton").gameObject;
-	}	void Start()
+	}
+
+	void Start()
 	{
 		// Layout is chosen once in Start, so later changes to hearts or friends are not reflected
 		// until SortButtons is called again.
@@ -34,7 +36,9 @@ public class CBuyHeartPanel : MonoBehaviour {
 			CLobbyManager.THIS.IRequestHeartPanel.Refresh();
 			CLobbyManager.THIS.ReqShowPanel(CLobbyManager.THIS.IRequestHeartPanel.gameObject, true, false);
 		}
-	}	public void SortButtons()
+	}
+
+	public void SortButtons()
 	{
 		// 좌표값 정렬하기
 		
@@ -66,7 +70,9 @@ public class CBuyHeartPanel : MonoBehaviour {
 			m_InviteFriendButton.SetActive(false);
 		}
 		
-	}	public void OnDiaPurchaseButton()//다이아 구매
+	}
+
+	public void OnDiaPurchaseButton()//다이아 구매
 	{
 		// 다이아로 하트 구입창 열어주기
 		StartCoroutine(CoBuyHeart());
@@ -77,7 +83,9 @@ public class CBuyHeartPanel : MonoBehaviour {
 	{
 		// Unlike OnReqFriendButton this skips the friend connection check.
 		CLobbyManager.THIS.IRequestHeartPanel.Refresh();
-		CLobbyManager.THIS.ReqShowPanel(CLobbyManager.THIS.IRequestHeartPanel.gameObject, true, false);	}
+		CLobbyManager.THIS.ReqShowPanel(CLobbyManager.THIS.IRequestHeartPanel.gameObject, true, false);
+	}
+
 	IEnumerator coShowMessage()
 	{
 		CLobbyManager.THIS.IOkPanel.Title = Localization.Get("HeartMaxTitle");
@@ -87,7 +95,9 @@ public class CBuyHeartPanel : MonoBehaviour {
 		yield return StartCoroutine(CCoFuncEx.CoShowOkPanel(CLobbyManager.THIS.IOkPanel));
 		
 		CLobbyManager.THIS.RefreshShowPanel();
-	}	public void OnInviteFriendButton()//초대하러가기
+	}
+
+	public void OnInviteFriendButton()//초대하러가기
 	{
 		// Invites open in mode 2 only while hearts are below 5; at 5 a full-hearts message shows
 		// instead.
