@@ -530,7 +530,7 @@ public partial class CBoardManager : MonoBehaviour
 							bp.IsSpiderActivated = true;
 					}
 				}
-				yield return StartCoroutine(CoAfterMoveObstableWorks());
+				yield return StartCoroutine(CoAfterMoveObstacleWorks());
 				if(0 < CGameManager.THIS.BatSetCount)
 				{
 					CGameManager.THIS.BatLeftCount--;
@@ -898,7 +898,7 @@ public partial class CBoardManager : MonoBehaviour
 
 
     
-    IEnumerator CoAfterMoveObstableWorks()
+    IEnumerator CoAfterMoveObstacleWorks()
     {
         int     iCol;
         int     iRow;
@@ -1144,7 +1144,7 @@ public partial class CBoardManager : MonoBehaviour
         // Cleared first, so only gear requests made during this pass are run.
         m_bpsCheckGearWork.Clear();
 
-        float fWail = 0;
+        float fWait = 0;
         float fWaitMax = 0;
         for (int iCol = 0; iCol < m_iCols; iCol++)
         {
