@@ -354,12 +354,12 @@ public partial class CBoardManager : MonoBehaviour
 	/// The tween object is created on first use and reused afterwards. Its sprite is set on each
 	/// selection, so it shows the tool selected now.
 	/// </summary>
-	public void ShowSelectedToolTween(bool bShow, eItemId eItemId)
+	public void ShowSelectedToolTween(bool bShow, eItemId eToolId)
 	{
 		if(bShow)
 		{
 			IsToolSelected = true;
-			m_SelectedToolId = eItemId;
+			m_SelectedToolId = eToolId;
 			
 			if(null == m_SelectedToolTween)
 			{

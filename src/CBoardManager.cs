@@ -1529,8 +1529,8 @@ public partial class CBoardManager : MonoBehaviour
                 return false;
             }
 
-            CBlockPiece bcHO = m_GridPieces[iCol, iRow].m_CBlockPiece;
-            if (null == bcHO)
+            CBlockPiece bp = m_GridPieces[iCol, iRow].m_CBlockPiece;
+            if (null == bp)
             {
                 return false;
             }
