@@ -564,7 +564,7 @@ public partial class CBoardManager : MonoBehaviour
 		
 		Vector3 pos = GetGridPos(iCol, iRow);
 		pos = m_LevelBoard.transform.TransformPoint( pos );
-		GameObject goTool = (GameObject) Instantiate(m_fxTools[ 1 ], pos, Quaternion.identity);
+		GameObject goTool = Instantiate(m_fxTools[ 1 ], pos, Quaternion.identity);
 
 		goTool.GetComponent<Renderer>().sortingOrder = 30001;
 		m_asSoundEffect.PlayOneShot(m_acPickAxe);
@@ -732,7 +732,7 @@ public partial class CBoardManager : MonoBehaviour
 			m_lstSameColorBlocks.RemoveAt( iIndex );
 		}
 
-		GameObject goToolDynamite = (GameObject) PathologicalGames.PoolManager.Pools["Effect"].Spawn(m_fxToolDynamiteTween, posStart, Quaternion.identity).gameObject;
+		GameObject goToolDynamite = PathologicalGames.PoolManager.Pools["Effect"].Spawn(m_fxToolDynamiteTween, posStart, Quaternion.identity).gameObject;
 
 		// Colours 1 to 5 choose a dynamite sprite; any other colour keeps sprite 1.
 		string strSpriteName = "BlockItem_Dynamite_1";
@@ -772,7 +772,7 @@ public partial class CBoardManager : MonoBehaviour
 					Transform fxToolDynamiteReady = PathologicalGames.PoolManager.Pools["Effect"].Spawn(m_fxToolDynamiteItemReady, posStart, Quaternion.identity, m_LevelBoard.transform);
 					m_lstDynamiteReady.Add( fxToolDynamiteReady );
 
-					Vector3 posDynamiteItem = (Vector3) GetGridPos(bb.m_CBlockPiece.m_iCol, bb.m_CBlockPiece.m_iRow);
+					Vector3 posDynamiteItem = GetGridPos(bb.m_CBlockPiece.m_iCol, bb.m_CBlockPiece.m_iRow);
 
 					CToolDynamiteItemReady ToolDynamiteItemReady = fxToolDynamiteReady.GetComponent< CToolDynamiteItemReady >();
 					ToolDynamiteItemReady.DynamitePieceScaleTween(posDynamiteItem, iDestroy + 1);
@@ -837,7 +837,7 @@ public partial class CBoardManager : MonoBehaviour
 
 		if(null == m_Tools_DrillH[ m_iTools_DrillH_Index ])
 		{
-			GameObject goDrillH = (GameObject) Instantiate(m_fxTools[ 2 ]);
+			GameObject goDrillH = Instantiate(m_fxTools[ 2 ]);
 			m_Tools_DrillH[ m_iTools_DrillH_Index ] = goDrillH.GetComponent<CToolDrillH>();
 		}
 		else
@@ -920,7 +920,7 @@ public partial class CBoardManager : MonoBehaviour
 		
 		if(null == m_Tools_DrillV[ m_Tools_DrillV_Index ])
 		{
-			GameObject goDrillV = (GameObject) Instantiate(m_fxTools[ 3 ]);
+			GameObject goDrillV = Instantiate(m_fxTools[ 3 ]);
 			m_Tools_DrillV[ m_Tools_DrillV_Index ] = goDrillV.GetComponent<CToolDrillV>();
 		}
 		else

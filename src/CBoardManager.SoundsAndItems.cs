@@ -363,7 +363,7 @@ public partial class CBoardManager : MonoBehaviour
 			
 			if(null == m_SelectedToolTween)
 			{
-				m_SelectedToolTween = Instantiate(m_fxToolTween, Vector3.zero, Quaternion.identity) as GameObject;
+				m_SelectedToolTween = Instantiate(m_fxToolTween, Vector3.zero, Quaternion.identity);
 			}
 			
 			switch(m_SelectedToolId)
