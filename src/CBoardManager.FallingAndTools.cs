@@ -282,8 +282,7 @@ public partial class CBoardManager : MonoBehaviour
 	public Vector3 GetLevelBoardPos(int iRow)
 	{
 		LevelBoardPos = m_iRows - iRow - 2;
-		Vector3 pos = new Vector3( 0f, ((float) LevelBoardPos) * c_fGridPosValue, 0f );
-		return pos;
+		return new Vector3( 0f, ((float) LevelBoardPos) * c_fGridPosValue, 0f );
 	}
 	
 	void PrepareGetGridPos()
@@ -306,15 +305,12 @@ public partial class CBoardManager : MonoBehaviour
 
 	CGridPiece GetGridByPos(Vector3 pos)
 	{
-		CGridPiece gp = null;
-
 		// Inverse of the layout in PrepareGetGridPos; the int cast truncates toward zero, so
 		// positions left of or below the grid can map to index 0.
 		int iX = (int) ( pos.x * c_fGridPosValueDiv + (float) m_iCols * 0.5f );
 		int iY = (int) ( pos.y * c_fGridPosValueDiv + (float) m_iRows - 4.0f + 0.5f );
 		
-		gp = GetGridPiece( iX, iY );
-		return gp;
+		return GetGridPiece( iX, iY );
 	}
 
 	public Vector3 GetGridPos(int iCol, int iRow)

@@ -916,9 +916,7 @@ public partial class CBoardManager : MonoBehaviour
 			return ( null );
 		}
 
-		CGridPiece gp = null;
-		gp = m_GridPieces[ iCol, iRow ];
-		return ( gp );
+		return ( m_GridPieces[ iCol, iRow ] );
 	}
 
 	public CBlockPiece GetBlockPiece( int iCol, int iRow )
@@ -1069,8 +1067,7 @@ public partial class CBoardManager : MonoBehaviour
 
 	public int HeuristicCostEstimate( CGridPiece gridStart, CGridPiece gridGoal )
 	{
-		int iScore = Mathf.Abs( gridStart.m_iCol - gridGoal.m_iCol ) + Mathf.Abs( gridStart.m_iRow - gridGoal.m_iRow );
-		return ( iScore );
+		return ( Mathf.Abs( gridStart.m_iCol - gridGoal.m_iCol ) + Mathf.Abs( gridStart.m_iRow - gridGoal.m_iRow ) );
 	}
 
 	private System.Collections.IEnumerator CoCheck_TreasureSet_MissionComplete_Before()

@@ -835,8 +835,7 @@ public partial class CBoardManager : MonoBehaviour
 
     public void AppendItemAction(eItemId itemId, int itemRank, int iCol, int iRow, int iColor = 0)
 	{
-        sItemAction itemAction = new sItemAction(itemId, itemRank, iCol, iRow, iColor);
-        m_ItemActions.Add(itemAction);
+        m_ItemActions.Add(new sItemAction(itemId, itemRank, iCol, iRow, iColor));
     }
 
     public void AddReqDestroyConnectedBlock(CBlockPiece bp) {

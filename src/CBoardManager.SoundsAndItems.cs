@@ -255,9 +255,7 @@ public partial class CBoardManager : MonoBehaviour
 	/// </summary>
 	public static eItemId GetToolId(int iId)
 	{
-		eItemId eTool = (eItemId)iId;
-		
-		return eTool;
+		return (eItemId)iId;
 	}
 
 	/// <summary>

@@ -685,7 +685,7 @@ public partial class CBoardManager : MonoBehaviour
     //=====================================
     IEnumerator CoShowBatEffect()
     {
-        GameObject goEffect = GameObject.Instantiate(m_BatEffect);
+        GameObject.Instantiate(m_BatEffect);
         yield return new WaitForSeconds(2.7f);
     }
 
