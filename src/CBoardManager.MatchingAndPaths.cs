@@ -509,8 +509,8 @@ public partial class CBoardManager : MonoBehaviour
 
 	private System.Collections.IEnumerator CoGetTreasureSet( CBlockPiece bp )
 	{
-		// The gravity counter is raised for the duration of the collection animation.
-		// ReqGravityWork at the end presumably balances it; that is not shown here.
+		// The gravity counter is raised at once, so the board takes another gravity pass while the
+		// piece is collected; ReqGravityWork at the end asks for one more.
 		m_iReqGravityWork++;
 
 		Vector3 pos = bp.m_CBlockBase.transform.position;
