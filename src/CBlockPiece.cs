@@ -400,7 +400,7 @@ public class CBlockPiece
         m_posBlockPiece = CBoardManager.THIS.GetGridPos(m_iCol, m_iRow);
         if (eBlockType.eDecoration == BlockType)//Deco
         {
-            GameObject goDeco = (GameObject)Object.Instantiate(CBoardManager.THIS.m_DecoSprite[0]);
+            GameObject goDeco = Object.Instantiate(CBoardManager.THIS.m_DecoSprite[0]);
             m_BlockBase = goDeco.GetComponent<tk2dSprite>();
             m_BlockBase.transform.parent = CBoardManager.THIS.m_LevelBoard.transform;
 
@@ -453,7 +453,7 @@ public class CBlockPiece
             m_strFrozenSpriteName = "Block_Frozen_1";
             m_strMagicFrozenSpriteName = "Block_Frozen_Magic";
 
-            GameObject goBlockBase = (GameObject)Object.Instantiate(CBoardManager.THIS.m_BlockBase);
+            GameObject goBlockBase = Object.Instantiate(CBoardManager.THIS.m_BlockBase);
             m_BlockBase = goBlockBase.GetComponent<tk2dSprite>();
             m_BlockBase.transform.parent = CBoardManager.THIS.m_LevelBoard.transform;
             m_BlockBase.transform.localPosition = m_posBlockPiece;
@@ -605,7 +605,7 @@ public class CBlockPiece
             {
                 m_BlockBase.SetSprite(m_strSpriteName);
 
-                GameObject goBlockNo = (GameObject)Object.Instantiate(CBoardManager.THIS.m_pfBlockNo);
+                GameObject goBlockNo = Object.Instantiate(CBoardManager.THIS.m_pfBlockNo);
                 m_BlockNo = goBlockNo.GetComponent<tk2dSprite>();
                 m_BlockNo.transform.parent = m_BlockBase.transform;
                 m_BlockNo.transform.localPosition = new Vector3(0.04f, -0.04f, 0.0f);
@@ -639,7 +639,7 @@ public class CBlockPiece
             // keeps the previous sprite name, which starts as Block_Frozen_1.
             if (1 <= m_iFrozenLevel && null == m_FrozenLevel)
             {
-                GameObject goFroze = (GameObject)Object.Instantiate(CBoardManager.THIS.m_BlockFrozen);
+                GameObject goFroze = Object.Instantiate(CBoardManager.THIS.m_BlockFrozen);
                 m_FrozenLevel = goFroze.GetComponent<tk2dSprite>();
 
                 switch (m_iFrozenLevel)
@@ -1011,7 +1011,7 @@ public class CBlockPiece
 
         if (null == m_FrozenLevel)
         {
-            GameObject goFroze = (GameObject)Object.Instantiate(CBoardManager.THIS.m_BlockFrozen);
+            GameObject goFroze = Object.Instantiate(CBoardManager.THIS.m_BlockFrozen);
             m_FrozenLevel = goFroze.GetComponent<tk2dSprite>();
             m_FrozenLevel.transform.parent = m_BlockBase.transform;
             m_FrozenLevel.transform.localPosition = Vector3.zero;
@@ -1039,7 +1039,7 @@ public class CBlockPiece
 
         if (null == m_BlockPollution)
         {
-            GameObject goPolluted = (GameObject)Object.Instantiate(CBoardManager.THIS.m_BlockPollution);
+            GameObject goPolluted = Object.Instantiate(CBoardManager.THIS.m_BlockPollution);
             m_BlockPollution = goPolluted.GetComponent<tk2dSprite>();
             m_BlockPollution.transform.parent = m_BlockBase.transform;
             m_BlockPollution.transform.localPosition = Vector3.zero;
@@ -1389,7 +1389,7 @@ public class CBlockPiece
                         case CBoardManager.eItemId.eFood:
                             CBoardManager.THIS.PlaySound_MagicWater();
                             CBoardManager.THIS.ReqGetFood(m_iCol, m_iRow);
-                            goGet = (GameObject)Object.Instantiate(CBoardManager.THIS.m_fxGetItem);
+                            goGet = Object.Instantiate(CBoardManager.THIS.m_fxGetItem);
                             goGet.transform.position = new Vector3(pos.x, pos.y, 1.0f);
                             goGet.GetComponent<tk2dSprite>().SetSprite(m_strItemSpriteName);
                             goGet.GetComponent<CGetItemMoveTween>().ItemMoveTween(CBoardManager.THIS.m_posMovesTarget.position, true);
@@ -1398,7 +1398,7 @@ public class CBlockPiece
                             break;
                         case CBoardManager.eItemId.eTreasureBox:
                             CBoardManager.THIS.PlaySound_TakeItem();
-                            goGet = (GameObject)Object.Instantiate(CBoardManager.THIS.m_fxGetItem);
+                            goGet = Object.Instantiate(CBoardManager.THIS.m_fxGetItem);
                             goGet.transform.position = new Vector3(pos.x, pos.y, 1.0f);
                             goGet.GetComponent<tk2dSprite>().SetSprite(m_strItemSpriteName);
                             goGet.GetComponent<CGetItemMoveTween>().ItemMoveTween(CBoardManager.THIS.m_posItemTarget.position, true);

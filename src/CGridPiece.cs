@@ -118,7 +118,7 @@ public class CGridPiece
         }
 
         // 아무것도 없는 Grid
-        GameObject objGrid = GameObject.Instantiate(CBoardManager.THIS.m_GridSprite) as GameObject;
+        GameObject objGrid = GameObject.Instantiate(CBoardManager.THIS.m_GridSprite);
         m_spGrid = objGrid.GetComponent<tk2dSprite>();
         m_spGrid.transform.parent = CBoardManager.THIS.m_LevelBoard.transform;
         m_spGrid.transform.localPosition = CBoardManager.THIS.GetGridPos(m_iCol, m_iRow);
