@@ -401,8 +401,7 @@ public class CBlockBase : MonoBehaviour {
 		}
 		m_CBlockPiece.m_bOnDestroying = true;
 
-		CBoardManager.eItemId itemId = (CBoardManager.eItemId)m_CBlockPiece.m_eItemId;
-		switch(itemId) {
+		switch(m_CBlockPiece.m_eItemId) {
 		case CBoardManager.eItemId.eTreasure:
 			CBoardManager.THIS.LeftTreasureCount--;
 			break;
@@ -491,8 +490,7 @@ public class CBlockBase : MonoBehaviour {
 			break;
 		}
 
-		CBoardManager.eItemId itemId = (CBoardManager.eItemId)m_CBlockPiece.m_eItemId;
-		switch(itemId) {
+		switch(m_CBlockPiece.m_eItemId) {
 		case CBoardManager.eItemId.eTreasure:
 			CBoardManager.THIS.LeftTreasureCount--;
 			break;
