@@ -114,18 +114,18 @@ public class CToolBox : MonoBehaviour
 		// 툴모드 상태면 선택된 툴의 전부 소진되었는지 체크
 		if(IsToolMode)
 		{
-			bool bSoldOutSelectedTool = false;
+			bool bHasSelectedTool = false;
 			
 			for(int i = 0; i < m_ToolSlots.Length; i++)
 			{
 				if(m_ToolSlots[i].ToolSelected == true)
 				{
-					bSoldOutSelectedTool = true;
+					bHasSelectedTool = true;
 					break;
 				}
 			}
 
-			if(bSoldOutSelectedTool == false)
+			if(bHasSelectedTool == false)
 			{
 				SelectedToolIndex = 0;
 				IsToolMode = false;
