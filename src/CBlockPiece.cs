@@ -1521,7 +1521,7 @@ public class CBlockPiece
     }
 
     //===================================================================================
-    public void ReqBounsTimeWork()
+    public void ReqBonusTimeWork()
     {
     }
 
