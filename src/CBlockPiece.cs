@@ -588,10 +588,10 @@ public class CBlockPiece
                     m_ItemBacklight.transform.localPosition = new Vector3(0.0f, 0.0f, -1.0f);
                 }
 
-                Renderer EffBackRender = m_BlockBase.GetComponent<Renderer>();
+                Renderer renderTreasureMap = m_BlockBase.GetComponent<Renderer>();
                 // The base renderer was given the order before the +999, so it is applied again
                 // here.
-                EffBackRender.sortingOrder = m_iSortingOrder;
+                renderTreasureMap.sortingOrder = m_iSortingOrder;
             }
 
             if (eBlockType.eFog == BlockType)
