@@ -495,8 +495,8 @@ public class CBlockPiece
                         CBoardManager.THIS.LeftTreasureSetCount_21++;
 
                         // The +999 keeps map pieces above every neighbouring cell and its
-                        // overlays. It must happen before line 506 re-applies the order to the
-                        // renderer.
+                        // overlays. It must happen before the order is applied to the renderer
+                        // again below.
                         m_iSortingOrder += 999;
                         CBoardManager.THIS.m_lstTreasureSet.Add(this);
                         break;

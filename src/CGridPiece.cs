@@ -80,14 +80,14 @@ public class CGridPiece
     //============================================================================
     public void CreateGridPiece()
     {
-        // Grid id keys into level data; cells missing from the map keep grid type 0 and so become
+        // Grid id keys into level data; a cell whose entry is null keeps grid type 0 and so becomes
         // closed.
         m_iGridId = CBoardManager.THIS.GetGridId(m_iCol, m_iRow);
 
         // void 타일 체크
         CGridInfo gridInfo = CLevelManager.Instance.m_mapGridInfo[m_iGridId];
-        // This null check covers only a stored null entry; whether a missing key throws depends on
-        // the map's type.
+        // This null check covers only a stored null entry; a missing key throws, as the map is a
+        // Dictionary.
         if (null != gridInfo)
         {
             m_iGridType = CLevelManager.Instance.m_mapGridInfo[m_iGridId].gridType;
