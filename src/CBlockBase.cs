@@ -629,9 +629,6 @@ public class CBlockBase : MonoBehaviour {
 	}
 
 	private IEnumerator ShowEffectSkill_2() {
-		Vector3 pos;
-		pos = transform.position;
-
 		yield return new WaitForSeconds(0.25f);
 	}
 

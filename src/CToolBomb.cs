@@ -21,7 +21,6 @@ public class CToolBomb : MonoBehaviour
 	/// </summary>
 	public IEnumerator CoBombScaleTween()
 	{
-		Vector3 curPos = this.transform.position;
 		Vector3 newScale = Vector3.zero;
 		newScale = this.transform.localScale;
 		newScale *= 2f;

@@ -97,7 +97,6 @@ public class CToolDrillH : MonoBehaviour
 		float fPos = -0.6f;
 		float fTarget = 0.6f;
 		
-		float fWaitAll = 0;
 		float fWaitMore = 0.1f;
 		
 		for(int i = 0; i < 36; i++)
@@ -138,7 +137,6 @@ public class CToolDrillH : MonoBehaviour
 				break;
 			}
 			
-			fWaitAll += fTime;
 			yield return new WaitForSeconds(fTime);
 		}
 

@@ -95,7 +95,6 @@ public class CToolDrillV : MonoBehaviour
 		float fTarget = -1f;
 		float fPos = 0.8f;
 		
-		float fWaitAll = 0;
 		float fWaitMore = 0.1f;
 		
 		
@@ -132,7 +131,6 @@ public class CToolDrillV : MonoBehaviour
 				break;
 			}
 			
-			fWaitAll += fTime;
 			yield return new WaitForSeconds(fTime);
 		}
 

@@ -21,7 +21,6 @@ public class CToolDynamite : MonoBehaviour
 	/// </summary>
 	public IEnumerator CoDynamiteScaleTween()
 	{
-		Vector3 curPos = this.transform.position;
 		Vector3 newScale = new Vector3();
 		newScale = this.transform.localScale;
 		newScale *= 2f;

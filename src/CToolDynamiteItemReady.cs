@@ -16,7 +16,6 @@ public class CToolDynamiteItemReady : MonoBehaviour
 	/// </summary>
 	public IEnumerator CoDynamitePieceScaleTween(Vector3 posTarget, float index)
 	{
-		Vector3 curPos = this.transform.position;
 		Vector3 newScale = this.transform.localScale;
 
 		bool bMinus = Random.Range(0, 2) > 0 ? true : false;
