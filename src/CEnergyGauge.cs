@@ -71,7 +71,7 @@ public class CEnergyGauge : MonoBehaviour
 		}
 	}
 
-	#region - EnergyGauge increae animation
+	#region - EnergyGauge increase animation
 
 	private bool m_bInsertEnergyPoint = false;
 	/// <summary>
@@ -91,7 +91,7 @@ public class CEnergyGauge : MonoBehaviour
 		set { m_bInsertEnergyPoint = value; }
 	}
 
-	#endregion - EnergyGauge increae animation
+	#endregion - EnergyGauge increase animation
 	
 	private bool m_bFlagCoroutine = false;
 	/// <summary>

@@ -6,16 +6,16 @@ public class CGetItemMoveTween : MonoBehaviour {
     public GameObject m_fxItemMoveTweenEnd;
 
     /// <summary>
-    /// bUP_POsition picks the curve direction: true bends the path downward first and lasts 0.4 s,
+    /// bUpPosition picks the curve direction: true bends the path downward first and lasts 0.4 s,
     /// false bends upward and lasts 0.6 s.
     /// </summary>
-    public void ItemMoveTween(Vector3 vecPosTarget, bool bUP_POsition = true)
+    public void ItemMoveTween(Vector3 vecPosTarget, bool bUpPosition = true)
     {
         m_posTarget = vecPosTarget;
-        StartCoroutine(CoGetItemMoveTween(bUP_POsition));
+        StartCoroutine(CoGetItemMoveTween(bUpPosition));
     }
 
-    public IEnumerator CoGetItemMoveTween(bool bUP_POsition)
+    public IEnumerator CoGetItemMoveTween(bool bUpPosition)
     {
         Vector3 curPos = transform.position;
         Vector3 newScale;
@@ -31,7 +31,7 @@ public class CGetItemMoveTween : MonoBehaviour {
         newScale *= 0.5f;
         LeanTween.scale(gameObject, newScale, 0.3f).setEase(LeanTweenType.easeInOutCirc);
 
-        if (bUP_POsition)
+        if (bUpPosition)
         {
             LeanTween.move(gameObject, new Vector3[] { curPos, new Vector3(curPos.x - 0.15f, curPos.y - 0.2f, curPos.z), new Vector3(curPos.x - 0.2f, curPos.y - 0.1f, curPos.z), new Vector3(m_posTarget.x, m_posTarget.y, curPos.z) }, 0.4f).setEase(LeanTweenType.animationCurve);
         }
@@ -41,7 +41,7 @@ public class CGetItemMoveTween : MonoBehaviour {
         }
 
         // The wait matches the move, so the object is destroyed as it reaches the target.
-        yield return new WaitForSeconds(bUP_POsition ? 0.4f : 0.6f);
+        yield return new WaitForSeconds(bUpPosition ? 0.4f : 0.6f);
         // This object is destroyed rather than despawned, while the end effect is spawned from the
         // "Effect" pool at the target with z fixed to 1.
         Destroy(gameObject);

@@ -74,7 +74,7 @@ public class CLevelCompletePanel : MonoBehaviour {
 			m_iSuccessStarCount = value;
 			// Setting the star count starts the star animation, so each assignment starts another
 			// coroutine.
-			StartCoroutine(CoShowSuccessSatar(m_iSuccessStarCount));		
+			StartCoroutine(CoShowSuccessStar(m_iSuccessStarCount));		
 		}
 		get {
 			return m_iSuccessStarCount;
@@ -85,7 +85,7 @@ public class CLevelCompletePanel : MonoBehaviour {
 	/// Counts outside 1 to 3 show no stars. Values above 3 would overrun the three-slot star
 	/// arrays.
 	/// </summary>
-	public IEnumerator CoShowSuccessSatar(int iCount) {
+	public IEnumerator CoShowSuccessStar(int iCount) {
 		if(iCount <= 3 && iCount > 0) {
 			yield return new WaitForSeconds(0.5f);
 
