@@ -167,7 +167,7 @@ public class CGameManager : MonoBehaviour
 	public CDiamondMarketPanel_Level IDiamondMarketPanel { get { return GetPanel(ref m_CDiamondMarketPanel, m_DiamondMarketPanel); } }
 	public CGoldMarketPanel_Level IGoldMarketPanel { get { return GetPanel(ref m_CGoldMarketPanel, m_GoldMarketPanel); } }
 	public CBoosterMarketPanel_Level IBoosterMarketPanel { get { return GetPanel(ref m_CBoosterMarketPanel, m_BoosterMarketPanel); } }
-	public CInstantMarketPanel IInstntMarketPanel { get { return GetPanel(ref m_CInstantMarketPanel, m_InstantMarketPanel); } }
+	public CInstantMarketPanel IInstantMarketPanel { get { return GetPanel(ref m_CInstantMarketPanel, m_InstantMarketPanel); } }
 	public CResultBuyDiamondPanel_Level IResultBuyDiamondPanel { get { return GetPanel(ref m_CResultBuyDiamondPanel, m_ResultBuyDiamondPanel); } }
 	public CResultBuyGoldPanel_Level IResultBuyGoldPanel { get { return GetPanel(ref m_CResultBuyGoldPanel, m_ResultBuyGoldPanel); } }
 	public CInviteBestFriendPanel_level IInviteBestFriendPanel { get { return GetPanel(ref m_CInviteBestFriendPanel, m_InviteBestFriendPanel); } }

@@ -180,7 +180,7 @@ public class CToolBox : MonoBehaviour
 		{
 			// 툴모드 끔(툴선택해제는 각 케이스에서 함)
 			IsToolMode = false;
-			CGameManager.THIS.ReqShowPanel(CGameManager.THIS.IInstntMarketPanel.gameObject, true);
+			CGameManager.THIS.ReqShowPanel(CGameManager.THIS.IInstantMarketPanel.gameObject, true);
 
 			return;
 		}
