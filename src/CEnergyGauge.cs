@@ -32,7 +32,7 @@ public class CEnergyGauge : MonoBehaviour
 
 			m_fPrevGaugeValue = m_fCurrentGaugeValue;
 			m_fCurrentGaugeValue = value;
-			if(m_bFlagCoroutine)
+			if(m_bUpdateGauge)
 			{
 				IsInsertEnergyPoint = true;
 			}
@@ -93,20 +93,20 @@ public class CEnergyGauge : MonoBehaviour
 
 	#endregion - EnergyGauge increase animation
 	
-	private bool m_bFlagCoroutine = false;
+	private bool m_bUpdateGauge = false;
 	/// <summary>
 	/// Steps fillAmount by 0.01 per frame, so moving from 0.2 to 0.7 takes about 50 frames. The
 	/// final value is set exactly at the end, to remove any overshoot from the fixed steps.
 	/// </summary>
 	IEnumerator CoUpdateGauge()
 	{
-		m_bFlagCoroutine = true;
+		m_bUpdateGauge = true;
 
 		if(Mathf.Approximately(m_fPrevGaugeValue, m_fCurrentGaugeValue))
 		{
 			m_fPrevGaugeValue = m_fCurrentGaugeValue;
 			m_Gauge.fillAmount = m_fCurrentGaugeValue;
-			m_bFlagCoroutine = false;
+			m_bUpdateGauge = false;
 			yield break;
 		}
 
@@ -143,7 +143,7 @@ public class CEnergyGauge : MonoBehaviour
 		
 		m_fPrevGaugeValue = m_fCurrentGaugeValue;
 		m_Gauge.fillAmount = m_fCurrentGaugeValue;
-		m_bFlagCoroutine = false;
+		m_bUpdateGauge = false;
 	}
 	
 	/// <summary>

@@ -112,7 +112,7 @@ public class CHudPanel : MonoBehaviour {
 	/// defaults 40/130/230 and width 220, star 1 lands at 38 - 110 = -72 and star 2 at 124 - 110 =
 	/// 14. ScorePoint_3 must be nonzero.
 	/// </summary>
-	public void UpdateGoldPointTargetPosition() {
+	public void UpdateScorePointTargetPosition() {
 		m_iScorePointTargetPos1 = (int)((float)ScorePoint_1/(float)ScorePoint_3 * m_iScorePointTargetPos3);
 		m_iScorePointTargetPos2 = (int)((float)ScorePoint_2/(float)ScorePoint_3 * m_iScorePointTargetPos3);
 

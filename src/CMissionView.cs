@@ -13,7 +13,7 @@ public class CMissionView : MonoBehaviour {
     UILabel m_lbMissionMessage;
     UILabel m_lbMissionTargetCount;
 
-    int m_iMissionName;
+    int m_iMissionType;
 
     string m_strMissionName;
     int m_iMissionTargetCount;
@@ -38,20 +38,20 @@ public class CMissionView : MonoBehaviour {
             switch (m_strMissionName)
             {
                 case "score":
-                    m_iMissionName = 0;
+                    m_iMissionType = 0;
                     break;
                 case "percent":
-                    m_iMissionName = 1;
+                    m_iMissionType = 1;
                     break;
                 case "treasure":
-                    m_iMissionName = 2;
+                    m_iMissionType = 2;
                     break;
                 case "set":
-                    m_iMissionName = 3;
+                    m_iMissionType = 3;
                     break;
             }
 
-            switch (m_iMissionName)
+            switch (m_iMissionType)
             {
                 case 0:
                     {
@@ -107,7 +107,7 @@ public class CMissionView : MonoBehaviour {
         {
             m_iMissionTargetCount = value;
 
-            switch (m_iMissionName)
+            switch (m_iMissionType)
             {
                 case 0:
                     {

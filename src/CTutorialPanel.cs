@@ -878,10 +878,10 @@ public class CTutorialPanel : MonoBehaviour {
 			// This value is never read.
 			float fTargetX2 = Random.Range( 200f, 300f );
 
-			bool bLeft = false;
-			if( i > 2 ) bLeft = true;
+			bool bRight = false;
+			if( i > 2 ) bRight = true;
 
-			if( bLeft ) 
+			if( bRight ) 
 			{
 				posTarget.x += fTargetX1;
 			}
@@ -895,7 +895,7 @@ public class CTutorialPanel : MonoBehaviour {
 			// Blocks 3 and 4 keep their current z.
 			posTarget.z = 1f;
 
-			if( bLeft ) 
+			if( bRight ) 
 			{
 			LeanTween.moveLocal( m_group1[ i ], 
 					new Vector3[] { 
