@@ -30,8 +30,6 @@ public class CBonusScore : MonoBehaviour {
 
 	IEnumerator CoShowBonusScore()
 	{
-        Quaternion rot = new Quaternion();
-
 		float randomY = UnityEngine.Random.Range ( -0.4f, 0.2f );
 		float randomX = UnityEngine.Random.Range ( -0.3f, 0.3f );
 		

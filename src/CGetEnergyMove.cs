@@ -23,7 +23,6 @@ public class CGetEnergyMove : MonoBehaviour
         this.transform.GetComponent<Rigidbody2D>().gravityScale = 0.0f;
         this.transform.GetComponent<Rigidbody2D>().velocity = new Vector2(0.0f, 0.0f);
 
-        Vector3 curPos = gameObject.transform.position;
         LeanTween.move(gameObject, posTarget, 0.3f).setEase(LeanTweenType.easeInQuad);
 
         // The renderer is hidden as the move starts; OnEnable turns it back on when the pooled

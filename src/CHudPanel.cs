@@ -167,8 +167,6 @@ public class CHudPanel : MonoBehaviour {
 			// Gauge fill is score / ScorePoint_3, capped at 1. For example, 115 / 230 = 0.5.
 			m_fScorePointGaugeValue = (float)m_iScorePoint / (float)ScorePoint_3;
 			m_fScorePointGaugeValue = m_fScorePointGaugeValue < 1f ? m_fScorePointGaugeValue : 1f;
-			Vector3 vec; 
-			vec = new Vector3();
 			// Each star fires its effect and sound once, guarded by its flag. One large score jump
 			// can light several stars in the same call.
 			if (ScorePoint > ScorePoint_1 && !m_bScoreTarget1) {
@@ -205,7 +203,7 @@ public class CHudPanel : MonoBehaviour {
     /// is not kept here, so despawning is left to the pool or the effect itself.
     /// </summary>
     private IEnumerator CoShowScoreTarget(Vector3 posTarget, int iScoreCount) {
-		Transform objGet1 = PathologicalGames.PoolManager.Pools["Effect"].Spawn(m_fxScorePointTarget, posTarget, Quaternion.identity);
+		PathologicalGames.PoolManager.Pools["Effect"].Spawn(m_fxScorePointTarget, posTarget, Quaternion.identity);
         CBoardManager.THIS.PlaySound_StageStar(iScoreCount);
         yield return null;
     }
@@ -602,8 +600,6 @@ public class CHudPanel : MonoBehaviour {
     /// </summary>
     public IEnumerator CoTweenKid( GameObject obj , bool bIn = true )
     {
-        Vector3 vecCurScale = obj.transform.localScale;
-
         if (bIn)
         {
             LeanTween.moveLocalX  (obj.gameObject, -33, 0.2f).setEase(LeanTweenType.easeOutBounce);
