@@ -20,8 +20,7 @@ public class CBonusCoinMoveTween : MonoBehaviour
 		m_posTarget = vecPosTarget;
 		Vector3 curPos = this.transform.position;
 
-		Vector3 newScale = new Vector3();
-		newScale = this.transform.localScale;
+		Vector3 newScale = this.transform.localScale;
 		newScale = newScale * 1.5f;
 
 		LeanTween.scale(this.gameObject, newScale, 0.3f).setEase(LeanTweenType.easeOutBounce);

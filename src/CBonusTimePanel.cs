@@ -50,8 +50,7 @@ public class CBonusTimePanel : MonoBehaviour
         // 2 = 1822.
         float screenRatio = NGUITools.screenSize.x * (1024f / NGUITools.screenSize.y);
         int iRatio = Mathf.RoundToInt(screenRatio);
-        int width = iRatio + 2;
 
-        widget.width = width;
+        widget.width = iRatio + 2;
     }
 }

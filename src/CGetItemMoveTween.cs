@@ -18,9 +18,7 @@ public class CGetItemMoveTween : MonoBehaviour {
     public IEnumerator CoGetItemMoveTween(bool bUpPosition)
     {
         Vector3 curPos = transform.position;
-        Vector3 newScale;
-        newScale = new Vector3();
-        newScale = transform.localScale;
+        Vector3 newScale = transform.localScale;
         // Scale goes 1.5x, then 1.2x (1.5 * 0.8), then 0.6x (1.2 * 0.5) of the starting scale.
         newScale *= 1.5f;
         LeanTween.scale(gameObject, newScale, 0.1f).setEase(LeanTweenType.easeOutBounce);

@@ -25,9 +25,7 @@ public class CLevelCompleteAnnouncementPanel : MonoBehaviour {
 			int newIntWidth = Mathf.RoundToInt(newWidth);
 
 			int offset = 2;
-			int finalFinalIntWidth = newIntWidth + offset;
-
-			bg.width = finalFinalIntWidth;
+			bg.width = newIntWidth + offset;
 		}
 	}
 }

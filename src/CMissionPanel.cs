@@ -38,9 +38,7 @@ public class CMissionPanel : MonoBehaviour {
 			int newIntWidth = Mathf.RoundToInt(newWidth);
 			
 			int offset = 2;
-			int finalFinalIntWidth = newIntWidth + offset;
-			
-			bg.width = finalFinalIntWidth;
+			bg.width = newIntWidth + offset;
 		}
 	}
 }

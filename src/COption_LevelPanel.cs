@@ -69,8 +69,7 @@ public class COption_LevelPanel : MonoBehaviour
 
     public void OnBGMButton()
     {
-        bool bBGM = BGM;
-        BGM = !bBGM;
+        BGM = !BGM;
     }
 
     public bool SoundEffect
@@ -90,8 +89,7 @@ public class COption_LevelPanel : MonoBehaviour
 
     public void OnSoundEffectButton()
     {
-        bool bSoundEffect = SoundEffect;
-        SoundEffect = !bSoundEffect;
+        SoundEffect = !SoundEffect;
     }
 
     public bool PushAlarm
@@ -110,8 +108,7 @@ public class COption_LevelPanel : MonoBehaviour
 
     public void OnPushAlarmButton()
     {
-        bool bPushAlarm = PushAlarm;
-        PushAlarm = !bPushAlarm;
+        PushAlarm = !PushAlarm;
     }
 
     public bool Heart
@@ -129,8 +126,7 @@ public class COption_LevelPanel : MonoBehaviour
 
     public void OnHeartButton()
     {
-        bool bHeart = Heart;
-        Heart = !bHeart;
+        Heart = !Heart;
     }
 
     public bool Friend
@@ -148,8 +144,7 @@ public class COption_LevelPanel : MonoBehaviour
     
     public void OnFriendButton()
     {
-        bool bFriend = Friend;
-        Friend = !bFriend;
+        Friend = !Friend;
     }
 
     public void OnCancel()

@@ -138,8 +138,6 @@ public class CRetryLevelPanel : MonoBehaviour
 	
 	public void ShowBoosterMessage(CBoardManager.eItemId BoosterId)
 	{
-		string BoosterText = CInventory.Instance.BoosterTxt(BoosterId);
-		
-		m_BoosterText.text = BoosterText;
+		m_BoosterText.text = CInventory.Instance.BoosterTxt(BoosterId);
 	}
 }
