@@ -144,8 +144,7 @@ public class COption_LobbyPanel : MonoBehaviour
 
     public void OnBGMButton()
     {
-        bool bValue = this.BGM;
-        this.BGM = !bValue;
+        this.BGM = !this.BGM;
     }
 
     public bool SoundEffect
@@ -162,8 +161,7 @@ public class COption_LobbyPanel : MonoBehaviour
 
     public void OnSoundEffectButton()
     {
-        bool bValue = this.SoundEffect;
-        this.SoundEffect = !bValue;
+        this.SoundEffect = !this.SoundEffect;
     }
 
     public bool PushAlarm
@@ -179,8 +177,7 @@ public class COption_LobbyPanel : MonoBehaviour
 
     public void OnPushAlarmButton()
     {
-        bool bValue = this.PushAlarm;
-        this.PushAlarm = !bValue;
+        this.PushAlarm = !this.PushAlarm;
     }
 
     public void OnKaKaoAlarmButton()
@@ -232,8 +229,7 @@ public class COption_LobbyPanel : MonoBehaviour
 
     public void OnHeartButton()
     {
-        bool bValue = this.Heart;
-        this.Heart = !bValue;
+        this.Heart = !this.Heart;
     }
 
     public bool Friend
@@ -249,8 +245,7 @@ public class COption_LobbyPanel : MonoBehaviour
 
     public void OnFriendButton()
     {
-        bool bValue = this.Friend;
-        this.Friend = !bValue;
+        this.Friend = !this.Friend;
     }
 
     public void OnTermsButton()
