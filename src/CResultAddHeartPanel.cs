@@ -7,13 +7,13 @@ using UnityEngine;
 public class CResultAddHeartPanel : MonoBehaviour
 {
     private Transform m_SuccessView;
-    private Transform m_FaildView;
+    private Transform m_FailedView;
     private bool m_bSuccess = false;
 
     private void Awake()
     {
         m_SuccessView = transform.FindChild( "TitleLabel_Success" ).transform;
-        m_FaildView = transform.FindChild( "TitleLabel_Faild" ).transform;
+        m_FailedView = transform.FindChild( "TitleLabel_Faild" ).transform;
     }
 
     #region UIEvent
@@ -41,12 +41,12 @@ public class CResultAddHeartPanel : MonoBehaviour
             if ( m_bSuccess )
             {
                 m_SuccessView.gameObject.SetActive( true );
-                m_FaildView.gameObject.SetActive( false );
+                m_FailedView.gameObject.SetActive( false );
             }
             else
             {
                 m_SuccessView.gameObject.SetActive( false );
-                m_FaildView.gameObject.SetActive( true );
+                m_FailedView.gameObject.SetActive( true );
             }
         }
     }
